@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host {
+	/// <summary>
+	/// The scenes by build index, as blank placeholders holding the objects and components the scripts
+	/// look up, wired as the editor would wire them.
+	/// </summary>
+	public static class Scenes {
+		public const int Loader = 0, Menu = 1, Fight = 2;
+
+		public static void Register() {
+			SceneManager.RegisterScene(Loader, BuildLoader);
+			SceneManager.RegisterScene(Menu, () => { });
+			SceneManager.RegisterScene(Fight, () => { });
+		}
+
+		static void BuildLoader() {
+			new GameObject("BufferManager").AddComponent<BufferManager>();
+		}
+	}
+}

@@ -1,0 +1,249 @@
+// Stand-in for Unity's uGUI (UnityEngine.UI), UnityEvents and the event-system interfaces: widgets keep
+// their values, buttons and toggles hold listeners as the inspector wiring would, and the host clicks them.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+	public class UnityEventBase {
+		public void RemoveAllListeners() { ClearAll(); }
+		protected virtual void ClearAll() { }
+	}
+	public class UnityEvent : UnityEventBase {
+		List<UnityAction> calls = new List<UnityAction>();
+		public void AddListener(UnityAction a) { calls.Add(a); }
+		public void RemoveListener(UnityAction a) { calls.Remove(a); }
+		protected override void ClearAll() { calls.Clear(); }
+		public int listenerCount { get { return calls.Count; } }
+		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+	}
+	public class UnityEvent<T0> : UnityEventBase {
+		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
+		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
+		protected override void ClearAll() { calls.Clear(); }
+		public int listenerCount { get { return calls.Count; } }
+		public void Invoke(T0 v) { foreach (var c in calls.ToArray()) c(v); }
+	}
+}
+
+namespace UnityEngine {
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+	public class CanvasGroup : Behaviour {
+		public float alpha = 1;
+		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+	}
+	public class Canvas : Behaviour {
+		public RenderMode renderMode;
+		public Camera worldCamera;
+		public int sortingOrder;
+		public float scaleFactor = 1;
+		public bool overrideSorting;
+	}
+}
+
+namespace UnityEngine.UI {
+	using UnityEngine.Events;
+
+	public class UIBehaviour : MonoBehaviour { }
+
+	public class Graphic : UIBehaviour {
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+		public Material material;
+		public RectTransform rectTransform { get { return (RectTransform)transform; } }
+		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
+		public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) { color = c; }
+		public virtual void SetAllDirty() { }
+		public virtual void SetNativeSize() { }
+	}
+	public class MaskableGraphic : Graphic { public bool maskable = true; }
+
+	public class Image : MaskableGraphic {
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public Sprite sprite, overrideSprite;
+		public Type type;
+		public FillMethod fillMethod;
+		public float fillAmount = 1;
+		public bool preserveAspect, fillClockwise = true;
+		public int fillOrigin;
+		public override void SetNativeSize() {
+			if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+		}
+	}
+	public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
+
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum HorizontalWrapMode { Wrap, Overflow }
+	public enum VerticalWrapMode { Truncate, Overflow }
+	public class Text : MaskableGraphic {
+		public string text = "";
+		public int fontSize = 14;
+		public Font font;
+		public TextAnchor alignment;
+		public FontStyle fontStyle;
+		public bool supportRichText = true, resizeTextForBestFit;
+		public float lineSpacing = 1;
+		public HorizontalWrapMode horizontalOverflow;
+		public VerticalWrapMode verticalOverflow;
+		public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
+		public float preferredHeight { get { return fontSize * 1.2f; } }
+	}
+
+	public class BaseMeshEffect : UIBehaviour { }
+	public class Shadow : BaseMeshEffect {
+		public Color effectColor = new Color(0, 0, 0, 0.5f);
+		public Vector2 effectDistance = new Vector2(1, -1);
+		public bool useGraphicAlpha = true;
+	}
+	public class Outline : Shadow { }
+
+	public class Selectable : UIBehaviour {
+		public bool interactable = true;
+		public Graphic targetGraphic;
+		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+		public bool IsInteractable() {
+			if (!interactable) return false;
+			foreach (var g in GetComponentsInParent<CanvasGroup>()) if (!g.interactable) return false;
+			return true;
+		}
+		public virtual void Select() { }
+	}
+
+	public class Button : Selectable {
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+		/// <summary>What a player's click does: nothing when the button can't be used.</summary>
+		public bool Click() {
+			if (!isActiveAndEnabled || !IsInteractable()) return false;
+			onClick.Invoke();
+			return true;
+		}
+	}
+
+	public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
+	public class Toggle : Selectable {
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		public ToggleGroup group;
+		public Graphic graphic;
+		bool _isOn;
+		/// <summary>Setting it fires onValueChanged when the value changes, as Unity's does.</summary>
+		public bool isOn {
+			get { return _isOn; }
+			set {
+				if (_isOn == value) return;
+				_isOn = value;
+				if (value && group != null)
+					foreach (var t in group.transform.parent.GetComponentsInChildren<Toggle>(true))
+						if (t != this && t.group == group) t.isOn = false;
+				onValueChanged.Invoke(value);
+			}
+		}
+		public bool Click() {
+			if (!isActiveAndEnabled || !IsInteractable()) return false;
+			if (isOn && group != null && !group.allowSwitchOff) return true;
+			isOn = !isOn;
+			return true;
+		}
+	}
+
+	public class Dropdown : Selectable {
+		public class OptionData {
+			public string text;
+			public Sprite image;
+			public OptionData() { }
+			public OptionData(string t) { text = t; }
+		}
+		public class DropdownEvent : UnityEvent<int> { }
+		public List<OptionData> options = new List<OptionData>();
+		public DropdownEvent onValueChanged = new DropdownEvent();
+		public Text captionText;
+		int _value;
+		public int value {
+			get { return _value; }
+			set { if (_value == value) return; _value = value; onValueChanged.Invoke(value); }
+		}
+		public void ClearOptions() { options.Clear(); }
+		public void AddOptions(List<string> o) { foreach (var s in o) options.Add(new OptionData(s)); }
+		public void AddOptions(List<OptionData> o) { options.AddRange(o); }
+		public void RefreshShownValue() { }
+	}
+
+	public class Slider : Selectable {
+		public class SliderEvent : UnityEvent<float> { }
+		public SliderEvent onValueChanged = new SliderEvent();
+		public float minValue, maxValue = 1;
+		float _value;
+		public float value { get { return _value; } set { float v = Mathf.Clamp(value, minValue, maxValue); if (v == _value) return; _value = v; onValueChanged.Invoke(v); } }
+	}
+
+	public class ScrollRect : UIBehaviour {
+		public RectTransform content, viewport;
+		public bool horizontal = true, vertical = true;
+		public Vector2 normalizedPosition;
+		public float horizontalNormalizedPosition, verticalNormalizedPosition;
+		public Vector2 velocity;
+		public void StopMovement() { velocity = Vector2.zero; }
+	}
+
+	public class LayoutGroup : UIBehaviour { public RectOffset padding = new RectOffset(); public TextAnchor childAlignment; }
+	public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; public bool childForceExpandWidth, childForceExpandHeight; }
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; public int constraintCount; }
+	public class ContentSizeFitter : UIBehaviour { }
+	public class LayoutElement : UIBehaviour { public float minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight; public bool ignoreLayout; }
+	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+	public class RectMask2D : UIBehaviour { }
+	public class CanvasScaler : UIBehaviour {
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public ScaleMode uiScaleMode;
+		public Vector2 referenceResolution = new Vector2(800, 600);
+		public float matchWidthOrHeight, scaleFactor = 1;
+	}
+	public class GraphicRaycaster : UIBehaviour { }
+	public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform r) { } }
+}
+
+namespace UnityEngine {
+	public class RectOffset { public int left, right, top, bottom; }
+	public static class RectTransformUtility {
+		public static bool RectangleContainsScreenPoint(RectTransform r, Vector2 p) { return true; }
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform r, Vector2 p, Camera c, out Vector2 local) { local = p; return true; }
+	}
+}
+
+namespace UnityEngine.EventSystems {
+	public class BaseEventData { }
+	public class PointerEventData : BaseEventData {
+		public Vector2 position, delta, pressPosition;
+		public GameObject pointerPress, pointerEnter;
+		public int clickCount;
+	}
+	public interface IEventSystemHandler { }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData e); }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData e); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData e); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData e); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
+	public class EventSystem : MonoBehaviour {
+		public static EventSystem current;
+		public GameObject currentSelectedGameObject;
+		public bool IsPointerOverGameObject() { return false; }
+		public bool IsPointerOverGameObject(int id) { return false; }
+		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
+	}
+	public class EventTrigger : MonoBehaviour { }
+	public class UIBehaviour : MonoBehaviour { }
+}
