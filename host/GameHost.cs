@@ -16,9 +16,8 @@ namespace Host {
 		/// <summary>A new start: engine, statics and saved game as a fresh launch finds them.</summary>
 		public GameHost(string prefsFile) {
 			Engine.Reset();
+			Statics.Reset();
 			PlayerPrefs.filePath = prefsFile;
-			BufferManager.toGame = false;
-			BufferManager.loaded = false;
 			Scenes.Register();
 		}
 

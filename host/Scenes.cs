@@ -17,6 +17,8 @@ namespace Host {
 
 		static void BuildLoader() {
 			new GameObject("BufferManager").AddComponent<BufferManager>();
+			new GameObject("ConfigManager").AddComponent<ConfigManager>();
+			new GameObject("InputManager").AddComponent<InputManager>();
 		}
 	}
 }

@@ -11,6 +11,7 @@ using Random = UnityEngine.Random;
 
 public class BaseCharacter : MonoBehaviour
 {
+    public enum SuperBarSlotNames { SMALL = 0, BIG = 1, MEDIUM = 2 }
 
     /// <summary>
     /// State is read from clip names. Renaming an animation clip silently breaks these checks.

@@ -1098,7 +1098,7 @@ public class ConfigManager : MonoBehaviour
                 float upgradesGold = GetTotalGoldUpgraded();
                 DATA_GAMESAVE["gold"] = DATA_GAMESAVE["gold"].ToFloat() + upgradesGold;
                 ResetUpgrades();
-                DATA_GAMESAVE["isAnalog"] = true;
+                DATA_GAMESAVE["settings"]["isAnalog"] = true;
                 isQueuedV20Message = true;
             }
             DATA_GAMESAVE["isV20"] = true;

@@ -86,6 +86,9 @@ public class GameManager : BaseGameObject
     public float currentGameEndDelay = -1f;
     public float _currentWarmUpTime = -1f;
     public bool canTimeout = true;
+    public const int LOW_LEVEL = 0;
+    public const int MID_LEVEL = 1;
+    public const int HIGH_LEVEL = 2;
     public static float height0 = -1.2f;
     public static float height1 = 0.8f;
     public static float height2 = 2.8f;

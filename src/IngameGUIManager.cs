@@ -200,7 +200,7 @@ public class IngameGUIManager : MonoBehaviour
         else
             popUpMisc.ShowPopUp("SURRENDER", "If you leave now, you"
                 + (GameManager.instance.betRep > 0 ? " will lose <color=yellow>" + GameManager.instance.betRep + " RP</color> and" : "")
-                + " won't get any reward. Do you still want to quit?", OnQuitConfirm, showCancel: false);
+                + " won't get any reward. Do you still want to quit?", OnQuitConfirm);
 
     }
 
@@ -242,7 +242,7 @@ public class IngameGUIManager : MonoBehaviour
         else
             popUpMisc.ShowPopUp("SURRENDER", "If you leave now, you"
                 + (GameManager.instance.betRep > 0 ? " will lose <color=yellow>" + GameManager.instance.betRep + " RP</color> and" : "")
-                + " won't get any reward. Do you still want to quit?", OnExitConfirm, showCancel: false);
+                + " won't get any reward. Do you still want to quit?", OnExitConfirm);
 
     }
 
@@ -351,7 +351,7 @@ public class IngameGUIManager : MonoBehaviour
     {
 
         popUpMisc.ShowPopUp("SKIP TUTORIAL", "It's <color=yellow>highly recommended</color> that you go through the whole tutorial if you have not already. Do you still want to skip?"
-            , OnAnswerSkipTut, showCancel: false);
+            , OnAnswerSkipTut);
 
     }
 

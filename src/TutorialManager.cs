@@ -723,7 +723,7 @@ public class TutorialManager : MonoBehaviour
                     {
                         GameManager.instance.char1.ToZone(0);
                     }
-                    hand.PlayAnimSwipe();
+                    hand.PlayAnimSwipe(new Vector2(-150, 0), new Vector2(150, 0));
                     if (!isAnalog)
                     {
                         heavyAttackHint.SetActive(true);

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The menu scene's UI manager: the stack of open forms, the gold/RP/energy labels, the camera zoom
+/// onto a form, and the flags the fight scene leaves for the menu. In the fight scene there is none
+/// (instance is null).
+/// </summary>
+public class GUIManager : BaseGameObject {
+	public static GUIManager instance;
+
+	// Hand-over flags set elsewhere (the fight, ConfigManager) and read by the next menu scene.
+	public static bool isJustDefeatedGalaxyNode;
+	public static bool isReturningFromGalaxy;
+	public static bool isReturningFromIngame;
+	public static string lastFormName;          // the form to open on return ("PopUpEnergy", "FormStats")
+	public static string leveledUpHeroId;
+	public static int newHeroSlotIndex = -1;    // -1 = no slot newly unlocked
+	public static int newItemSlotIndex = -1;
+	public static string newSystemUnlockId;
+	public static string systemBossDebuffed;    // star system ids
+	public static string systemBossWeakened;
+
+	// The open forms, topmost last (FormBase.Open/Close keep it).
+	public List<FormBase> formStack = new List<FormBase>();
+	public SimpleTooltip sTooltip;
+
+	public Text txtGold;
+	public Text txtDiamond;
+	public Text txtRep;
+	public Text txtEnergy;
+	// A short notice that fades out (its TweenAlpha) when a hero levels up.
+	public Text txtLevelUp;
+
+	// The menu camera's tweens, used by ZoomTo.
+	public TweenPosition twnPos_cam;
+	public TweenOrthoSize twnOSize_cam;
+
+	protected override void Awake() {
+		base.Awake();
+		instance = this;
+	}
+
+	/// <summary>
+	/// Makes every button under root play the click sound. Static, since the fight scene's UI uses
+	/// it too.
+	/// </summary>
+	public static void AttachUIAudio(GameObject root) {
+		foreach (Button btn in root.GetComponentsInChildren<Button>(true)) {
+			btn.onClick.AddListener(PlayClickSound);
+		}
+	}
+
+	static void PlayClickSound() {
+		AudioManager.instance.Play(AudioManager.instance.acClick);
+	}
+
+	/// <summary>
+	/// Gold and diamonds share this refresh (AddDiamond calls it too).
+	/// </summary>
+	public void RefreshGold() {
+		txtGold.text = ConfigManager.DATA_GAMESAVE["gold"].ToInt().ToString();
+		txtDiamond.text = ConfigManager.DATA_GAMESAVE["diamond"].ToInt().ToString();
+	}
+
+	public void RefreshRep() {
+		txtRep.text = ConfigManager.DATA_GAMESAVE["rep"].ToInt().ToString();
+	}
+
+	/// <summary>
+	/// Whole units of energy out of the max, e.g. "12/50".
+	/// </summary>
+	public void RefreshEnergy() {
+		txtEnergy.text = Mathf.FloorToInt(ConfigManager.currentEnergy) + "/" + Mathf.FloorToInt(ConfigManager.maxEnergy);
+	}
+
+	/// <summary>
+	/// Names the hero in leveledUpHeroId. ConfigManager.AddExp calls this before it stores the new
+	/// exp, so the message does not show the level number.
+	/// </summary>
+	public void ShowLevelUpMessage() {
+		txtLevelUp.text = ConfigManager.CONFIG_CHARACTERS[leveledUpHeroId]["name"].ToString().ToUpper() + " LEVEL UP!";
+		txtLevelUp.gameObject.SetActive(true);
+		txtLevelUp.GetComponent<TweenAlpha>().PlayFromStart();
+	}
+
+	/// <summary>
+	/// Moves the menu camera onto the centre of rect and zooms until the whole rect fits the view.
+	/// </summary>
+	public void ZoomTo(RectTransform rect, float duration) {
+		Camera cam = twnOSize_cam.GetComponent<Camera>();
+		Vector3 centre = rect.TransformPoint(rect.rect.center);
+		Vector2 size = Vector2.Scale(rect.rect.size, rect.lossyScale);
+
+		twnPos_cam.worldSpace = true;
+		twnPos_cam.from = cam.transform.position;
+		twnPos_cam.to = new Vector3(centre.x, centre.y, cam.transform.position.z);
+		twnPos_cam.duration = duration;
+		twnPos_cam.ResetToBeginning();
+		twnPos_cam.PlayForward();
+
+		twnOSize_cam.from = cam.orthographicSize;
+		twnOSize_cam.to = Mathf.Max(size.y / 2f, size.x / 2f / cam.aspect);
+		twnOSize_cam.duration = duration;
+		twnOSize_cam.ResetToBeginning();
+		twnOSize_cam.PlayForward();
+	}
+
+	/// <summary>
+	/// Escape closes the topmost open form. The forms get the key first (InputManager), so this
+	/// only acts on a form that let it through.
+	/// </summary>
+	public override bool ProcessKey(KeyCode key) {
+		if (key == KeyCode.Escape && formStack.Count > 0) {
+			formStack[formStack.Count - 1].Close();
+			return true;
+		}
+		return base.ProcessKey(key);
+	}
+}
