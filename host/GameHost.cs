@@ -29,6 +29,37 @@ namespace Host {
 			SceneManager.Open(Scenes.Loader);
 		}
 
+		/// <summary>Opens the loader, which goes on to the fight with the menu's choices.</summary>
+		public void StartFight(Fight fight) {
+			Start(true);
+			fight.Apply();
+		}
+
+		/// <summary>Prints each text the UI shows when it changes (the player's view of the game).</summary>
+		public void WatchUi() {
+			var shown = new System.Collections.Generic.Dictionary<Text, string>();
+			Engine.endOfFrame += () => {
+				foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>()) {
+					string old;
+					if (shown.TryGetValue(t, out old) && old == t.text) continue;
+					shown[t] = t.text;
+					if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("[UI] " + Path(t.transform) + ": " + t.text.Replace("\n", " / "));
+				}
+			};
+		}
+
+		/// <summary>The saved game's resources and the heroes' exp, as the save now holds them.</summary>
+		public void PrintSave() {
+			if (ConfigManager.DATA_GAMESAVE == null) return;
+			LitJson.JsonData s = ConfigManager.DATA_GAMESAVE;
+			Console.WriteLine("[Save] gold " + s["gold"] + ", rep " + s["rep"] + ", diamond " + s["diamond"] + ", cubes " + s["lottery"]["tickets"]
+				+ ", energy " + Mathf.FloorToInt(ConfigManager.currentEnergy) + "/" + ConfigManager.maxEnergy + ", wins " + s["wins"]);
+			foreach (string id in s["bosses"].Keys)
+				if (s["bosses"][id]["exp"].ToFloat() > 0) Console.WriteLine("[Save] " + id + " exp " + s["bosses"][id]["exp"]);
+		}
+
+		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
 		public void Frames(int n) {
 			for (int i = 0; i < n; i++) Engine.Step(FrameTime);
 		}
@@ -38,7 +69,9 @@ namespace Host {
 		}
 
 		/// <summary>
-		/// One input line: "wait SECONDS", "key KEYCODE", "click PATH" (a button by its path in the scene).
+		/// One input line: "wait SECONDS", "key KEYCODE", "click PATH" (a button or toggle by its path in
+		/// the scene); in the fight "tap T", "hold T SECONDS", "doubletap T" (T: enemy, self, or a world
+		/// point "x y"), "swipe right|left", "slot N" (a skill slot), "pad left|right BUTTON [SECONDS]".
 		/// </summary>
 		public void Execute(string line) {
 			string[] w = line.Trim().Split(new[] { ' ' }, 2);
@@ -57,10 +90,33 @@ namespace Host {
 			case "click":
 				GameObject g = FindPath(arg);
 				Button b = g == null ? null : g.GetComponent<Button>();
-				if (b == null) Console.WriteLine("[Input] no button at " + arg);
-				else if (!b.Click()) Console.WriteLine("[Input] button " + arg + " can't be clicked");
+				Toggle t = g == null ? null : g.GetComponent<Toggle>();
+				if (b == null && t == null) Console.WriteLine("[Input] no button at " + arg);
+				else if (!(b != null ? b.Click() : t.Click())) Console.WriteLine("[Input] " + arg + " can't be clicked");
 				Frames(1);
 				break;
+			case "tap":
+				Touches.Tap(this, arg);
+				break;
+			case "hold": {
+				int cut = arg.LastIndexOf(' ');
+				Touches.Hold(this, arg.Substring(0, cut), float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
+				break;
+			}
+			case "doubletap":
+				Touches.DoubleTap(this, arg);
+				break;
+			case "swipe":
+				Touches.Swipe(this, arg);
+				break;
+			case "slot":
+				Execute("click GameManager/cg_skillSlots/skillSlots" + arg);
+				break;
+			case "pad": {
+				string[] p = arg.Split(' ');
+				Touches.Pad(this, p[0], int.Parse(p[1]), p.Length > 2 ? float.Parse(p[2], CultureInfo.InvariantCulture) : 0.1f);
+				break;
+			}
 			default:
 				Console.WriteLine("[Input] unknown command: " + line);
 				break;

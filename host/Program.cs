@@ -4,29 +4,37 @@ using System.IO;
 
 namespace Host {
 	/// <summary>
-	/// dotnet run --project host -- [fight] [--seconds N] [--save FILE]
+	/// dotnet run --project host -- [fight [--mode M] [--map ID] [--hero ID] [--enemy ID] [--auto]]
+	///                               [--seconds N] [--save FILE]
 	/// Starts the game at the loader scene and reads the player's input from standard input, one line each.
 	/// </summary>
 	public static class Program {
 		public static int Main(string[] args) {
-			bool toGame = false;
+			Fight fight = null;
 			float seconds = 3;
 			string save = Path.Combine(Directory.GetCurrentDirectory(), "game.playerprefs.json");
 			for (int i = 0; i < args.Length; i++) {
 				switch (args[i]) {
-				case "fight": toGame = true; break;
+				case "fight": fight = new Fight(); seconds = 200; break;
+				case "--mode": fight.mode = (GameType)Enum.Parse(typeof(GameType), args[++i], true); break;
+				case "--map": fight.map = args[++i]; break;
+				case "--hero": fight.hero = args[++i]; break;
+				case "--enemy": fight.enemy = args[++i]; break;
+				case "--auto": fight.auto = true; break;
 				case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 				case "--save": save = args[++i]; break;
 				default: Console.Error.WriteLine("unknown argument: " + args[i]); return 2;
 				}
 			}
 			var host = new GameHost(save);
-			host.Start(toGame);
+			host.WatchUi();
+			if (fight != null) host.StartFight(fight); else host.Start(false);
 			if (Console.IsInputRedirected) {
 				string line;
 				while ((line = Console.ReadLine()) != null) host.Execute(line);
 			}
 			host.Seconds(seconds);
+			host.PrintSave();
 			return 0;
 		}
 	}

@@ -12,7 +12,9 @@ namespace Host {
 		public static void Register() {
 			SceneManager.RegisterScene(Loader, BuildLoader);
 			SceneManager.RegisterScene(Menu, () => { });
-			SceneManager.RegisterScene(Fight, () => { });
+			SceneManager.RegisterScene(Fight, FightScene.Build);
+			CharacterPrefabs.Register();
+			EffectPrefabs.Register();
 		}
 
 		static void BuildLoader() {

@@ -573,7 +573,7 @@ public class AttackBox : MonoBehaviour
             }
         }
         
-        switch (hitType) {
+        switch (c_hitType) {
         case HitType.Normal:
             CameraFollow.instance.ShakeCamera(0.1f, 0.05f); 
             break;

@@ -3004,8 +3004,8 @@ public class BaseCharacter : MonoBehaviour
                 if (Mathf.Abs(transform.position.x-bcEnemy.transform.position.x) <= meleeReach)
                 {
                     bcEnemy.currentKnockdownRecoverTime = 0;
-                    bcEnemy.hitBox.offset = hitBoxStand.offset;
-                    bcEnemy.hitBox.size = hitBoxStand.size;
+                    bcEnemy.hitBox.offset = bcEnemy.hitBoxStand.offset;
+                    bcEnemy.hitBox.size = bcEnemy.hitBoxStand.size;
                     bcEnemy.hitBox.enabled = true;
                 }
             }
@@ -3463,7 +3463,7 @@ public class BaseCharacter : MonoBehaviour
         if (isReleasingMedium)
         {
             isReleasingMedium = false;
-            StopCoroutine(_ReleaseMedium());
+            StopCoroutine(releaseMediumRoutine);
         }
 
         if (currentFireFinishingTime > 0)
@@ -4657,7 +4657,7 @@ public class BaseCharacter : MonoBehaviour
         skillMediumProjectile.moveSpeed = skillDataSmall.moveSpeed;
         if (skillDataSmall.type == "throw" && spreads != null)
         {
-            skillMediumProjectile.spreadDir = spreads[remainingKiblastShots+1];
+            skillMediumProjectile.spreadDir = spreads[remainingKiblastShots];
             if (name == "GreenArrow")
             {
                 if(isBloodLust)
@@ -4848,7 +4848,7 @@ public class BaseCharacter : MonoBehaviour
     {
         if (!isReleasingMedium)
         {
-            StartCoroutine(_ReleaseMedium());
+            releaseMediumRoutine = StartCoroutine(_ReleaseMedium());
         }
     }
 
@@ -4858,6 +4858,8 @@ public class BaseCharacter : MonoBehaviour
             return ((isDragonborn && skillDataSmall.type == "kame")|| (isBiohazard && skillDataSmall.type=="bomb") || isElectrified || skillDataSmall.isInstantMax);
         }
     }
+    private Coroutine releaseMediumRoutine;
+
     public IEnumerator _ReleaseMedium()
     {
         if (asChargeUp != null)

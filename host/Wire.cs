@@ -1,0 +1,131 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host {
+	/// <summary>
+	/// The editor's inspector wiring, done the plain way: each public reference a script has that the
+	/// scene leaves empty gets a blank placeholder child named after the field, holding the component
+	/// the field asks for (whose own references are filled the same way). Rules, keyed "Type.field",
+	/// say where a field needs more: "n=3" an array's length, "+TweenAlpha,TweenScale" the components
+	/// the scripts look up beside it, "@other" the object of another field of the same script, "-"
+	/// left empty (the code sets it).
+	/// </summary>
+	public static class Wire {
+		public static readonly Dictionary<string, string> rules = new Dictionary<string, string>();
+
+		/// <summary>Script types the code itself sets in fields (never made as placeholders).</summary>
+		public static readonly HashSet<Type> setByCode = new HashSet<Type> {
+			typeof(BaseCharacter), typeof(GameManager), typeof(ConfigManager), typeof(GUIManager)
+		};
+
+		public static void Rule(string key, string rule) { rules[key] = rule; }
+
+		public static GameObject Child(Transform parent, string name, params Type[] types) {
+			var g = new GameObject(name, types);
+			if (parent != null) g.transform.SetParent(parent, false);
+			return g;
+		}
+
+		public static T Child<T>(Transform parent, string name) where T : Component {
+			return Child(parent, name, typeof(T)).GetComponent<T>();
+		}
+
+		/// <summary>Fills the empty public references of a script (and of the placeholders made for it).</summary>
+		public static void Fill(Component c) {
+			Type t = c.GetType();
+			if (filling.Contains(t)) return;
+			filling.Add(t);
+			try { FillFields(c, t); } finally { filling.Remove(t); }
+		}
+
+		/// <summary>Scripts being filled: a reference back to one of them is left for the code to set.</summary>
+		static readonly HashSet<Type> filling = new HashSet<Type>();
+
+		static void FillFields(Component c, Type t) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public)) FillOne(c, f);
+		}
+
+		static void FillOne(Component c, FieldInfo f) {
+			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) return;
+			string rule = RuleFor(c.GetType(), f.Name);
+			if (rule == "-") return;
+			Type ft = f.FieldType;
+			object cur = f.GetValue(c);
+			if (ft.IsArray) {
+				Type et = ft.GetElementType();
+				if (!Wireable(et)) return;
+				Array a = cur as Array;
+				if (a != null && a.Length > 0) return;
+				int n = Size(rule, et);
+				a = Array.CreateInstance(et, n);
+				for (int i = 0; i < n; i++) a.SetValue(Make(c, f.Name + i, et, rule), i);
+				f.SetValue(c, a);
+			} else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {
+				if (cur == null && Wireable(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+			} else if (Wireable(ft) && (cur == null || (cur is UnityEngine.Object o && o == null))) {
+				f.SetValue(c, Make(c, f.Name, ft, rule));
+			}
+		}
+
+		static string RuleFor(Type t, string field) {
+			for (Type x = t; x != null && x != typeof(MonoBehaviour); x = x.BaseType) {
+				string r;
+				if (rules.TryGetValue(x.Name + "." + field, out r)) return r;
+			}
+			return "";
+		}
+
+		static bool Wireable(Type t) {
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || filling.Contains(t)) return false;
+			return !setByCode.Any(s => s.IsAssignableFrom(t));
+		}
+
+		static int Size(string rule, Type et) {
+			foreach (string part in rule.Split(' '))
+				if (part.StartsWith("n=")) return int.Parse(part.Substring(2));
+			return typeof(Component).IsAssignableFrom(et) || et == typeof(GameObject) ? 0 : 1;
+		}
+
+		static object Make(Component owner, string name, Type type, string rule) {
+			if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject)) {
+				var asset = (UnityEngine.Object)Activator.CreateInstance(type);
+				asset.name = name;
+				return asset;
+			}
+			GameObject g = null;
+			foreach (string part in rule.Split(' ')) {
+				if (part.StartsWith("@")) {
+					FieldInfo of = owner.GetType().GetField(part.Substring(1));
+					FillOne(owner, of);
+					object other = of.GetValue(owner);
+					g = other as GameObject ?? ((Component)other).gameObject;
+				}
+			}
+			if (g == null) g = Child(owner.transform, name);
+			foreach (string part in rule.Split(' '))
+				if (part.StartsWith("+"))
+					foreach (string extra in part.Substring(1).Split(','))
+						if (g.GetComponent(extra) == null && g.AddComponent(FindType(extra)) is UITweener extraTween) extraTween.enabled = false;
+			if (type == typeof(GameObject)) return g;
+			if (type == typeof(Transform) || type == typeof(RectTransform)) return g.transform;
+			Component c = g.GetComponent(type);
+			if (c == null) {
+				if (type.IsAbstract) type = type == typeof(UITweener) ? typeof(TweenAlpha) : type == typeof(Collider2D) ? typeof(BoxCollider2D) : type;
+				c = g.AddComponent(type);
+				if (c is UITweener tw) tw.enabled = false;
+				Fill(c);
+			}
+			return c;
+		}
+
+		public static Type FindType(string name) {
+			Type t = typeof(GameManager).Assembly.GetTypes().FirstOrDefault(x => x.Name == name);
+			if (t == null) throw new ArgumentException("no type " + name);
+			return t;
+		}
+	}
+}
