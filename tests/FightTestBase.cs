@@ -1,0 +1,45 @@
+using System;
+using Host;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A fight opened as the menu opens one, through the loader, on a save whose tutorial is done
+/// (unless a test wants it), with the player's input given as the host's input lines.
+/// </summary>
+public abstract class FightTestBase : TestBase {
+	protected GameManager gm { get { return GameManager.instance; } }
+	protected BaseCharacter player { get { return GameManager.instance.char0; } }
+	protected BaseCharacter enemy { get { return GameManager.instance.char1; } }
+
+	/// <summary>Opens the fight and runs until "FIGHT" (the player has control).</summary>
+	protected void StartFight(GameType mode = GameType.Versus, string hero = "Goku", string enemyId = "Hulk",
+		string map = null, bool tutorialDone = true, bool enemyAi = true, Action<JsonData> save = null) {
+		UnityEngine.Random.InitState(7);
+		host.StartFight(new Fight { mode = mode, hero = hero, enemy = enemyId, map = map });
+		if (tutorialDone) ConfigManager.DATA_GAMESAVE["skippedTutorial"] = true;
+		save?.Invoke(ConfigManager.DATA_GAMESAVE);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		if (!enemyAi) gm.aiCtrl.gameObject.SetActive(false);
+	}
+
+	protected void Play(params string[] lines) {
+		foreach (string l in lines) host.Execute(l);
+	}
+
+	/// <summary>Runs frames until the condition holds; fails after the simulated seconds given.</summary>
+	protected void RunUntil(Func<bool> done, float maxSeconds) {
+		for (float t = 0; t < maxSeconds; t += GameHost.FrameTime) {
+			if (done()) return;
+			host.Frames(1);
+		}
+		Assert.True(done(), "not reached in " + maxSeconds + " s");
+	}
+
+	/// <summary>Puts the enemy right in front of the player, both on the ground and idle.</summary>
+	protected void FaceToFace(float gap = 1.5f) {
+		enemy.transform.position = new Vector3(player.transform.position.x + gap, GameManager.height0, 0);
+		host.Frames(2);
+	}
+}
