@@ -31,6 +31,7 @@ namespace Host {
 			return new Gesture { pickedObject = picked, position = Input.mousePosition, actionTime = actionTime };
 		}
 
+		/// <summary>A quick tap: the finger down and up again the next frame.</summary>
 		public static void Tap(GameHost host, string target) {
 			Gesture g = At(target);
 			Input.Press(KeyCode.Mouse0);
