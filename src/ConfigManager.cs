@@ -1287,7 +1287,11 @@ public class ConfigManager : MonoBehaviour
 
     public static void SaveData(string name, JsonData data)
     {
-        SetPlayerPrefsString(name, data.ToJson());
+        // Written through a JsonWriter: JsonData.ToJson() keeps the text of its first call and
+        // would miss later changes made below the top level.
+        JsonWriter writer = new JsonWriter();
+        data.ToJson(writer);
+        SetPlayerPrefsString(name, writer.ToString());
     }
 
     public static JsonData LoadConfig(string name)
