@@ -104,10 +104,11 @@ namespace Host {
 			igm.popUpMisc = PopUp(igm.transform);
 			igm.formSettings = Wire.Child<FormSettings>(igm.transform, "formSettings");
 			igm.formSettings.gameObject.SetActive(false);
-			PauseMenu pm = Wire.Child<PauseMenu>(igm.transform, "pauseMenu");
-			gm.pauseMenu = pm.gameObject;
-			igm.cg_pauseMenu = pm.gameObject.AddComponent<CanvasGroup>();
-			igm.twnAlpha_pauseMenu = pm.gameObject.AddComponent<TweenAlpha>();
+			// The pause menu fades in over the fight; its settings form holds the settings toggles.
+			gm.pauseMenu = Wire.Child(igm.transform, "pauseMenu", typeof(CanvasGroup), typeof(TweenAlpha));
+			igm.cg_pauseMenu = gm.pauseMenu.GetComponent<CanvasGroup>();
+			igm.twnAlpha_pauseMenu = gm.pauseMenu.GetComponent<TweenAlpha>();
+			PauseMenu pm = igm.formSettings.gameObject.AddComponent<PauseMenu>();
 			igm.twnAlpha_pauseMenu.enabled = false;
 			Wire.Fill(new GameObject("AudioManager").AddComponent<AudioManager>());
 
@@ -127,7 +128,6 @@ namespace Host {
 			gm.aiCtrl.gameObject.SetActive(false);
 			gm.aiCtrl2.gameObject.SetActive(false);
 			gm.mpCharCtrl.enabled = false;
-			pm.tLeaf.isOn = ConfigManager.SETTING_Leaf;
 
 			// The dialog box and the tutorial's pieces.
 			Button dialogButton = gm.dialogBox.gameObject.AddComponent<Button>();
@@ -185,13 +185,16 @@ namespace Host {
 			ToggleOn(gm.btnAuto, gm.OnAutoClicked);
 			ToggleOn(gm.btnAuto2, gm.OnAuto2Clicked);
 			ButtonOn(Wire.Child(root, "btnPause"), gm.OnPauseClicked);
-			ButtonOn(igm.btnResume, gm.StartResuming);
+			// Resume hides the pause menu and holds the fight for the resume countdown, which ends the pause.
+			ButtonOn(igm.btnResume, () => { gm.ShowPauseMenu(false); gm.Pause(true); gm.StartResuming(); });
 			ButtonOn(igm.btnStart.gameObject, igm.OnClickButtonStart);
 			ButtonOn(igm.btnAnalog, igm.OnSwitchCtrl);
 			ButtonOn(igm.btnSkipTut, igm.OnClickSkipTut);
-			ButtonOn(Wire.Child(pm.transform, "btnQuit"), igm.OnClickQuit);
-			ButtonOn(Wire.Child(pm.transform, "btnExit"), igm.OnClickExit);
-			ButtonOn(Wire.Child(pm.transform, "btnSettings"), igm.formSettings.Open);
+			Transform pause = gm.pauseMenu.transform;
+			ButtonOn(Wire.Child(pause, "btnQuit"), igm.OnClickQuit);
+			ButtonOn(Wire.Child(pause, "btnExit"), igm.OnClickExit);
+			ButtonOn(Wire.Child(pause, "btnSettings"), igm.formSettings.Open);
+			ButtonOn(Wire.Child(igm.formSettings.transform, "btnClose"), igm.formSettings.Close);
 			ButtonOn(sb.btnContinue.gameObject, gm.OnClickContinue);
 			ButtonOn(sb.btnRestart.gameObject, () => gm.CloseScoreBoard(false));
 			ButtonOn(sb.btnQuit.gameObject, () => gm.CloseScoreBoard(true));

@@ -15,7 +15,10 @@ namespace Host {
 	/// left empty (the code sets it).
 	/// </summary>
 	public static class Wire {
-		public static readonly Dictionary<string, string> rules = new Dictionary<string, string>();
+		public static readonly Dictionary<string, string> rules = new Dictionary<string, string> {
+			// a toggle is in a group only where the scene puts it in one
+			{ "Toggle.group", "-" },
+		};
 
 		/// <summary>Script types the code itself sets in fields (never made as placeholders).</summary>
 		public static readonly HashSet<Type> setByCode = new HashSet<Type> {
