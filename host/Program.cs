@@ -15,7 +15,7 @@ namespace Host {
 			string save = Path.Combine(Directory.GetCurrentDirectory(), "game.playerprefs.json");
 			for (int i = 0; i < args.Length; i++) {
 				switch (args[i]) {
-				case "fight": fight = new Fight(); seconds = 200; break;
+				case "fight": fight = new Fight(); seconds = 400; break;
 				case "--mode": fight.mode = (GameType)Enum.Parse(typeof(GameType), args[++i], true); break;
 				case "--map": fight.map = args[++i]; break;
 				case "--hero": fight.hero = args[++i]; break;
