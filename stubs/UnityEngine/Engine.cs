@@ -199,16 +199,21 @@ namespace UnityEngine {
 		internal static void DestroyNow(Object obj) {
 			if (ReferenceEquals(obj, null) || obj.destroyed) return;
 			if (obj is GameObject g) {
-				foreach (Transform c in g.transform.children.ToArray()) DestroyNow(c.gameObject);
-				bool active = g.activeInHierarchy;
-				foreach (var comp in g.components.ToArray()) DestroyComponent(comp, active);
-				g.destroyed = true;
-				if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
-				objects.Remove(g);
+				// As in Unity, the whole hierarchy is disabled (OnDisable, parent first) before any of it is destroyed.
+				if (g.activeInHierarchy) OnActiveChanged(g, false);
+				DestroyTree(g);
 			} else if (obj is Component comp) {
 				DestroyComponent(comp, comp.gameObject.activeInHierarchy);
 				comp.gameObject.components.Remove(comp);
 			} else obj.destroyed = true;
+		}
+
+		static void DestroyTree(GameObject g) {
+			foreach (Transform c in g.transform.children.ToArray()) if (!c.gameObject.destroyed) DestroyTree(c.gameObject);
+			foreach (var comp in g.components.ToArray()) DestroyComponent(comp, false);
+			g.destroyed = true;
+			if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
+			objects.Remove(g);
 		}
 
 		static void DestroyComponent(Component c, bool active) {
