@@ -26,7 +26,41 @@ public class GUIManager : BaseGameObject {
 	public List<FormBase> formStack = new List<FormBase>();
 	public SimpleTooltip sTooltip;
 
+	// The menu's forms and pop-ups.
+	public FormLottery formLottery;
+	public FormGift formGift;
+	public FormGold formGold;
+	public FormGold formDiamond;        // the diamond shop: a FormGold whose packs open popUpDiamond
+	public FormStats formStats;
+	public FormEquip formEquip;
+	public FormGalaxy formGalaxy;
+	public FormBase formVersus;
+	public PopUpMisc popUpMisc;
+	public PopUpUnlock popUpUnlock;
+	public PopUpGift popUpGift;
+	public PopUpUpgrade popUpUpgrade;
+	public PopUpGold popUpGold;
+	public PopUpDiamond popUpDiamond;
+	public PopUpEquip popUpEquip;
+	public ButtonGift btnGift;
+
+	// The menu's heroes, its start button (and the label sprite PopUpPreFight swaps in), the
+	// top bar's gold button.
+	public GameObject chars;
+	public Button btnStart;
+	public Image imgBtnStartText;
+	public Sprite spriteBtnFight;
+	public GameObject btnGold;
+
+	public Color colorMaxStat;
+	public Color colorUpgradeMax;
+	public Color colorUpgradeNormal;
+
+	// The label RefreshGold writes, and every gold label of the menu (a form may point txtGold at
+	// its own, as FormGold does with txtGolds[3]).
 	public Text txtGold;
+	public Text[] txtGolds;
+	public Text txtPowerRating;
 	public Text txtDiamond;
 	public Text txtRep;
 	public Text txtEnergy;
@@ -40,6 +74,14 @@ public class GUIManager : BaseGameObject {
 	protected override void Awake() {
 		base.Awake();
 		instance = this;
+	}
+
+	protected override void Start() {
+		base.Start();
+		RefreshGold();
+		RefreshRep();
+		RefreshEnergy();
+		UpdatePowerRating();
 	}
 
 	/// <summary>
@@ -60,7 +102,9 @@ public class GUIManager : BaseGameObject {
 	/// Gold and diamonds share this refresh (AddDiamond calls it too).
 	/// </summary>
 	public void RefreshGold() {
-		txtGold.text = ConfigManager.DATA_GAMESAVE["gold"].ToInt().ToString();
+		string gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt().ToString();
+		foreach (Text t in txtGolds) t.text = gold;
+		txtGold.text = gold;
 		txtDiamond.text = ConfigManager.DATA_GAMESAVE["diamond"].ToInt().ToString();
 	}
 
@@ -105,6 +149,42 @@ public class GUIManager : BaseGameObject {
 		twnOSize_cam.duration = duration;
 		twnOSize_cam.ResetToBeginning();
 		twnOSize_cam.PlayForward();
+	}
+
+	/// <summary>Shows or hides the menu's heroes (a full-screen form hides them).</summary>
+	public void ShowChars(bool isShown) {
+		chars.SetActive(isShown);
+	}
+
+	public void DisableStartButton() {
+		btnStart.interactable = false;
+	}
+
+	public void EnableStartButton() {
+		btnStart.interactable = true;
+	}
+
+	/// <summary>The top bar's gold button, hidden while a shop is open.</summary>
+	public void ShowBtnGold(bool isShown) {
+		btnGold.SetActive(isShown);
+	}
+
+	/// <summary>The current hero's power rating (ConfigManager.charId).</summary>
+	public void UpdatePowerRating() {
+		txtPowerRating.text = ConfigManager.GetPowerRating(ConfigManager.charId).ToString();
+	}
+
+	public void ShowSimpleTooltip(string text, Vector3 worldPos) {
+		sTooltip.Show(text, worldPos);
+	}
+
+	/// <summary>Keys (and presses) are ignored while disabled, e.g. while a gift box opens.</summary>
+	public void DisableKeys(bool isDisabled) {
+		InputManager.isKeysEnabled = !isDisabled;
+	}
+
+	public void OpenFormVersus() {
+		formVersus.Open();
 	}
 
 	/// <summary>
