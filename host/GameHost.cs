@@ -123,14 +123,31 @@ namespace Host {
 			}
 		}
 
-		/// <summary>A scene object by its path of names from a root ("Canvas/Menu/Button"), active or not.</summary>
+		/// <summary>
+		/// A scene object by its path of names from a root ("Canvas/Menu/Button"), active or not. A
+		/// name ending in [N] is the Nth (from 0) of the children with that name, as in a list of
+		/// copies ("listGold/pack(Clone)[1]").
+		/// </summary>
 		public static GameObject FindPath(string path) {
 			string[] parts = path.Split('/');
 			foreach (GameObject g in Engine.LiveObjects()) {
 				if (g.transform.parent != null || g.name != parts[0]) continue;
-				Transform t = parts.Length == 1 ? g.transform : g.transform.Find(string.Join("/", parts.Skip(1)));
+				Transform t = g.transform;
+				for (int i = 1; i < parts.Length && t != null; i++) t = Child(t, parts[i]);
 				if (t != null) return t.gameObject;
 			}
+			return null;
+		}
+
+		static Transform Child(Transform t, string name) {
+			int n = 0;
+			if (name.EndsWith("]") && name.Contains("[")) {
+				int open = name.LastIndexOf('[');
+				n = int.Parse(name.Substring(open + 1, name.Length - open - 2));
+				name = name.Substring(0, open);
+			}
+			for (int i = 0; i < t.childCount; i++)
+				if (t.GetChild(i).name == name && n-- == 0) return t.GetChild(i);
 			return null;
 		}
 	}

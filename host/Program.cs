@@ -28,7 +28,11 @@ namespace Host {
 			}
 			var host = new GameHost(save);
 			host.WatchUi();
-			if (fight != null) host.StartFight(fight); else host.Start(false);
+			if (fight != null) host.StartFight(fight);
+			else {
+				host.Start(false);
+				host.Frames(1); // the loader goes on to the menu, so the first line finds it
+			}
 			if (Console.IsInputRedirected) {
 				string line;
 				while ((line = Console.ReadLine()) != null) host.Execute(line);

@@ -11,7 +11,7 @@ namespace Host {
 
 		public static void Register() {
 			SceneManager.RegisterScene(Loader, BuildLoader);
-			SceneManager.RegisterScene(Menu, () => { });
+			SceneManager.RegisterScene(Menu, MenuScene.Build);
 			SceneManager.RegisterScene(Fight, FightScene.Build);
 			CharacterPrefabs.Register();
 			EffectPrefabs.Register();

@@ -358,6 +358,7 @@ namespace UnityEngine {
 		static bool IsSerialized(FieldInfo f) {
 			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
 			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			if (typeof(Events.UnityEventBase).IsAssignableFrom(t)) return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
 			bool serializable = t.IsPrimitive || t.IsEnum || t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsSerializable && t.IsClass && !t.IsGenericType;
 			if (!serializable) return false;
 			if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) return true;
@@ -367,6 +368,7 @@ namespace UnityEngine {
 		static object CopyValue(object v, Dictionary<object, object> map) {
 			if (v == null) return null;
 			if (v is Object o) { object m; return map.TryGetValue(o, out m) ? m : o; }
+			if (v is Events.UnityEventBase ue) return ue.CopyFor(x => x is Object xo && map.TryGetValue(xo, out object xm) ? xm : x);
 			Type t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
 			if (v is Array a) {

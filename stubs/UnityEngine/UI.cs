@@ -11,9 +11,26 @@ namespace UnityEngine.Events {
 	public class UnityEventBase {
 		public void RemoveAllListeners() { ClearAll(); }
 		protected virtual void ClearAll() { }
+
+		/// <summary>
+		/// The event as Instantiate copies it: a listener that is a method of an object being copied
+		/// calls that method on the copy (remap gives the copy of an object, or the object itself).
+		/// </summary>
+		internal UnityEventBase CopyFor(Func<object, object> remap) {
+			var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+			foreach (Delegate d in Calls()) {
+				object target = d.Target == null ? null : remap(d.Target);
+				copy.AddCall(target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method));
+			}
+			return copy;
+		}
+		internal virtual IEnumerable<Delegate> Calls() { yield break; }
+		internal virtual void AddCall(Delegate d) { }
 	}
 	public class UnityEvent : UnityEventBase {
 		List<UnityAction> calls = new List<UnityAction>();
+		internal override IEnumerable<Delegate> Calls() { return calls; }
+		internal override void AddCall(Delegate d) { calls.Add((UnityAction)d); }
 		public void AddListener(UnityAction a) { calls.Add(a); }
 		public void RemoveListener(UnityAction a) { calls.Remove(a); }
 		protected override void ClearAll() { calls.Clear(); }
@@ -22,6 +39,8 @@ namespace UnityEngine.Events {
 	}
 	public class UnityEvent<T0> : UnityEventBase {
 		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+		internal override IEnumerable<Delegate> Calls() { return calls; }
+		internal override void AddCall(Delegate d) { calls.Add((UnityAction<T0>)d); }
 		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
 		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
 		protected override void ClearAll() { calls.Clear(); }
