@@ -1287,7 +1287,12 @@ public class ConfigManager : MonoBehaviour
 
     public static void SaveData(string name, JsonData data)
     {
-        SetPlayerPrefsString(name, data.ToJson());
+        // Written out afresh through a JsonWriter: JsonData.ToJson() gives back the text it cached
+        // on its last call, which a change to a nested value (a hero unlocked, an emblem bought)
+        // does not clear.
+        JsonWriter writer = new JsonWriter();
+        data.ToJson(writer);
+        SetPlayerPrefsString(name, writer.ToString());
     }
 
     public static JsonData LoadConfig(string name)
