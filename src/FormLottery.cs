@@ -314,6 +314,7 @@ public class FormLottery : FormBase {
                         if (items[snapIndex].heroLevel > (int)ConfigManager.GetHeroLevel(items[snapIndex].heroId)) {
                             // use the default exp value
                             ConfigManager.DATA_GAMESAVE["bosses"][items[snapIndex].heroId]["exp"] = (double)ConfigManager.CONFIG_Game["expLevels"][items[snapIndex].heroLevel].ToFloat();
+                            ConfigManager.SaveGame();
                             isLower = false;
                             leveledUp = items[snapIndex].heroLevel;
                             heroId = items[snapIndex].heroId;
