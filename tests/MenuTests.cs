@@ -58,17 +58,17 @@ public class MenuTests : TestBase {
 	}
 
 	[Fact]
-	public void LotteryRollsTheStripStopsOnAnItemAndGivesAHeroSaved() {
-		UnityEngine.Random.InitState(3);
+	public void LotteryRollsTheStripStopsOnAnItemAndUnlocksAwakensOrLevelsAHeroSaved() {
+		UnityEngine.Random.InitState(1);
 		StartMenu(s => s["lottery"]["tickets"] = 10);
 		Play("click " + Menu + "btnLottery", "wait 0.5", "click " + Menu + "formLottery/cubeTypes/type0");
 		Assert.Equal("<color=#FF9999>NOT ENOUGH CUBES (10/20)</color>", lottery.txtStart.text);
 		Assert.False(lottery.isRolling);
 
-		save["lottery"]["tickets"] = 40;
+		save["lottery"]["tickets"] = 60;
 		Play("wait 2.1", "click " + Menu + "formLottery/cubeTypes/type0");
 		Assert.True(lottery.isRolling);
-		Assert.Equal(20, Saved()["lottery"]["tickets"].ToInt());
+		Assert.Equal(40, Saved()["lottery"]["tickets"].ToInt());
 		// the strip runs left and wraps round to the right end
 		bool wrapped = false;
 		for (int f = 0; f < 50; f++) {
@@ -97,16 +97,22 @@ public class MenuTests : TestBase {
 		Assert.True(lottery.txtStart.gameObject.activeSelf);
 		Assert.Equal("SELECT CUBE TYPE", lottery.txtStart.text);
 
-		// the second roll gives Goku: with the heroes' total exp at the top level he is levelled
-		// to the rolled level, and awakened
+		// the second roll gives Goku, awakened
+		won = Roll(0);
+		Assert.Equal("Goku", won.heroId);
+		Assert.True(Saved()["bosses"]["Goku"]["isTransUnlocked"].ToBool());
+		Assert.Contains("AWAKEN", gm.popUpUnlock.txtDesc.text);
+		Play("click " + Menu + "popUpUnlock/btnYes", "wait 0.5");
+
+		// Goku again (as a second roll), with the heroes' total exp at the top level: an awakened
+		// hero rolled above his level is levelled to it
+		save["lottery"]["rollsMade"] = 1;
 		save["bosses"]["Hulk"]["exp"] = 3000.0;
 		won = Roll(0);
 		Assert.Equal("Goku", won.heroId);
 		Assert.True(won.heroLevel > 0);
-		JsonData goku = Saved()["bosses"]["Goku"];
-		Assert.Equal(ConfigManager.CONFIG_Game["expLevels"][won.heroLevel].ToFloat(), goku["exp"].ToFloat());
-		Assert.True(goku["isTransUnlocked"].ToBool());
-		Assert.Contains("AWAKEN", gm.popUpUnlock.txtDesc.text);
+		Assert.Equal(ConfigManager.CONFIG_Game["expLevels"][won.heroLevel].ToFloat(), Saved()["bosses"]["Goku"]["exp"].ToFloat());
+		Assert.DoesNotContain("AWAKEN", gm.popUpUnlock.txtDesc.text);
 		Assert.Empty(Engine.exceptions);
 	}
 
