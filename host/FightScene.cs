@@ -151,6 +151,8 @@ namespace Host {
 
 		static PopUpMisc PopUp(Transform parent) {
 			PopUpMisc p = Wire.Child<PopUpMisc>(parent, "popUpMisc");
+			p._twnAlpha_cg = p.GetComponent<TweenAlpha>();
+			p._cnvGrp = p.GetComponent<CanvasGroup>();
 			Wire.Fill(p);
 			p.btnYes.onClick.AddListener(p.OnClickYes);
 			p.btnNo.onClick.AddListener(p.OnClickNo);
