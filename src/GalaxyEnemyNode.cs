@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using LitJson;
 
 /// <summary>
 /// Map node for one opponent or reward item; editor validation picks the hero, and runtime code

@@ -1,14 +1,143 @@
+using UnityEngine;
+using UnityEngine.UI;
 using LitJson;
 
 /// <summary>
-/// The galaxy team pop-up (issue 7 writes it). For now only what ListItemUpgrade's galaxy path
-/// names, so that it compiles.
+/// The galaxy's team screen for one hero (ConfigManager.baseHeroIds[formGalaxy.selectedHeroIndex]):
+/// its level, its stat upgrades paid with gold and rep (ListItemUpgrade's galaxy path: a row's first
+/// click opens its upgrade, the second applies it), and the team's emblem slots
+/// (equipped.equipSlots). An emblem won but in no slot goes to a free slot; with none free, the slots
+/// light up (itemSelectBGs) and the one chosen is offered for replacement (PopUpReplaceItem).
 /// </summary>
 public class PopUpTeam : PopUpBase {
 	public int heroLevel;
-	public int selectedUpgradeIndex = -1;
+	public Text txtName;
+	public Text txtLevel;
+	public ListBase listUpgrades;
 
+	// The team screen's tabs: 0 the emblem slots, 1 the stat upgrades.
+	public GameObject[] tabs;
+	public Image[] imgSlots;
+	public GameObject[] itemSelectBGs;
+	// An emblem won that no slot holds yet, or null.
+	public string newEmblemId;
+	public Image imgNewEmblem;
+	public PopUpReplaceItem popUpReplaceItem;
+
+	int _selectedUpgradeIndex = -1;
+
+	/// <summary>The stat row whose upgrade is open (-1: none); opening one closes the others.</summary>
+	public int selectedUpgradeIndex {
+		get { return _selectedUpgradeIndex; }
+		set {
+			_selectedUpgradeIndex = value;
+			for (int i = 0; i < listUpgrades.items.Count; i++) {
+				ListItemUpgrade row = (ListItemUpgrade)listUpgrades.items[i];
+				if (i == value) row.OpenUpgrade();
+				else if (row.isUpgradeOpened) row.CloseUpgrade();
+			}
+		}
+	}
+
+	public override void Open() {
+		base.Open();
+		Refresh();
+	}
+
+	public void Refresh() {
+		string heroId = ConfigManager.baseHeroIds[GUIManager.instance.formGalaxy.selectedHeroIndex];
+		heroLevel = (int)ConfigManager.GetHeroLevel(heroId);
+		txtName.text = ConfigManager.CONFIG_CHARACTERS[heroId]["name"].ToString().ToUpper();
+		txtLevel.text = "LEVEL " + heroLevel;
+
+		JsonData rows = JsonMapper.ToObject("[]");
+		for (int i = 0; i < ConfigManager.CONFIG_Upgrades.Count; i++) rows.Add(GetItemDataAt(i));
+		listUpgrades.RenderList(rows);
+		for (int i = 0; i < listUpgrades.items.Count; i++) ((ListItemUpgrade)listUpgrades.items[i]).index = i;
+		_selectedUpgradeIndex = -1;
+
+		JsonData equipped = ConfigManager.DATA_GAMESAVE["equipped"];
+		newEmblemId = null;
+		for (int i = 0; i < equipped["emblems"].Count; i++) {
+			string id = equipped["emblems"].GetKeyByIndex(i);
+			if (equipped["emblems"][i].ToInt() > 0 && !equipped["equipSlots"].ContainsString(id)) {
+				newEmblemId = id;
+				break;
+			}
+		}
+		if (newEmblemId != null) {
+			for (int i = 0; i < equipped["equipSlots"].Count; i++) {
+				if (equipped["equipSlots"][i].ToString() == string.Empty) {
+					equipped["equipSlots"][i] = newEmblemId;
+					newEmblemId = null;
+					ConfigManager.SaveGame();
+					break;
+				}
+			}
+		}
+
+		for (int i = 0; i < imgSlots.Length; i++) {
+			string id = equipped["equipSlots"][i].ToString();
+			bool hasEmblem = !id.In(string.Empty, "LOCKED");
+			imgSlots[i].sprite = hasEmblem ? Resources.Load<Sprite>("Prefabs/GUI/Equip/Emblem/" + id) : null;
+			// With every slot taken, the slots holding an emblem can take the new one.
+			itemSelectBGs[i].SetActive(newEmblemId != null && hasEmblem);
+		}
+		imgNewEmblem.gameObject.SetActive(newEmblemId != null);
+		if (newEmblemId != null) imgNewEmblem.sprite = Resources.Load<Sprite>("Prefabs/GUI/Equip/Emblem/" + newEmblemId);
+	}
+
+	/// <summary>
+	/// An emblem slot clicked: while a new emblem waits and this slot is lit, asks whether the new
+	/// emblem replaces this slot's.
+	/// </summary>
+	public void OnClickSlot(int index) {
+		if (newEmblemId == null || !itemSelectBGs[index].activeSelf) return;
+		popUpReplaceItem.emblemId = newEmblemId;
+		popUpReplaceItem.emblemIdOld = ConfigManager.DATA_GAMESAVE["equipped"]["equipSlots"][index].ToString();
+		popUpReplaceItem.indexOld = index;
+		popUpReplaceItem.Open();
+	}
+
+	/// <summary>Shows tab 0 (the emblem slots) or 1 (the stat upgrades).</summary>
+	public void OnClickTeamEquip(int tab) {
+		for (int i = 0; i < tabs.Length; i++) tabs[i].SetActive(i == tab);
+	}
+
+	/// <summary>The new emblem took the slot (PopUpReplaceItem saved it and refreshed this screen).</summary>
+	public void OnClickAcceptReplace() {
+		AudioManager.instance.OnUpgrade(1);
+	}
+
+	/// <summary>The new emblem was thrown away (PopUpReplaceItem saved it and refreshed this screen).</summary>
+	public void OnClickCancelReplace() {
+		AudioManager.instance.OnUpgrade(0);
+	}
+
+	/// <summary>
+	/// The row of upgrade i for the hero: the next level costs baseUpgradePrice *
+	/// upgradePriceRate^level gold and repPerGoldUpgrade of that in rep (as FormStats prices it) and
+	/// adds incr; at maxUpgradeLevel the gold is 0 and incr "MAX".
+	/// </summary>
 	public JsonData GetItemDataAt(int index) {
-		throw new System.NotImplementedException("the galaxy team's upgrade rows: issue 7");
+		string heroId = ConfigManager.baseHeroIds[GUIManager.instance.formGalaxy.selectedHeroIndex];
+		string id = ConfigManager.CONFIG_Upgrades.GetKeyByIndex(index);
+		int level = ConfigManager.DATA_GAMESAVE["bosses"][heroId]["upgrades"][id].ToInt();
+		bool isMax = level >= ConfigManager.maxUpgradeLevel;
+		int gold = isMax ? 0 : Mathf.RoundToInt(Utils.Calc_geo_an(level + 1, ConfigManager.baseUpgradePrice, ConfigManager.upgradePriceRate));
+		float total = ConfigManager.GetUpgradeAmount(id, level);
+
+		JsonData item = new JsonData();
+		item["id"] = id;
+		item["label"] = ConfigManager.CONFIG_Upgrades[id]["name"].ToString().ToUpper();
+		item["value"] = level.ToString();
+		item["desc"] = ConfigManager.CONFIG_Upgrades[id]["desc"].ToString();
+		item["total"] = total.ToString();
+		item["gold"] = gold;
+		item["rep"] = Mathf.RoundToInt(gold * ConfigManager.repPerGoldUpgrade);
+		item["level"] = level;
+		item["rank"] = level / 10;
+		item["incr"] = isMax ? "MAX" : "+" + Mathf.Round((ConfigManager.GetUpgradeAmount(id, level + 1) - total) * 1000f) / 1000f;
+		return item;
 	}
 }
