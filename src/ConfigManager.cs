@@ -1717,7 +1717,7 @@ public class ConfigManager : MonoBehaviour
         {
             if (DATA_GAMESAVE["teamHeroes"][i].ToString() == "Locked")
             {
-                DATA_GAMESAVE["teamHeroes"][i] = string.Empty;
+                DATA_GAMESAVE["teamHeroes"][i] = "Empty";
             }
         }
     }

@@ -258,7 +258,7 @@ public class GalaxyEnemyNode : MonoBehaviour
 				LinkToNode(nextNodes[e]);
 				// The key is built from the node object's ToString, not its name as in LinkToNode,
 				// so the two keys can differ.
-				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsKey(name + ":" + nextNodes[e]))
+				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsString(name + ":" + nextNodes[e]))
 					GUIManager.instance.formGalaxy.planetData["links"].Add(name + ":" + nextNodes[e]);
 			}
 		}

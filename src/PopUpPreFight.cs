@@ -89,6 +89,8 @@ public class PopUpPreFight : PopUpBase
             txtBonus2.gameObject.SetActive(false);
             ol1.effectColor = cEqual;
             ol2.effectColor = cEqual;
+            ols1.effectColor = ol1.effectColor;
+            ols2.effectColor = ol2.effectColor;
             oln1.effectColor = ol1.effectColor;
             oln2.effectColor = ol2.effectColor;
             olnAwaken1.effectColor = ol1.effectColor;
