@@ -6,12 +6,34 @@ using UnityEngine.UI;
 namespace Host {
 	/// <summary>
 	/// The menu's choices before a fight, which the menu code would set: mode, map, player hero, enemy
-	/// hero, and "auto" (the Auto button clicked, so the AI plays the player).
+	/// hero, and "auto" (the Auto button clicked, so the AI plays the player). A Galaxy fight is
+	/// chosen in the menu itself, by clicks: its planet ("SYSTEM/PLANET"), the node (by default the
+	/// first the run can reach) and the team's hero.
 	/// </summary>
 	public class Fight {
 		public GameType mode = GameType.Story;
-		public string map, hero, enemy;
+		public string map, hero, enemy, planet, node;
 		public bool auto;
+
+		/// <summary>
+		/// The galaxy's clicks in the menu: the start button opens the galaxy, the planet's button its
+		/// map, the node the pre-fight pop-up, where the hero is chosen; the start button, now FIGHT,
+		/// opens the fight.
+		/// </summary>
+		public void ChooseInMenu(GameHost host) {
+			const string galaxy = "GUIManager/formGalaxy/";
+			host.Execute("click GUIManager/btnStart");
+			string sys = ConfigManager.CONFIG_GALAXY.GetKeyByIndex(0);
+			host.Execute("click " + galaxy + "planets/" + (planet ?? sys + "/" + ConfigManager.CONFIG_GALAXY[sys]["planets"].GetKeyByIndex(0)));
+			FormGalaxy g = GUIManager.instance.formGalaxy;
+			host.Execute("click " + galaxy + "maps/" + g.planetId + "/" + (node ?? Array.Find(g.enemies, g.IsReachable).name));
+			if (hero != null) {
+				int slot = Array.IndexOf(ConfigManager.DATA_GAMESAVE["teamHeroes"].ToArrayString(), hero);
+				host.Execute("click " + galaxy + "popUpPreFight/heroButtons" + slot);
+			}
+			host.Execute("click GUIManager/btnStart");
+			if (auto) Engine.endOfFrame += ClickAuto;
+		}
 
 		/// <summary>Sets GameManager's statics as the menu does before it opens scene 2.</summary>
 		public void Apply() {

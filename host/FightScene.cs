@@ -78,8 +78,12 @@ namespace Host {
 			gm.scoreBoard.listStats = List(gm.scoreBoard.transform, "listStats", typeof(ListItemScoreboard));
 			gm.charHudLeft = Wire.Child<CharHud>(root, "charHudLeft");
 			gm.charHudRight = Wire.Child<CharHud>(root, "charHudRight");
-			foreach (CharHud hud in new[] { gm.charHudLeft, gm.charHudRight })
+			foreach (CharHud hud in new[] { gm.charHudLeft, gm.charHudRight }) {
 				hud.listBoosters = List(hud.transform, "listBoosters", typeof(ListItem));
+				// a galaxy booster's row ({id, icon}) has no label or value to show
+				ListItem row = hud.listBoosters.itemPrefab.GetComponent<ListItem>();
+				row.txtLabel = row.txtValue = null;
+			}
 			gm.charCtrl = Wire.Child<CharController>(root, "CharController");
 			gm.aiCtrl = Wire.Child<AIController>(root, "AIController");
 			gm.aiCtrl2 = Wire.Child<AIController>(root, "AIController2");

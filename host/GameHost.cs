@@ -29,8 +29,17 @@ namespace Host {
 			SceneManager.Open(Scenes.Loader);
 		}
 
-		/// <summary>Opens the loader, which goes on to the fight with the menu's choices.</summary>
+		/// <summary>
+		/// Opens the loader, which goes on to the fight with the menu's choices; a Galaxy fight goes
+		/// on to the menu, where they are clicked.
+		/// </summary>
 		public void StartFight(Fight fight) {
+			if (fight.mode == GameType.Galaxy) {
+				Start(false);
+				Frames(1);
+				fight.ChooseInMenu(this);
+				return;
+			}
 			Start(true);
 			fight.Apply();
 		}

@@ -1,4 +1,5 @@
 using System;
+using LitJson;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -27,6 +28,14 @@ namespace Host {
 			Wire.Rule("PopUpUpgrade.twnColor_gold", "+Text");
 			Wire.Rule("PopUpUnlock.heroContainers", "n=" + ConfigManager.baseHeroIds.Length + " +TweenScale");
 			Wire.Rule("PopUpUnlock.stars", "n=6");
+			// the galaxy: its map nodes, the pre-fight pop-up, the team screen
+			foreach (string f in new[] { "xMark", "starList", "currentPathLink", "imgCore", "imgAvatar", "imgAvatarBorder" })
+				Wire.Rule("GalaxyEnemyNode." + f, "-");
+			Wire.Rule("FormGalaxy.planetData", "-");
+			Wire.Rule("PopUpPreFight.heroButtons", "n=3 +Image,Button");
+			Wire.Rule("PreFightHeroButton.iconGlow", "+TweenScale");
+			Wire.Rule("PopUpTeam.tabs", "n=2");
+			Wire.Rule("StarList.stars", "n=5");
 		}
 
 		/// <summary>The gift box's clips: idle, and charging, whose end pops the lid (OnOpenTop).</summary>
@@ -72,7 +81,7 @@ namespace Host {
 			gm.formDiamond = Shop(root, "formDiamond");
 			gm.formStats = Stats(root);
 			gm.formEquip = Equip(root);
-			gm.formGalaxy = Wire.Child<FormGalaxy>(root, "formGalaxy");
+			gm.formGalaxy = Galaxy(root);
 			gm.formVersus = Wire.Child<FormBase>(root, "formVersus");
 			ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
 
@@ -104,14 +113,21 @@ namespace Host {
 			ButtonOn(Wire.Child(root, "btnEquip"), gm.formEquip.Open);
 			ButtonOn(Wire.Child(root, "btnHelp"), () => popUpHelp.Show(0));
 			ButtonOn(Wire.Child(root, "btnVersus"), popUpVersus.Open);
+			gm.btnStart.onClick.AddListener(gm.formGalaxy.OnClickStart);
 
 			FormBase[] forms = { gm.formLottery, gm.formGift, gm.formGold, gm.formDiamond, gm.formStats, gm.formEquip, gm.formGalaxy,
 				gm.formVersus, popUpEnergy, popUpHelp, popUpVersus, gm.popUpGold, gm.popUpDiamond, gm.popUpEquip, gm.popUpUpgrade,
-				gm.popUpGift, gm.popUpUnlock, gm.popUpMisc };
+				gm.popUpGift, gm.popUpUnlock, gm.popUpMisc, gm.formGalaxy.popUpPreFight, gm.formGalaxy.popUpTeam };
 			Wire.Fill(gm);
 			Wire.Fill(gm.sTooltip);
 			Wire.Fill(gm.btnGift);
 			foreach (FormBase f in forms) Wire.Fill(f);
+			PopUpReplaceItem replace = gm.formGalaxy.popUpTeam.popUpReplaceItem;
+			Wire.Fill(replace);
+			ButtonOn(replace.btnYes.gameObject, replace.OnClickAccept);
+			ButtonOn(replace.btnNo.gameObject, replace.OnClickCancel);
+			replace.gameObject.SetActive(false);
+			GalaxyWiring(gm.formGalaxy);
 
 			foreach (FormBase f in forms) {
 				if (f is PopUpBase p) {
@@ -217,6 +233,147 @@ namespace Host {
 			f.btnBuy.onClick.AddListener(f.OnClickBuy);
 			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
+		}
+
+		/// <summary>
+		/// The galaxy: a button per planet of Galaxy.json (planets/SYSTEM/PLANET) opening its map, the
+		/// maps (maps/PLANET, see Planet), the team's three slots (each opens its hero's team screen),
+		/// the pre-fight pop-up and the team screen with its replace pop-up.
+		/// </summary>
+		static FormGalaxy Galaxy(Transform root) {
+			FormGalaxy f = Wire.Child<FormGalaxy>(root, "formGalaxy");
+			Transform planets = Wire.Child(f.transform, "planets").transform;
+			f.maps = Wire.Child(f.transform, "maps").transform;
+			for (int s = 0; s < ConfigManager.CONFIG_GALAXY.Count; s++) {
+				string sys = ConfigManager.CONFIG_GALAXY.GetKeyByIndex(s);
+				Transform system = Wire.Child(planets, sys).transform;
+				for (int p = 0; p < ConfigManager.CONFIG_GALAXY[sys]["planets"].Count; p++) {
+					string planet = ConfigManager.CONFIG_GALAXY[sys]["planets"].GetKeyByIndex(p);
+					int si = s, pi = p;
+					ButtonOn(Wire.Child(system, planet), () => f.OpenPlanet(si, pi));
+					Planet(f, s, p, planet);
+				}
+			}
+			int slots = ConfigManager.DATA_GAMESAVE["teamHeroes"].Count;
+			f.txtHeroSlots = new Text[slots];
+			f.progHeroSlots = new ProgressBar[slots];
+			f.imgHeroEmblems = new Image[slots];
+			for (int i = 0; i < slots; i++) {
+				int slot = i;
+				Transform t = ButtonOn(Wire.Child(f.transform, "heroSlot" + i), () => f.OnClickHeroSlot(slot)).transform;
+				f.txtHeroSlots[i] = Wire.Child<Text>(t, "txtName");
+				f.progHeroSlots[i] = Wire.Child<ProgressBar>(t, "prog");
+				f.imgHeroEmblems[i] = Wire.Child<Image>(t, "emblem");
+				Wire.Fill(f.progHeroSlots[i]);
+			}
+			f.prefabArrow = Engine.BuildAsset(() => {
+				GameObject arrow = new GameObject("arrow");
+				Wire.Child(arrow.transform, "img", typeof(Image), typeof(Animator));
+				return arrow;
+			});
+			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+
+			PopUpPreFight pre = f.popUpPreFight = PopUp<PopUpPreFight>(f.transform, "popUpPreFight");
+			pre.listItems = Wire.Child<ListBase>(pre.transform, "listItems");
+			pre.listItems.itemPrefab = Engine.BuildAsset(() => {
+				ListItemConsumable row = new GameObject("consumable").AddComponent<ListItemConsumable>();
+				int items = 0;
+				JsonData consumables = ConfigManager.DATA_GAMESAVE["consumable"];
+				for (int i = 0; i < consumables.Count; i++) items = Math.Max(items, consumables[i].Count);
+				row.btnItems = new Button[items];
+				row.txtCounts = new Text[items];
+				for (int i = 0; i < items; i++) {
+					row.btnItems[i] = Wire.Child(row.transform, "item" + i, typeof(Image), typeof(Button)).GetComponent<Button>();
+					row.txtCounts[i] = Wire.Child<Text>(row.btnItems[i].transform, "txtCount");
+				}
+				return row.gameObject;
+			});
+			pre.cUp = Color.green;
+			pre.cDown = Color.red;
+			pre.colorBtnAlive = Color.white;
+			pre.colorBtnWounded = Color.yellow;
+			pre.colorBtnDead = Color.grey;
+
+			PopUpTeam team = f.popUpTeam = PopUp<PopUpTeam>(f.transform, "popUpTeam");
+			team.tabs = new[] { Wire.Child(team.transform, "tabEmblems"), Wire.Child(team.transform, "tabStats") };
+			ButtonOn(Wire.Child(team.transform, "btnEmblems"), () => team.OnClickTeamEquip(0));
+			ButtonOn(Wire.Child(team.transform, "btnStats"), () => team.OnClickTeamEquip(1));
+			int equipSlots = ConfigManager.DATA_GAMESAVE["equipped"]["equipSlots"].Count;
+			team.imgSlots = new Image[equipSlots];
+			team.itemSelectBGs = new GameObject[equipSlots];
+			for (int i = 0; i < equipSlots; i++) {
+				int slot = i;
+				team.imgSlots[i] = Wire.Child<Image>(team.tabs[0].transform, "slot" + i);
+				ButtonOn(team.imgSlots[i].gameObject, () => team.OnClickSlot(slot));
+				team.itemSelectBGs[i] = Wire.Child(team.imgSlots[i].transform, "selectBG");
+			}
+			team.listUpgrades = List(team.tabs[1].transform, "listUpgrades", "row", typeof(ListItemUpgrade), c => ((ListItemUpgrade)c).OnClick);
+			team.tabs[0].SetActive(false);
+			team.popUpReplaceItem = PopUp<PopUpReplaceItem>(f.transform, "popUpReplaceItem");
+			return f;
+		}
+
+		/// <summary>
+		/// A planet's map, its enemies as the editor leaves them (heroes, levels, upgrades and power
+		/// ratings set): Node0 where a run starts, two lanes A1.. and B1.. and the Boss where they meet,
+		/// Galaxy.json's totalEnemies nodes in all. Each node is a button; the maps start hidden.
+		/// </summary>
+		static void Planet(FormGalaxy f, int system, int planet, string planetId) {
+			GameObject map = Wire.Child(f.maps, planetId);
+			int total = ConfigManager.CONFIG_GALAXY[system]["planets"][planet]["totalEnemies"].ToInt();
+			int laneA = (total - 1) / 2, laneB = (total - 2) / 2;
+			var nodes = new System.Collections.Generic.List<GalaxyEnemyNode>();
+			GalaxyEnemyNode start = Node(f, map.transform, "Node0", 0, 0, system, planet, nodes.Count);
+			nodes.Add(start);
+			GalaxyEnemyNode[] a = new GalaxyEnemyNode[laneA], b = new GalaxyEnemyNode[laneB];
+			for (int i = 0; i < laneA; i++) nodes.Add(a[i] = Node(f, map.transform, "A" + (i + 1), i + 1, 1, system, planet, nodes.Count));
+			for (int i = 0; i < laneB; i++) nodes.Add(b[i] = Node(f, map.transform, "B" + (i + 1), i + 1, -1, system, planet, nodes.Count));
+			GalaxyEnemyNode boss = Node(f, map.transform, "Boss", laneA + 1, 0, system, planet, nodes.Count, true);
+			start.nextNodes = new[] { a[0], b[0] };
+			for (int i = 0; i < laneA; i++) a[i].nextNodes = new[] { i + 1 < laneA ? a[i + 1] : boss };
+			for (int i = 0; i < laneB; i++) b[i].nextNodes = new[] { i + 1 < laneB ? b[i + 1] : boss };
+			boss.nextNodes = new GalaxyEnemyNode[0];
+			map.SetActive(false);
+		}
+
+		static GalaxyEnemyNode Node(FormGalaxy f, Transform map, string name, int column, int lane, int system, int planet, int index, bool isBoss = false) {
+			GalaxyEnemyNode n = Wire.Child<GalaxyEnemyNode>(map, name);
+			n.transform.localPosition = new Vector3(column * 200, lane * 150, 0);
+			Wire.Child<Image>(n.transform, "Core");
+			n.imgAvatarBorder = Wire.Child<Image>(n.transform, "imgAvatarBorder");
+			n.imgAvatar = Wire.Child<Image>(n.imgAvatarBorder.transform, "imgAvatar");
+			n.isBoss = n.isAwaken = isBoss;
+			n.heroId = ConfigManager.baseHeroIds[(system * 4 + planet * 3 + index) % ConfigManager.baseHeroIds.Length];
+			n.level = Mathf.Min(5, system * 2 + column / 2 + (isBoss ? 1 : 0));
+			n.upgrade = n.level * 10 + 5;
+			n.imgAvatar.sprite = Resources.Load<Sprite>("Prefabs/GUI/Avatar/Square/" + n.heroId);
+			n.RefreshPowerRating();
+			Wire.Fill(n);
+			ButtonOn(n.gameObject, () => f.OnClickNode(n));
+			return n;
+		}
+
+		/// <summary>The pre-fight hero buttons: a click chooses the hero, the top button uses the item it shows.</summary>
+		static void GalaxyWiring(FormGalaxy f) {
+			foreach (PreFightHeroButton hb in f.popUpPreFight.heroButtons) {
+				hb.GetComponent<Button>().onClick.AddListener(hb.OnClick);
+				hb.btnTop.onClick.AddListener(hb.OnClickTop);
+			}
+		}
+
+		/// <summary>The galaxy's art: the X mark on a beaten node, a boss's wings, a node's row of stars.</summary>
+		public static void RegisterPrefabs() {
+			Resources.RegisterPrefab("Prefabs/GUI/Galaxy/XMark", () => {
+				GameObject g = new GameObject("XMark", typeof(Image), typeof(TweenScale), typeof(TweenAlpha));
+				foreach (UITweener t in g.GetComponents<UITweener>()) t.enabled = false;
+				return g;
+			});
+			Resources.RegisterPrefab("Prefabs/GUI/Galaxy/Wings", () => new GameObject("Wings", typeof(Image)));
+			Resources.RegisterPrefab("Prefabs/GUI/StarList", () => {
+				GameObject g = new GameObject("StarList", typeof(StarList));
+				Wire.Fill(g.GetComponent<StarList>());
+				return g;
+			});
 		}
 
 		/// <summary>A pop-up whose fade (PopUpBase's own tween) drives its own canvas group.</summary>

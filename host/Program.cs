@@ -4,7 +4,8 @@ using System.IO;
 
 namespace Host {
 	/// <summary>
-	/// dotnet run --project host -- [fight [--mode M] [--map ID] [--hero ID] [--enemy ID] [--auto]]
+	/// dotnet run --project host -- [fight [--mode M] [--map ID] [--hero ID] [--enemy ID] [--auto]
+	///                                      [--planet SYSTEM/PLANET] [--node NAME]]
 	///                               [--seconds N] [--save FILE]
 	/// Starts the game at the loader scene and reads the player's input from standard input, one line each.
 	/// </summary>
@@ -20,6 +21,8 @@ namespace Host {
 				case "--map": fight.map = args[++i]; break;
 				case "--hero": fight.hero = args[++i]; break;
 				case "--enemy": fight.enemy = args[++i]; break;
+				case "--planet": fight.planet = args[++i]; break;
+				case "--node": fight.node = args[++i]; break;
 				case "--auto": fight.auto = true; break;
 				case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 				case "--save": save = args[++i]; break;

@@ -15,6 +15,7 @@ namespace Host {
 			SceneManager.RegisterScene(Fight, FightScene.Build);
 			CharacterPrefabs.Register();
 			EffectPrefabs.Register();
+			MenuScene.RegisterPrefabs();
 		}
 
 		static void BuildLoader() {
