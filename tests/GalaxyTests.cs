@@ -21,13 +21,12 @@ public class GalaxyTests : FightTestBase {
 	static JsonData Saved() { return JsonMapper.ToObject(PlayerPrefs.GetString("GameSave")); }
 	static JsonData SavedPlanet() { return Saved()["galaxy"]["ODIN"]["planets"]["ODIN II"]; }
 
-	/// <summary>The menu, the save edited, then the start button opens the galaxy (and the planet's map).</summary>
-	void OpenGalaxy(Action<JsonData> edit, string planet = "ODIN/ODIN II") {
+	/// <summary>The menu, the save edited, then the start button opens the galaxy and a click ODIN II's map.</summary>
+	void OpenGalaxy(Action<JsonData> edit) {
 		host.Start(false);
 		host.Frames(1);
 		edit(save);
-		Play("click GUIManager/btnStart");
-		if (planet != null) Play("click " + Galaxy + "planets/" + planet);
+		Play("click GUIManager/btnStart", "click " + Galaxy + "planets/ODIN/ODIN II");
 	}
 
 	static GalaxyEnemyNode Node(string name) { return galaxy.enemies.Single(n => n.name == name); }
@@ -145,7 +144,7 @@ public class GalaxyTests : FightTestBase {
 			foreach (string e in new[] { "Blaze", "Venom", "Frost" }) s["equipped"]["emblems"][e] = 1;
 			s["equipped"]["emblems"]["Volt"] = 3;
 			s["bosses"]["Goku"]["emblem"] = "Venom";
-		}, null);
+		});
 		Play("click " + Galaxy + "heroSlot0", "click " + Team + "btnEmblems");
 		Assert.All(galaxy.popUpTeam.itemSelectBGs, bg => Assert.True(bg.activeSelf));
 		Play("click " + Team + "tabEmblems/slot1");
@@ -174,7 +173,7 @@ public class GalaxyTests : FightTestBase {
 			s["gold"] = 10000;
 			s["rep"] = 1000;
 			s["bosses"]["Goku"]["upgrades"]["Health"] = 8;
-		}, null);
+		});
 		const string row = Team + "tabStats/listUpgrades/row(Clone)[0]";
 		Play("click " + Galaxy + "heroSlot0");
 		ListItemUpgrade health = (ListItemUpgrade)galaxy.popUpTeam.listUpgrades.items[0];
