@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using LitJson;
 
 /// <summary>
 /// Map node for one opponent or reward item; editor validation picks the hero, and runtime code
@@ -257,7 +258,7 @@ public class GalaxyEnemyNode : MonoBehaviour
 				LinkToNode(nextNodes[e]);
 				// The key is built from the node object's ToString, not its name as in LinkToNode,
 				// so the two keys can differ.
-				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsKey(name + ":" + nextNodes[e]))
+				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsString(name + ":" + nextNodes[e]))
 					GUIManager.instance.formGalaxy.planetData["links"].Add(name + ":" + nextNodes[e]);
 			}
 		}
