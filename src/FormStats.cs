@@ -25,15 +25,19 @@ public class FormStats : FormBase {
 		gameObject.SetActive(false);
 	}
 
-	/// <summary>
-	/// The row of upgrade i at the hero's level: the next level costs
-	/// baseUpgradePrice * upgradePriceRate^level gold (as GetTotalGoldUpgraded adds them up) and
-	/// repPerGoldUpgrade of that in rep, succeeds with upgradeSuccessChance[level / 10], and adds
-	/// incr; at maxUpgradeLevel the gold is 0 and incr "MAX".
-	/// </summary>
 	public JsonData GetItemDataAt(int index) {
+		return GetUpgradeData(ConfigManager.charId, index);
+	}
+
+	/// <summary>
+	/// The row of upgrade i for a hero: the next level costs baseUpgradePrice *
+	/// upgradePriceRate^level gold (as GetTotalGoldUpgraded adds them up) and repPerGoldUpgrade of
+	/// that in rep, succeeds with upgradeSuccessChance[level / 10], and adds incr; at
+	/// maxUpgradeLevel the gold is 0 and incr "MAX".
+	/// </summary>
+	public static JsonData GetUpgradeData(string heroId, int index) {
 		string id = ConfigManager.CONFIG_Upgrades.GetKeyByIndex(index);
-		int level = ConfigManager.DATA_GAMESAVE["bosses"][ConfigManager.charId]["upgrades"][id].ToInt();
+		int level = ConfigManager.DATA_GAMESAVE["bosses"][heroId]["upgrades"][id].ToInt();
 		bool isMax = level >= ConfigManager.maxUpgradeLevel;
 		int gold = isMax ? 0 : Mathf.RoundToInt(Utils.Calc_geo_an(level + 1, ConfigManager.baseUpgradePrice, ConfigManager.upgradePriceRate));
 		float total = ConfigManager.GetUpgradeAmount(id, level);

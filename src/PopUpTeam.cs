@@ -114,30 +114,8 @@ public class PopUpTeam : PopUpBase {
 		AudioManager.instance.OnUpgrade(0);
 	}
 
-	/// <summary>
-	/// The row of upgrade i for the hero: the next level costs baseUpgradePrice *
-	/// upgradePriceRate^level gold and repPerGoldUpgrade of that in rep (as FormStats prices it) and
-	/// adds incr; at maxUpgradeLevel the gold is 0 and incr "MAX".
-	/// </summary>
+	/// <summary>The row of upgrade i for the hero chosen on the galaxy's team slots.</summary>
 	public JsonData GetItemDataAt(int index) {
-		string heroId = ConfigManager.baseHeroIds[GUIManager.instance.formGalaxy.selectedHeroIndex];
-		string id = ConfigManager.CONFIG_Upgrades.GetKeyByIndex(index);
-		int level = ConfigManager.DATA_GAMESAVE["bosses"][heroId]["upgrades"][id].ToInt();
-		bool isMax = level >= ConfigManager.maxUpgradeLevel;
-		int gold = isMax ? 0 : Mathf.RoundToInt(Utils.Calc_geo_an(level + 1, ConfigManager.baseUpgradePrice, ConfigManager.upgradePriceRate));
-		float total = ConfigManager.GetUpgradeAmount(id, level);
-
-		JsonData item = new JsonData();
-		item["id"] = id;
-		item["label"] = ConfigManager.CONFIG_Upgrades[id]["name"].ToString().ToUpper();
-		item["value"] = level.ToString();
-		item["desc"] = ConfigManager.CONFIG_Upgrades[id]["desc"].ToString();
-		item["total"] = total.ToString();
-		item["gold"] = gold;
-		item["rep"] = Mathf.RoundToInt(gold * ConfigManager.repPerGoldUpgrade);
-		item["level"] = level;
-		item["rank"] = level / 10;
-		item["incr"] = isMax ? "MAX" : "+" + Mathf.Round((ConfigManager.GetUpgradeAmount(id, level + 1) - total) * 1000f) / 1000f;
-		return item;
+		return FormStats.GetUpgradeData(ConfigManager.baseHeroIds[GUIManager.instance.formGalaxy.selectedHeroIndex], index);
 	}
 }
