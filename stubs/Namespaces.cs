@@ -11,3 +11,4 @@ namespace DigitalRuby.SoundManagerNamespace { }
 namespace DTUnity { }
 namespace JsonFx.Json { }
 namespace UnityEngine.Networking { }
+namespace UnityEngine.EventSystems { }

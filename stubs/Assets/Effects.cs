@@ -44,12 +44,10 @@ public abstract class FadeInOutShader : MonoBehaviour {
 
 /// <summary>Fades a float property of the effect's shader (e.g. a cut-out level).</summary>
 public class FadeInOutShaderFloat : FadeInOutShader {
-	public string shaderProperty = "_Cutoff";
 }
 
 /// <summary>Fades the alpha of a colour property of the effect's shader; color carries the value as its alpha.</summary>
 public class FadeInOutShaderColor : FadeInOutShader {
-	public string shaderColorName = "_TintColor";
 	public Color color = Color.white;
 	protected override void Update() {
 		base.Update();

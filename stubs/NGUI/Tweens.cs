@@ -43,7 +43,6 @@ public abstract class UITweener : MonoBehaviour {
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted;
@@ -97,8 +96,6 @@ public abstract class UITweener : MonoBehaviour {
 
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
 	public void SetOnFinished(EventDelegate del) { onFinished.Clear(); onFinished.Add(del); }
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-	public void RemoveOnFinished(EventDelegate del) { onFinished.Remove(del); }
 
 	protected virtual void OnDisable() { mStarted = false; }
 
@@ -227,5 +224,4 @@ public class TweenOrthoSize : UITweener {
 }
 
 public class UIRoot : MonoBehaviour {
-	public int manualHeight = 720, manualWidth = 1280;
 }

@@ -2,7 +2,6 @@
 using UnityEngine;
 
 public class AdmobManager : MonoBehaviour {
-	public bool isInterstitialLoaded { get { return false; } }
 
 	public void RequestInterstitial() { Debug.Log("[Ads] RequestInterstitial (offline: none loaded)"); }
 	public void ShowInterstitial() { Debug.Log("[Ads] ShowInterstitial (offline: none shown)"); }

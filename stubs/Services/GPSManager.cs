@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 
 public class GPSManager : SingletonGame<GPSManager> {
-	public bool isSignedIn { get { return false; } }
 
 	public void UnLockAchievement(string achievementId, Action<bool> callback = null) {
 		Debug.Log("[GPS] UnLockAchievement " + achievementId + " (offline)");

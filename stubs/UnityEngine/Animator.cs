@@ -93,7 +93,6 @@ namespace UnityEngine {
 		/// <summary>The state entered first; the first state when null.</summary>
 		public string defaultState;
 
-		public AnimationClip[] animationClips { get { return states.Select(s => s.clip).ToArray(); } }
 		public AnimatorState FindState(string stateName) { return states.FirstOrDefault(s => s.name == stateName); }
 
 		public AnimatorState AddState(string stateName, float length, bool loop = false) {
@@ -149,12 +148,10 @@ namespace UnityEngine {
 		public void SetBool(string n, bool v) { bools[n] = v; }
 		public bool GetBool(string n) { bool v; return bools.TryGetValue(n, out v) && v; }
 		public void SetInteger(string n, int v) { ints[n] = v; }
-		public int GetInteger(string n) { int v; return ints.TryGetValue(n, out v) ? v : 0; }
 		public void SetFloat(string n, float v) { floats[n] = v; }
 		public float GetFloat(string n) { float v; return floats.TryGetValue(n, out v) ? v : 0; }
 
 		public void SetLayerWeight(int layer, float w) { layerWeights[layer] = w; }
-		public float GetLayerWeight(int layer) { float w; return layerWeights.TryGetValue(layer, out w) ? w : layer == 0 ? 1 : 0; }
 
 		// ---- states ----
 		/// <summary>Unity's hash of a name (CRC-32 of its UTF-8 bytes).</summary>

@@ -109,18 +109,9 @@ namespace UnityEngine {
 		public const int AllLayers = ~0;
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 
-		static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 		static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 		static int lastContactFrame;
 
-		// ---- the layer collision matrix: every pair collides unless the code says otherwise ----
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
-			var key = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
-			if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
-		}
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
-			return ignoredLayers.Contains(layer1 < layer2 ? (layer1, layer2) : (layer2, layer1));
-		}
 
 		/// <summary>Enabled colliders on active scene objects.</summary>
 		static List<Collider2D> ActiveColliders(int layerMask) {
@@ -213,7 +204,6 @@ namespace UnityEngine {
 					Collider2D a = cols[i], b = cols[j];
 					if (!a.isTrigger && !b.isTrigger) continue;
 					if (bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) continue;
-					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
 					if (!Overlap(boxes[i], boxes[j])) continue;
 					now.Add(a.id < b.id ? (a, b) : (b, a));
 				}

@@ -9,27 +9,21 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled = true;
 		public Material material = new Material();
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : material; } }
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return enabled; } }
 	}
-	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
 	public class LineRenderer : Renderer {
 		public int positionCount;
 		public float startWidth, endWidth;
 		public void SetPosition(int i, Vector3 p) { }
 	}
-	public class TrailRenderer : Renderer { public float time; public void Clear() { } }
 
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class ParticleSystem : Component {
@@ -40,10 +34,7 @@ namespace UnityEngine {
 		public Color startColor = Color.white;
 		public float startSize = 1, startLifetime = 1, startSpeed = 1, playbackSpeed = 1, emissionRate = 10;
 		public int maxParticles = 1000;
-		public int particleCount { get { return isPlaying ? 1 : 0; } }
 		public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
-		public bool isStopped { get { return !isPlaying; } }
-		public bool isEmitting { get { return isPlaying; } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) {
 			playing = true; startedAt = Time.time;
@@ -57,13 +48,10 @@ namespace UnityEngine {
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Emit(int n) { }
-		public void Simulate(float t) { }
 	}
 
 	public class AudioClip : Object {
 		public float length = 1;
-		public int frequency = 44100, samples = 44100, channels = 1;
 	}
 	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 	public class AudioSource : Behaviour {
@@ -84,20 +72,13 @@ namespace UnityEngine {
 		public void PlayOneShot(AudioClip c, float v) { }
 		public void Stop() { playing = false; _time = 0; }
 		public void Pause() { _time = time; playing = false; }
-		public void UnPause() { Play(); }
 		void Awake() { if (playOnAwake && clip != null) Play(); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
 	}
-	public class AudioListener : Behaviour { public static float volume = 1; public static bool pause; }
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	/// <summary>An orthographic camera: world/screen conversion from its position, size and the Screen size.</summary>
 	public class Camera : Behaviour {
 		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
 		public bool orthographic = true;
-		public Color backgroundColor = Color.black;
-		public CameraClearFlags clearFlags;
-		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
@@ -117,20 +98,15 @@ namespace UnityEngine {
 			Vector3 c = transform.position;
 			return new Vector3((s.x - pixelWidth / 2f) * UnitsPerPixel + c.x, (s.y - pixelHeight / 2f) * UnitsPerPixel + c.y, c.z + s.z);
 		}
-		public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z)); }
-		public Ray ScreenPointToRay(Vector3 s) { return new Ray(ScreenToWorldPoint(s), Vector3.forward); }
 	}
 	public struct Ray {
 		public Vector3 origin, direction;
 		public Ray(Vector3 o, Vector3 d) { origin = o; direction = d; }
-		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
 	public enum LightType { Spot, Directional, Point, Area }
 	public class Light : Behaviour {
 		public Color color = Color.white;
-		public float intensity = 1, range = 10;
 		public LightType type = LightType.Point;
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine {
 		public static float timeScale = 1;
 		public static float deltaTime, unscaledDeltaTime, time, unscaledTime, realtimeSinceStartup, timeSinceLevelLoad;
 		public static float fixedDeltaTime = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount;
 		internal static void BeginFrame(float dt) {
 			unscaledDeltaTime = dt;
@@ -36,11 +34,7 @@ namespace UnityEngine {
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { output("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogException(Exception ex) { output("Exception: " + ex); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c = default(Color), float duration = 0) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c = default(Color), float duration = 0) { }
-		public static bool isDebugBuild { get { return true; } }
 	}
 
 	/// <summary>Values in memory; Save() writes them to filePath (when set) and the next start reads them back.</summary>
@@ -62,7 +56,6 @@ namespace UnityEngine {
 			}
 		}
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 		public static void SetString(string key, string v) { Values[key] = v; }
 		public static void SetInt(string key, int v) { Values[key] = v; }
@@ -79,7 +72,6 @@ namespace UnityEngine {
 			File.WriteAllText(_filePath, JsonSerializer.Serialize(Values, new JsonSerializerOptions { WriteIndented = true }));
 		}
 		/// <summary>Forgets what is in memory (the next read goes back to the file): a new start.</summary>
-		public static void Reload() { values = null; }
 	}
 
 	public class TextAsset : Object {
@@ -108,16 +100,10 @@ namespace UnityEngine {
 		public Material(Material m) { color = m.color; shader = m.shader; props = new Dictionary<string, object>(m.props); name = m.name; }
 		public void SetFloat(string n, float v) { props[n] = v; }
 		public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) ? (float)v : 0; }
-		public void SetColor(string n, Color v) { props[n] = v; if (n == "_Color") color = v; }
-		public Color GetColor(string n) { object v; return props.TryGetValue(n, out v) ? (Color)v : n == "_Color" ? color : Color.white; }
-		public bool HasProperty(string n) { return true; }
-		public Texture mainTexture;
 	}
 	public class Shader : Object {
 		public static Shader Find(string n) { return new Shader { name = n }; }
-		public static int PropertyToID(string n) { return n.GetHashCode(); }
 	}
-	public class Font : Object { }
 
 	public static class Resources {
 		/// <summary>Folders searched for text assets, the build output's Resources/ by default.</summary>
@@ -128,7 +114,6 @@ namespace UnityEngine {
 
 		/// <summary>The host registers each prefab by its Resources path; it is built once, as an asset, when first loaded.</summary>
 		public static void RegisterPrefab(string path, Func<GameObject> builder) { prefabBuilders[path] = builder; prefabs.Remove(path); }
-		public static bool HasPrefab(string path) { return prefabBuilders.ContainsKey(path); }
 		internal static void Reset() { prefabs.Clear(); art.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -160,22 +145,15 @@ namespace UnityEngine {
 			return a;
 		}
 		public static T[] LoadAll<T>(string path) where T : Object { var x = Load<T>(path); return x == null ? new T[0] : new[] { x }; }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1 }; }
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
-	public enum SystemLanguage { English, Unknown }
 
 	public static class Application {
 		public static int targetFrameRate = -1;
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static string version = "1.0";
-		public static string productName = "Game";
-		public static string persistentDataPath { get { return Path.GetTempPath(); } }
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static bool quitRequested;
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
@@ -184,11 +162,9 @@ namespace UnityEngine {
 	public struct Resolution { public int width, height, refreshRate; }
 	public static class Screen {
 		public static int width = 1280, height = 720;
-		public static float dpi = 96;
 		public static bool fullScreen;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-		public static int sleepTimeout;
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
@@ -202,7 +178,6 @@ namespace UnityEngine {
 		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	/// <summary>Input as the host feeds it: keys and mouse buttons pressed or released this frame, the pointer position.</summary>
@@ -216,13 +191,9 @@ namespace UnityEngine {
 		public static void Press(KeyCode k) { down.Add(k); held.Add(k); }
 		public static void Release(KeyCode k) { held.Remove(k); up.Add(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
-		public static float GetAxis(string n) { return 0; }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 		internal static void EndFrame() { down.Clear(); up.Clear(); }
 		internal static void Reset() { down.Clear(); up.Clear(); held.Clear(); touches.Clear(); mousePosition = Vector3.zero; }
 	}
@@ -230,8 +201,6 @@ namespace UnityEngine {
 	public class YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction { public float seconds; public WaitForSeconds(float s) { seconds = s; } }
 	public class WaitForSecondsRealtime : YieldInstruction { public float seconds; public WaitForSecondsRealtime(float s) { seconds = s; } }
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction : YieldInstruction { public abstract bool keepWaiting { get; } }
 	public class WaitUntil : CustomYieldInstruction {
 		Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; }
@@ -248,7 +217,6 @@ namespace UnityEngine {
 		public int priority;
 	}
 
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 	public struct Keyframe {
 		public float time, value, inTangent, outTangent;
 		public Keyframe(float t, float v) { time = t; value = v; inTangent = outTangent = 0; }
@@ -258,10 +226,8 @@ namespace UnityEngine {
 	[Serializable]
 	public class AnimationCurve {
 		public Keyframe[] keys;
-		public WrapMode preWrapMode, postWrapMode;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public int length { get { return keys.Length; } }
-		public void AddKey(float t, float v) { keys = keys.Concat(new[] { new Keyframe(t, v) }).OrderBy(k => k.time).ToArray(); }
 		public float Evaluate(float t) {
 			if (keys == null || keys.Length == 0) return 0;
 			if (t <= keys[0].time) return keys[0].value;
@@ -289,7 +255,6 @@ namespace UnityEngine {
 			return names.Count - 1;
 		}
 		public static string LayerToName(int i) { return i >= 0 && i < names.Count ? names[i] : ""; }
-		public static int GetMask(params string[] layers) { int m = 0; foreach (var l in layers) m |= 1 << NameToLayer(l); return m; }
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}
@@ -303,8 +268,6 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int l) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
 	public class PropertyAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
 	[AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string m) { } }
 }
@@ -327,7 +290,6 @@ namespace UnityEngine.SceneManagement {
 
 		public static void RegisterScene(int index, Action builder) { builders[index] = builder; }
 		public static Scene GetActiveScene() { return active; }
-		public static int sceneCountInBuildSettings { get { return builders.Count; } }
 		internal static void Reset() { pending = -1; asyncOps.Clear(); asyncTargets.Clear(); active = new Scene { buildIndex = -1, name = "" }; sceneLoaded = null; }
 
 		public static void LoadScene(int index) { pending = index; }

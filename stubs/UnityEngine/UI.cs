@@ -9,7 +9,6 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public class UnityEventBase {
-		public void RemoveAllListeners() { ClearAll(); }
 		protected virtual void ClearAll() { }
 
 		/// <summary>
@@ -51,18 +50,14 @@ namespace UnityEngine.Events {
 
 namespace UnityEngine {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
 	public class CanvasGroup : Behaviour {
 		public float alpha = 1;
 		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
 	}
 	public class Canvas : Behaviour {
-		public RenderMode renderMode;
-		public Camera worldCamera;
 		public int sortingOrder;
 		public float scaleFactor = 1;
-		public bool overrideSorting;
 	}
 }
 
@@ -73,54 +68,34 @@ namespace UnityEngine.UI {
 
 	public class Graphic : UIBehaviour {
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public Material material;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-		public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) { color = c; }
-		public virtual void SetAllDirty() { }
 		public virtual void SetNativeSize() { }
 	}
-	public class MaskableGraphic : Graphic { public bool maskable = true; }
+	public class MaskableGraphic : Graphic { }
 
 	public class Image : MaskableGraphic {
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 		public Sprite sprite, overrideSprite;
 		public Type type;
-		public FillMethod fillMethod;
 		public float fillAmount = 1;
-		public bool preserveAspect, fillClockwise = true;
-		public int fillOrigin;
 		public override void SetNativeSize() {
 			if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
 		}
 	}
-	public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
 
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
 	public class Text : MaskableGraphic {
 		public string text = "";
 		public int fontSize = 14;
-		public Font font;
 		public TextAnchor alignment;
-		public FontStyle fontStyle;
-		public bool supportRichText = true, resizeTextForBestFit;
-		public float lineSpacing = 1;
-		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
-		public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
-		public float preferredHeight { get { return fontSize * 1.2f; } }
 	}
 
 	public class BaseMeshEffect : UIBehaviour { }
 	public class Shadow : BaseMeshEffect {
 		public Color effectColor = new Color(0, 0, 0, 0.5f);
 		public Vector2 effectDistance = new Vector2(1, -1);
-		public bool useGraphicAlpha = true;
 	}
 	public class Outline : Shadow { }
 
@@ -184,85 +159,17 @@ namespace UnityEngine.UI {
 		public class DropdownEvent : UnityEvent<int> { }
 		public List<OptionData> options = new List<OptionData>();
 		public DropdownEvent onValueChanged = new DropdownEvent();
-		public Text captionText;
 		int _value;
 		public int value {
 			get { return _value; }
 			set { if (_value == value) return; _value = value; onValueChanged.Invoke(value); }
 		}
-		public void ClearOptions() { options.Clear(); }
 		public void AddOptions(List<string> o) { foreach (var s in o) options.Add(new OptionData(s)); }
 		public void AddOptions(List<OptionData> o) { options.AddRange(o); }
-		public void RefreshShownValue() { }
 	}
 
-	public class Slider : Selectable {
-		public class SliderEvent : UnityEvent<float> { }
-		public SliderEvent onValueChanged = new SliderEvent();
-		public float minValue, maxValue = 1;
-		float _value;
-		public float value { get { return _value; } set { float v = Mathf.Clamp(value, minValue, maxValue); if (v == _value) return; _value = v; onValueChanged.Invoke(v); } }
-	}
-
-	public class ScrollRect : UIBehaviour {
-		public RectTransform content, viewport;
-		public bool horizontal = true, vertical = true;
-		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition, verticalNormalizedPosition;
-		public Vector2 velocity;
-		public void StopMovement() { velocity = Vector2.zero; }
-	}
-
-	public class LayoutGroup : UIBehaviour { public RectOffset padding = new RectOffset(); public TextAnchor childAlignment; }
-	public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; public bool childForceExpandWidth, childForceExpandHeight; }
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; public int constraintCount; }
-	public class ContentSizeFitter : UIBehaviour { }
-	public class LayoutElement : UIBehaviour { public float minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight; public bool ignoreLayout; }
-	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-	public class RectMask2D : UIBehaviour { }
 	public class CanvasScaler : UIBehaviour {
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public ScaleMode uiScaleMode;
-		public Vector2 referenceResolution = new Vector2(800, 600);
-		public float matchWidthOrHeight, scaleFactor = 1;
-	}
-	public class GraphicRaycaster : UIBehaviour { }
-	public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform r) { } }
-}
-
-namespace UnityEngine {
-	public class RectOffset { public int left, right, top, bottom; }
-	public static class RectTransformUtility {
-		public static bool RectangleContainsScreenPoint(RectTransform r, Vector2 p) { return true; }
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform r, Vector2 p, Camera c, out Vector2 local) { local = p; return true; }
+		public float scaleFactor = 1;
 	}
 }
 
-namespace UnityEngine.EventSystems {
-	public class BaseEventData { }
-	public class PointerEventData : BaseEventData {
-		public Vector2 position, delta, pressPosition;
-		public GameObject pointerPress, pointerEnter;
-		public int clickCount;
-	}
-	public interface IEventSystemHandler { }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData e); }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData e); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData e); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData e); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
-	public class EventSystem : MonoBehaviour {
-		public static EventSystem current;
-		public GameObject currentSelectedGameObject;
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int id) { return false; }
-		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
-	}
-	public class EventTrigger : MonoBehaviour { }
-	public class UIBehaviour : MonoBehaviour { }
-}
