@@ -75,11 +75,11 @@ namespace Host {
 			gm.canvasHUD = Wire.Child<Canvas>(root, "canvasHUD");
 			gm.guiContainer = gm.canvasGUI.gameObject;
 			gm.scoreBoard = Wire.Child<ScoreBoard>(root, "ScoreBoard");
-			gm.scoreBoard.listStats = List(gm.scoreBoard.transform, "listStats", typeof(ListItemScoreboard));
+			gm.scoreBoard.listStats = Wire.List(gm.scoreBoard.transform, "listStats", "item", typeof(ListItemScoreboard));
 			gm.charHudLeft = Wire.Child<CharHud>(root, "charHudLeft");
 			gm.charHudRight = Wire.Child<CharHud>(root, "charHudRight");
 			foreach (CharHud hud in new[] { gm.charHudLeft, gm.charHudRight }) {
-				hud.listBoosters = List(hud.transform, "listBoosters", typeof(ListItem));
+				hud.listBoosters = Wire.List(hud.transform, "listBoosters", "item", typeof(ListItem));
 				// a galaxy booster's row ({id, icon}) has no label or value to show
 				ListItem row = hud.listBoosters.itemPrefab.GetComponent<ListItem>();
 				row.txtLabel = row.txtValue = null;
@@ -100,7 +100,7 @@ namespace Host {
 			}
 			gm.tutMan = Wire.Child<TutorialManager>(root, "TutorialManager");
 			gm.tutMan.gameObject.AddComponent<TweenAlpha>().enabled = false;
-			gm.tutMan.lstChecklist = List(gm.tutMan.transform, "lstChecklist", typeof(ListItem_Check));
+			gm.tutMan.lstChecklist = Wire.List(gm.tutMan.transform, "lstChecklist", "item", typeof(ListItem_Check));
 			camGo.AddComponent<CameraFollow>().twnAlpha_camDim = Wire.Child<TweenAlpha>(root, "camDim");
 			camGo.GetComponent<CameraFollow>().twnAlpha_camDim.enabled = false;
 
@@ -142,43 +142,16 @@ namespace Host {
 			WireUi(gm, igm, pm);
 		}
 
-		/// <summary>A list whose items are made from a blank prefab holding the item script.</summary>
-		static ListBase List(Transform parent, string name, Type itemScript) {
-			ListBase list = Wire.Child<ListBase>(parent, name);
-			list.itemPrefab = Engine.BuildAsset(() => {
-				GameObject item = new GameObject("item", itemScript);
-				Wire.Fill(item.GetComponent(itemScript));
-				return item;
-			});
-			return list;
-		}
-
 		static PopUpMisc PopUp(Transform parent) {
-			PopUpMisc p = Wire.Child<PopUpMisc>(parent, "popUpMisc");
-			p._twnAlpha_cg = p.GetComponent<TweenAlpha>();
-			p._cnvGrp = p.GetComponent<CanvasGroup>();
+			PopUpMisc p = Wire.Message<PopUpMisc>(parent, "popUpMisc");
 			Wire.Fill(p);
 			p.btnYes.onClick.AddListener(p.OnClickYes);
 			p.btnNo.onClick.AddListener(p.OnClickNo);
-			Button single = p.singleButtonObj.AddComponent<Button>();
-			single.onClick.AddListener(p.Close);
 			p.gameObject.SetActive(false);
 			return p;
 		}
 
-		static Button ButtonOn(GameObject g, UnityAction call) {
-			Button b = g.GetComponent<Button>() ?? g.AddComponent<Button>();
-			b.onClick.AddListener(call);
-			return b;
-		}
 
-		static Toggle ToggleOn(GameObject g, UnityAction<bool> call) {
-			Toggle t = g.GetComponent<Toggle>() ?? g.AddComponent<Toggle>();
-			t.onValueChanged.AddListener(call);
-			return t;
-		}
-
-		static void OnFinished(UITweener t, EventDelegate.Callback call) { t.onFinished.Add(new EventDelegate(call)); }
 
 		static void WireUi(GameManager gm, IngameGUIManager igm, PauseMenu pm) {
 			ScoreBoard sb = gm.scoreBoard;
@@ -188,68 +161,68 @@ namespace Host {
 			gm.skillSlots[2].onValueChanged.AddListener(on => { if (on) gm.OnClickSkillSlot2(); });
 			ToggleGroup slots = gm.cg_skillSlots.gameObject.AddComponent<ToggleGroup>();
 			foreach (Toggle t in gm.skillSlots) { t.transform.SetParent(gm.cg_skillSlots.transform, false); t.group = slots; }
-			ToggleOn(gm.btnAuto, gm.OnAutoClicked);
-			ToggleOn(gm.btnAuto2, gm.OnAuto2Clicked);
-			ButtonOn(Wire.Child(root, "btnPause"), gm.OnPauseClicked);
+			Wire.ToggleOn(gm.btnAuto, gm.OnAutoClicked);
+			Wire.ToggleOn(gm.btnAuto2, gm.OnAuto2Clicked);
+			Wire.ButtonOn(Wire.Child(root, "btnPause"), gm.OnPauseClicked);
 			// Resume hides the pause menu and holds the fight for the resume countdown, which ends the pause.
-			ButtonOn(igm.btnResume, () => { gm.ShowPauseMenu(false); gm.Pause(true); gm.StartResuming(); });
-			ButtonOn(igm.btnStart.gameObject, igm.OnClickButtonStart);
-			ButtonOn(igm.btnAnalog, igm.OnSwitchCtrl);
-			ButtonOn(igm.btnSkipTut, igm.OnClickSkipTut);
+			Wire.ButtonOn(igm.btnResume, () => { gm.ShowPauseMenu(false); gm.Pause(true); gm.StartResuming(); });
+			Wire.ButtonOn(igm.btnStart.gameObject, igm.OnClickButtonStart);
+			Wire.ButtonOn(igm.btnAnalog, igm.OnSwitchCtrl);
+			Wire.ButtonOn(igm.btnSkipTut, igm.OnClickSkipTut);
 			Transform pause = gm.pauseMenu.transform;
-			ButtonOn(Wire.Child(pause, "btnQuit"), igm.OnClickQuit);
-			ButtonOn(Wire.Child(pause, "btnExit"), igm.OnClickExit);
-			ButtonOn(Wire.Child(pause, "btnSettings"), igm.formSettings.Open);
-			ButtonOn(Wire.Child(igm.formSettings.transform, "btnClose"), igm.formSettings.Close);
-			ButtonOn(sb.btnContinue.gameObject, gm.OnClickContinue);
-			ButtonOn(sb.btnRestart.gameObject, () => gm.CloseScoreBoard(false));
-			ButtonOn(sb.btnQuit.gameObject, () => gm.CloseScoreBoard(true));
-			ButtonOn(sb.btnUpgradeContainer, sb.OnClickUpgrade);
-			ToggleOn(pm.tLightshaft.gameObject, gm.OnChange_SettingLightshaft);
-			ToggleOn(pm.tDistortion.gameObject, gm.OnChange_SettingDistortion);
-			ToggleOn(pm.tLockfps.gameObject, gm.OnChange_SettingLockfps);
-			ToggleOn(pm.tGrass.gameObject, gm.OnChange_SettingGrass);
-			ToggleOn(pm.tLeaf.gameObject, gm.OnChange_SettingLeaf);
-			ToggleOn(Wire.Child(pm.transform, "tBackground"), gm.OnChange_SettingBackground);
-			ToggleOn(Wire.Child(pm.transform, "tForeground"), gm.OnChange_SettingForeground);
+			Wire.ButtonOn(Wire.Child(pause, "btnQuit"), igm.OnClickQuit);
+			Wire.ButtonOn(Wire.Child(pause, "btnExit"), igm.OnClickExit);
+			Wire.ButtonOn(Wire.Child(pause, "btnSettings"), igm.formSettings.Open);
+			Wire.ButtonOn(Wire.Child(igm.formSettings.transform, "btnClose"), igm.formSettings.Close);
+			Wire.ButtonOn(sb.btnContinue.gameObject, gm.OnClickContinue);
+			Wire.ButtonOn(sb.btnRestart.gameObject, () => gm.CloseScoreBoard(false));
+			Wire.ButtonOn(sb.btnQuit.gameObject, () => gm.CloseScoreBoard(true));
+			Wire.ButtonOn(sb.btnUpgradeContainer, sb.OnClickUpgrade);
+			Wire.ToggleOn(pm.tLightshaft.gameObject, gm.OnChange_SettingLightshaft);
+			Wire.ToggleOn(pm.tDistortion.gameObject, gm.OnChange_SettingDistortion);
+			Wire.ToggleOn(pm.tLockfps.gameObject, gm.OnChange_SettingLockfps);
+			Wire.ToggleOn(pm.tGrass.gameObject, gm.OnChange_SettingGrass);
+			Wire.ToggleOn(pm.tLeaf.gameObject, gm.OnChange_SettingLeaf);
+			Wire.ToggleOn(Wire.Child(pm.transform, "tBackground"), gm.OnChange_SettingBackground);
+			Wire.ToggleOn(Wire.Child(pm.transform, "tForeground"), gm.OnChange_SettingForeground);
 
 			// the tutorial's control selector
 			GameObject selector = gm.tutMan.twnControlSelector.gameObject;
-			ButtonOn(Wire.Child(selector.transform, "btnTap"), () => gm.tutMan.OnSelectControl(false));
-			ButtonOn(Wire.Child(selector.transform, "btnAnalog"), () => gm.tutMan.OnSelectControl(true));
-			OnFinished(gm.tutMan.twnControlSelector, gm.tutMan.OnControlSelectorFadedOut);
+			Wire.ButtonOn(Wire.Child(selector.transform, "btnTap"), () => gm.tutMan.OnSelectControl(false));
+			Wire.ButtonOn(Wire.Child(selector.transform, "btnAnalog"), () => gm.tutMan.OnSelectControl(true));
+			Wire.OnFinished(gm.tutMan.twnControlSelector, gm.tutMan.OnControlSelectorFadedOut);
 
 			// debug tools
 			Transform dbg = gm.debugContainer.transform;
-			ButtonOn(Wire.Child(dbg, "btnDebug"), gm.OnDebugClicked);
-			ButtonOn(Wire.Child(dbg, "btnEnv"), gm.OnEnvClicked);
-			ButtonOn(Wire.Child(dbg, "btnChars"), gm.DebugToggleCharacters);
-			ButtonOn(Wire.Child(dbg, "btnSlowMo"), gm.DebugSlowMo);
-			ButtonOn(Wire.Child(dbg, "btnUnlockAll"), gm.OnDebugUnlockAll);
-			ToggleOn(Wire.Child(dbg, "tRegen"), gm.OnClickDebugToggleRegen);
-			ButtonOn(Wire.Child(dbg, "btnUnlockHeroes"), igm.OnClickDebugUnlockHeroes);
-			ButtonOn(Wire.Child(dbg, "btnUnlockStarSystems"), igm.OnClickDebugUnlockStarSystems);
-			ButtonOn(Wire.Child(dbg, "btnUnlockHeroSlots"), igm.OnClickDebugUnlockHeroSlots);
-			ButtonOn(Wire.Child(dbg, "btnHeroesMaxLevel"), igm.OnClickDebugSetHeroesMaxLevel);
-			ButtonOn(Wire.Child(dbg, "btnAddHeroesExp"), igm.OnClickDebugAddHeroesExp);
-			ButtonOn(Wire.Child(dbg, "btnAddResources"), igm.OnClickDebugAddResources);
-			ButtonOn(Wire.Child(dbg, "btnResetAll"), igm.OnClickDebugResetAll);
+			Wire.ButtonOn(Wire.Child(dbg, "btnDebug"), gm.OnDebugClicked);
+			Wire.ButtonOn(Wire.Child(dbg, "btnEnv"), gm.OnEnvClicked);
+			Wire.ButtonOn(Wire.Child(dbg, "btnChars"), gm.DebugToggleCharacters);
+			Wire.ButtonOn(Wire.Child(dbg, "btnSlowMo"), gm.DebugSlowMo);
+			Wire.ButtonOn(Wire.Child(dbg, "btnUnlockAll"), gm.OnDebugUnlockAll);
+			Wire.ToggleOn(Wire.Child(dbg, "tRegen"), gm.OnClickDebugToggleRegen);
+			Wire.ButtonOn(Wire.Child(dbg, "btnUnlockHeroes"), igm.OnClickDebugUnlockHeroes);
+			Wire.ButtonOn(Wire.Child(dbg, "btnUnlockStarSystems"), igm.OnClickDebugUnlockStarSystems);
+			Wire.ButtonOn(Wire.Child(dbg, "btnUnlockHeroSlots"), igm.OnClickDebugUnlockHeroSlots);
+			Wire.ButtonOn(Wire.Child(dbg, "btnHeroesMaxLevel"), igm.OnClickDebugSetHeroesMaxLevel);
+			Wire.ButtonOn(Wire.Child(dbg, "btnAddHeroesExp"), igm.OnClickDebugAddHeroesExp);
+			Wire.ButtonOn(Wire.Child(dbg, "btnAddResources"), igm.OnClickDebugAddResources);
+			Wire.ButtonOn(Wire.Child(dbg, "btnResetAll"), igm.OnClickDebugResetAll);
 			gm.ddMap.onValueChanged.AddListener(gm.OnDebugSelectMap);
 			gm.ddAI.onValueChanged.AddListener(gm.OnDebugSelectAI);
 			gm.ddEnemy.onValueChanged.AddListener(gm.OnDebugSelectEnemy);
 			Wire.Child<Dropdown>(dbg, "ddHero").onValueChanged.AddListener(gm.OnDebugSelectHero);
 
 			// tween callbacks
-			OnFinished(gm.twnAlpha_txtWin, gm.OnShowTxtWinFinish);
-			OnFinished(gm.imgClickTarget.GetComponent<TweenAlpha>(), gm.OnFinish_twnAlpha_imgClickTarget);
-			OnFinished(gm.imgFight.GetComponent<TweenAlpha>(), gm.OnWarmUpComplete);
-			OnFinished(gm.twnWU_resume, gm.OnFinishResume);
-			OnFinished(gm.twnAlpha_resume, gm.OnFinishHideResume);
-			OnFinished(sb.twnWU_container, sb.OnTwnWUFinished);
-			OnFinished(sb.twnScale_showEmblem, sb.OnShowEmblem);
-			OnFinished(igm.twnPos_CloseGate, igm.OnCloseGateComplete);
-			OnFinished(igm.twnPos_TopBar, igm.OnHideMenuComplete);
-			OnFinished(igm.twnAlpha_emblem, igm.OnHideEmblemComplete);
+			Wire.OnFinished(gm.twnAlpha_txtWin, gm.OnShowTxtWinFinish);
+			Wire.OnFinished(gm.imgClickTarget.GetComponent<TweenAlpha>(), gm.OnFinish_twnAlpha_imgClickTarget);
+			Wire.OnFinished(gm.imgFight.GetComponent<TweenAlpha>(), gm.OnWarmUpComplete);
+			Wire.OnFinished(gm.twnWU_resume, gm.OnFinishResume);
+			Wire.OnFinished(gm.twnAlpha_resume, gm.OnFinishHideResume);
+			Wire.OnFinished(sb.twnWU_container, sb.OnTwnWUFinished);
+			Wire.OnFinished(sb.twnScale_showEmblem, sb.OnShowEmblem);
+			Wire.OnFinished(igm.twnPos_CloseGate, igm.OnCloseGateComplete);
+			Wire.OnFinished(igm.twnPos_TopBar, igm.OnHideMenuComplete);
+			Wire.OnFinished(igm.twnAlpha_emblem, igm.OnHideEmblemComplete);
 		}
 	}
 }

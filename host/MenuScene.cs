@@ -83,36 +83,36 @@ namespace Host {
 			gm.formEquip = Equip(root);
 			gm.formGalaxy = Galaxy(root);
 			gm.formVersus = Wire.Child<FormBase>(root, "formVersus");
-			ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
+			Wire.ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
 
-			PopUpEnergy popUpEnergy = PopUp<PopUpEnergy>(root, "popUpEnergy");
-			PopUpHelp popUpHelp = PopUp<PopUpHelp>(root, "popUpHelp");
-			ButtonOn(Wire.Child(popUpHelp.transform, "btnNext"), popUpHelp.OnClickNext);
-			ButtonOn(Wire.Child(popUpHelp.transform, "btnBack"), popUpHelp.OnClickBack);
-			PopUpVersus popUpVersus = PopUp<PopUpVersus>(root, "popUpVersus");
-			gm.popUpGold = PopUp<PopUpGold>(root, "popUpGold");
-			gm.popUpDiamond = PopUp<PopUpDiamond>(root, "popUpDiamond");
-			gm.popUpEquip = PopUp<PopUpEquip>(root, "popUpEquip");
-			gm.popUpEquip.listStats = List(gm.popUpEquip.transform, "listStats", "stat", typeof(ListItem), null);
-			ButtonOn(gm.popUpEquip.singleButtonObj = Wire.Child(gm.popUpEquip.transform, "singleButtonObj"), gm.popUpEquip.Close);
-			gm.popUpUpgrade = PopUp<PopUpUpgrade>(root, "popUpUpgrade");
-			ButtonOn(gm.popUpUpgrade.singleButtonObj = Wire.Child(gm.popUpUpgrade.transform, "singleButtonObj"), gm.popUpUpgrade.Close);
-			gm.popUpGift = PopUp<PopUpGift>(root, "popUpGift");
-			gm.popUpUnlock = Message<PopUpUnlock>(root, "popUpUnlock");
-			gm.popUpMisc = Message<PopUpMisc>(root, "popUpMisc");
+			PopUpEnergy popUpEnergy = Wire.PopUp<PopUpEnergy>(root, "popUpEnergy");
+			PopUpHelp popUpHelp = Wire.PopUp<PopUpHelp>(root, "popUpHelp");
+			Wire.ButtonOn(Wire.Child(popUpHelp.transform, "btnNext"), popUpHelp.OnClickNext);
+			Wire.ButtonOn(Wire.Child(popUpHelp.transform, "btnBack"), popUpHelp.OnClickBack);
+			PopUpVersus popUpVersus = Wire.PopUp<PopUpVersus>(root, "popUpVersus");
+			gm.popUpGold = Wire.PopUp<PopUpGold>(root, "popUpGold");
+			gm.popUpDiamond = Wire.PopUp<PopUpDiamond>(root, "popUpDiamond");
+			gm.popUpEquip = Wire.PopUp<PopUpEquip>(root, "popUpEquip");
+			gm.popUpEquip.listStats = Wire.List(gm.popUpEquip.transform, "listStats", "stat", typeof(ListItem), null);
+			Wire.ButtonOn(gm.popUpEquip.singleButtonObj = Wire.Child(gm.popUpEquip.transform, "singleButtonObj"), gm.popUpEquip.Close);
+			gm.popUpUpgrade = Wire.PopUp<PopUpUpgrade>(root, "popUpUpgrade");
+			Wire.ButtonOn(gm.popUpUpgrade.singleButtonObj = Wire.Child(gm.popUpUpgrade.transform, "singleButtonObj"), gm.popUpUpgrade.Close);
+			gm.popUpGift = Wire.PopUp<PopUpGift>(root, "popUpGift");
+			gm.popUpUnlock = Wire.Message<PopUpUnlock>(root, "popUpUnlock");
+			gm.popUpMisc = Wire.Message<PopUpMisc>(root, "popUpMisc");
 
 			// the menu's own buttons: each opens its form or pop-up
-			ButtonOn(Wire.Child(root, "btnLottery"), gm.formLottery.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnLottery"), gm.formLottery.Open);
 			gm.btnGift = Wire.Child<ButtonGift>(root, "btnGift");
-			ButtonOn(gm.btnGift.gameObject, gm.formGift.Open);
+			Wire.ButtonOn(gm.btnGift.gameObject, gm.formGift.Open);
 			gm.btnGold = Wire.Child(root, "btnGold");
-			ButtonOn(gm.btnGold, gm.formGold.Open);
-			ButtonOn(Wire.Child(root, "btnDiamond"), gm.formDiamond.Open);
-			ButtonOn(Wire.Child(root, "btnEnergy"), popUpEnergy.Open);
-			ButtonOn(Wire.Child(root, "btnStats"), gm.formStats.Open);
-			ButtonOn(Wire.Child(root, "btnEquip"), gm.formEquip.Open);
-			ButtonOn(Wire.Child(root, "btnHelp"), () => popUpHelp.Show(0));
-			ButtonOn(Wire.Child(root, "btnVersus"), popUpVersus.Open);
+			Wire.ButtonOn(gm.btnGold, gm.formGold.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnDiamond"), gm.formDiamond.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnEnergy"), popUpEnergy.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnStats"), gm.formStats.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnEquip"), gm.formEquip.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnHelp"), () => popUpHelp.Show(0));
+			Wire.ButtonOn(Wire.Child(root, "btnVersus"), popUpVersus.Open);
 			gm.btnStart.onClick.AddListener(gm.formGalaxy.OnClickStart);
 
 			FormBase[] forms = { gm.formLottery, gm.formGift, gm.formGold, gm.formDiamond, gm.formStats, gm.formEquip, gm.formGalaxy,
@@ -124,15 +124,15 @@ namespace Host {
 			foreach (FormBase f in forms) Wire.Fill(f);
 			PopUpReplaceItem replace = gm.formGalaxy.popUpTeam.popUpReplaceItem;
 			Wire.Fill(replace);
-			ButtonOn(replace.btnYes.gameObject, replace.OnClickAccept);
-			ButtonOn(replace.btnNo.gameObject, replace.OnClickCancel);
+			Wire.ButtonOn(replace.btnYes.gameObject, replace.OnClickAccept);
+			Wire.ButtonOn(replace.btnNo.gameObject, replace.OnClickCancel);
 			replace.gameObject.SetActive(false);
 			GalaxyWiring(gm.formGalaxy);
 
 			foreach (FormBase f in forms) {
 				if (f is PopUpBase p) {
-					ButtonOn(p.btnYes.gameObject, p.OnClickYes);
-					ButtonOn(p.btnNo.gameObject, p.OnClickNo);
+					Wire.ButtonOn(p.btnYes.gameObject, p.OnClickYes);
+					Wire.ButtonOn(p.btnNo.gameObject, p.OnClickNo);
 				}
 				f.gameObject.SetActive(false);
 			}
@@ -154,7 +154,7 @@ namespace Host {
 			FormLottery f = Wire.Child<FormLottery>(root, "formLottery");
 			f.cgForm = f.gameObject.AddComponent<CanvasGroup>();
 			f.twnAlpha_form = Fade(f.gameObject);
-			OnFinished(f.twnAlpha_form, f.OnFinishClosing);
+			Wire.OnFinished(f.twnAlpha_form, f.OnFinishClosing);
 			f.itemWidth = 150;
 			f.itemContainer = Wire.Child(f.transform, "strip").transform;
 			f.items = new ListItemLottery[5];
@@ -170,13 +170,13 @@ namespace Host {
 				type.cg = type.gameObject.AddComponent<CanvasGroup>();
 				type.twnAlpha = Fade(type.gameObject);
 				Wire.Fill(type);
-				ButtonOn(type.gameObject, type.OnClick);
+				Wire.ButtonOn(type.gameObject, type.OnClick);
 				f.cubeTypeButtons[i] = type;
 			}
 			Button roll = Wire.Child<Button>(f.transform, "btnRoll");
 			roll.onClick.AddListener(f.OnClickButton);
 			f.txtStart = Wire.Child<Text>(roll.transform, "txtStart");
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
 		}
 
@@ -185,7 +185,7 @@ namespace Host {
 			FormGift f = Wire.Child<FormGift>(root, "formGift");
 			f.cgForm = f.gameObject.AddComponent<CanvasGroup>();
 			f.twnAlpha_form = Fade(f.gameObject);
-			OnFinished(f.twnAlpha_form, f.OnFinishClosing);
+			Wire.OnFinished(f.twnAlpha_form, f.OnFinishClosing);
 			f.twnAlpha_flare = Fade(Wire.Child(Wire.Child(f.transform, "flareHolder").transform, "flare", typeof(Image)));
 			f.giftBoxes = new GiftBoxAnimEvent[8];
 			for (int i = 0; i < f.giftBoxes.Length; i++) {
@@ -197,7 +197,7 @@ namespace Host {
 				b.onClick.AddListener(box.StartCharging);
 				f.giftBoxes[i] = box;
 			}
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
 		}
 
@@ -207,17 +207,17 @@ namespace Host {
 			f.twnWidthU = f.gameObject.AddComponent<TweenWidthU>();
 			f.twnWidthU.enabled = false;
 			f.twnWidthU.duration = 0.2f;
-			OnFinished(f.twnWidthU, f.OnTwnCloseComplete);
-			f.listGold = List(f.transform, "listGold", "pack", typeof(ListItemGold), c => ((ListItemGold)c).OnClick);
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			Wire.OnFinished(f.twnWidthU, f.OnTwnCloseComplete);
+			f.listGold = Wire.List(f.transform, "listGold", "pack", typeof(ListItemGold), c => ((ListItemGold)c).OnClick);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
 		}
 
 		/// <summary>The hero's stat upgrades: a row per upgrade, the row's click opens the upgrade pop-up.</summary>
 		static FormStats Stats(Transform root) {
 			FormStats f = Wire.Child<FormStats>(root, "formStats");
-			f.list = List(f.transform, "list", "row", typeof(ListItemUpgrade), c => ((ListItemUpgrade)c).OnClick);
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			f.list = Wire.List(f.transform, "list", "row", typeof(ListItemUpgrade), c => ((ListItemUpgrade)c).OnClick);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
 		}
 
@@ -227,11 +227,11 @@ namespace Host {
 			Transform emblems = Wire.Child(f.transform, "emblems").transform;
 			foreach (string id in ConfigManager.CONFIG_Equips["emblem"].Keys) {
 				string emblemId = id;
-				ButtonOn(Wire.Child(emblems, emblemId), () => f.OnItemClicked(emblemId));
+				Wire.ButtonOn(Wire.Child(emblems, emblemId), () => f.OnItemClicked(emblemId));
 			}
 			f.btnBuy = Wire.Child<Button>(f.transform, "btnBuy");
 			f.btnBuy.onClick.AddListener(f.OnClickBuy);
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 			return f;
 		}
 
@@ -250,7 +250,7 @@ namespace Host {
 				for (int p = 0; p < ConfigManager.CONFIG_GALAXY[sys]["planets"].Count; p++) {
 					string planet = ConfigManager.CONFIG_GALAXY[sys]["planets"].GetKeyByIndex(p);
 					int si = s, pi = p;
-					ButtonOn(Wire.Child(system, planet), () => f.OpenPlanet(si, pi));
+					Wire.ButtonOn(Wire.Child(system, planet), () => f.OpenPlanet(si, pi));
 					Planet(f, s, p, planet);
 				}
 			}
@@ -260,7 +260,7 @@ namespace Host {
 			f.imgHeroEmblems = new Image[slots];
 			for (int i = 0; i < slots; i++) {
 				int slot = i;
-				Transform t = ButtonOn(Wire.Child(f.transform, "heroSlot" + i), () => f.OnClickHeroSlot(slot)).transform;
+				Transform t = Wire.ButtonOn(Wire.Child(f.transform, "heroSlot" + i), () => f.OnClickHeroSlot(slot)).transform;
 				f.txtHeroSlots[i] = Wire.Child<Text>(t, "txtName");
 				f.progHeroSlots[i] = Wire.Child<ProgressBar>(t, "prog");
 				f.imgHeroEmblems[i] = Wire.Child<Image>(t, "emblem");
@@ -271,9 +271,9 @@ namespace Host {
 				Wire.Child(arrow.transform, "img", typeof(Image), typeof(Animator));
 				return arrow;
 			});
-			ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
+			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 
-			PopUpPreFight pre = f.popUpPreFight = PopUp<PopUpPreFight>(f.transform, "popUpPreFight");
+			PopUpPreFight pre = f.popUpPreFight = Wire.PopUp<PopUpPreFight>(f.transform, "popUpPreFight");
 			pre.listItems = Wire.Child<ListBase>(pre.transform, "listItems");
 			pre.listItems.itemPrefab = Engine.BuildAsset(() => {
 				ListItemConsumable row = new GameObject("consumable").AddComponent<ListItemConsumable>();
@@ -294,22 +294,22 @@ namespace Host {
 			pre.colorBtnWounded = Color.yellow;
 			pre.colorBtnDead = Color.grey;
 
-			PopUpTeam team = f.popUpTeam = PopUp<PopUpTeam>(f.transform, "popUpTeam");
+			PopUpTeam team = f.popUpTeam = Wire.PopUp<PopUpTeam>(f.transform, "popUpTeam");
 			team.tabs = new[] { Wire.Child(team.transform, "tabEmblems"), Wire.Child(team.transform, "tabStats") };
-			ButtonOn(Wire.Child(team.transform, "btnEmblems"), () => team.OnClickTeamEquip(0));
-			ButtonOn(Wire.Child(team.transform, "btnStats"), () => team.OnClickTeamEquip(1));
+			Wire.ButtonOn(Wire.Child(team.transform, "btnEmblems"), () => team.OnClickTeamEquip(0));
+			Wire.ButtonOn(Wire.Child(team.transform, "btnStats"), () => team.OnClickTeamEquip(1));
 			int equipSlots = ConfigManager.DATA_GAMESAVE["equipped"]["equipSlots"].Count;
 			team.imgSlots = new Image[equipSlots];
 			team.itemSelectBGs = new GameObject[equipSlots];
 			for (int i = 0; i < equipSlots; i++) {
 				int slot = i;
 				team.imgSlots[i] = Wire.Child<Image>(team.tabs[0].transform, "slot" + i);
-				ButtonOn(team.imgSlots[i].gameObject, () => team.OnClickSlot(slot));
+				Wire.ButtonOn(team.imgSlots[i].gameObject, () => team.OnClickSlot(slot));
 				team.itemSelectBGs[i] = Wire.Child(team.imgSlots[i].transform, "selectBG");
 			}
-			team.listUpgrades = List(team.tabs[1].transform, "listUpgrades", "row", typeof(ListItemUpgrade), c => ((ListItemUpgrade)c).OnClick);
+			team.listUpgrades = Wire.List(team.tabs[1].transform, "listUpgrades", "row", typeof(ListItemUpgrade), c => ((ListItemUpgrade)c).OnClick);
 			team.tabs[0].SetActive(false);
-			team.popUpReplaceItem = PopUp<PopUpReplaceItem>(f.transform, "popUpReplaceItem");
+			team.popUpReplaceItem = Wire.PopUp<PopUpReplaceItem>(f.transform, "popUpReplaceItem");
 			return f;
 		}
 
@@ -349,7 +349,7 @@ namespace Host {
 			n.imgAvatar.sprite = Resources.Load<Sprite>("Prefabs/GUI/Avatar/Square/" + n.heroId);
 			n.RefreshPowerRating();
 			Wire.Fill(n);
-			ButtonOn(n.gameObject, () => f.OnClickNode(n));
+			Wire.ButtonOn(n.gameObject, () => f.OnClickNode(n));
 			return n;
 		}
 
@@ -376,21 +376,6 @@ namespace Host {
 			});
 		}
 
-		/// <summary>A pop-up whose fade (PopUpBase's own tween) drives its own canvas group.</summary>
-		static P PopUp<P>(Transform parent, string name) where P : PopUpBase {
-			P p = Wire.Child<P>(parent, name);
-			p._twnAlpha_cg = p.GetComponent<TweenAlpha>();
-			p._cnvGrp = p.GetComponent<CanvasGroup>();
-			return p;
-		}
-
-		/// <summary>A message box: Yes and No, or the single button, which closes it.</summary>
-		static P Message<P>(Transform parent, string name) where P : PopUpMisc {
-			P p = PopUp<P>(parent, name);
-			ButtonOn(p.singleButtonObj = Wire.Child(p.transform, "singleButtonObj"), p.Close);
-			return p;
-		}
-
 		/// <summary>A 0.2 s fade in, off until played.</summary>
 		static TweenAlpha Fade(GameObject g) {
 			TweenAlpha t = g.AddComponent<TweenAlpha>();
@@ -401,28 +386,5 @@ namespace Host {
 			return t;
 		}
 
-		/// <summary>
-		/// A list whose items are copies of a blank prefab holding the item script; with a click, the
-		/// prefab's root is a button calling it on the item (each copy calls its own).
-		/// </summary>
-		static ListBase List(Transform parent, string name, string itemName, Type itemScript, Func<Component, UnityAction> click) {
-			ListBase list = Wire.Child<ListBase>(parent, name);
-			list.itemPrefab = Engine.BuildAsset(() => {
-				GameObject item = new GameObject(itemName, itemScript);
-				Component script = item.GetComponent(itemScript);
-				Wire.Fill(script);
-				if (click != null) ButtonOn(item, click(script));
-				return item;
-			});
-			return list;
-		}
-
-		static Button ButtonOn(GameObject g, UnityAction call) {
-			Button b = g.GetComponent<Button>() ?? g.AddComponent<Button>();
-			b.onClick.AddListener(call);
-			return b;
-		}
-
-		static void OnFinished(UITweener t, EventDelegate.Callback call) { t.onFinished.Add(new EventDelegate(call)); }
 	}
 }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Host {
 	/// <summary>
@@ -35,6 +37,51 @@ namespace Host {
 
 		public static T Child<T>(Transform parent, string name) where T : Component {
 			return Child(parent, name, typeof(T)).GetComponent<T>();
+		}
+
+		public static Button ButtonOn(GameObject g, UnityAction call) {
+			Button b = g.GetComponent<Button>() ?? g.AddComponent<Button>();
+			b.onClick.AddListener(call);
+			return b;
+		}
+
+		public static Toggle ToggleOn(GameObject g, UnityAction<bool> call) {
+			Toggle t = g.GetComponent<Toggle>() ?? g.AddComponent<Toggle>();
+			t.onValueChanged.AddListener(call);
+			return t;
+		}
+
+		public static void OnFinished(UITweener t, EventDelegate.Callback call) { t.onFinished.Add(new EventDelegate(call)); }
+
+		/// <summary>A pop-up whose fade (PopUpBase's own tween) drives its own canvas group.</summary>
+		public static P PopUp<P>(Transform parent, string name) where P : PopUpBase {
+			P p = Child<P>(parent, name);
+			p._twnAlpha_cg = p.GetComponent<TweenAlpha>();
+			p._cnvGrp = p.GetComponent<CanvasGroup>();
+			return p;
+		}
+
+		/// <summary>A message box: Yes and No, or the single button, which closes it.</summary>
+		public static P Message<P>(Transform parent, string name) where P : PopUpMisc {
+			P p = PopUp<P>(parent, name);
+			ButtonOn(p.singleButtonObj = Child(p.transform, "singleButtonObj"), p.Close);
+			return p;
+		}
+
+		/// <summary>
+		/// A list whose items are copies of a blank prefab holding the item script; with a click, the
+		/// prefab's root is a button calling it on the item (each copy calls its own).
+		/// </summary>
+		public static ListBase List(Transform parent, string name, string itemName, Type itemScript, Func<Component, UnityAction> click = null) {
+			ListBase list = Child<ListBase>(parent, name);
+			list.itemPrefab = Engine.BuildAsset(() => {
+				GameObject item = new GameObject(itemName, itemScript);
+				Component script = item.GetComponent(itemScript);
+				Fill(script);
+				if (click != null) ButtonOn(item, click(script));
+				return item;
+			});
+			return list;
 		}
 
 		/// <summary>Fills the empty public references of a script (and of the placeholders made for it).</summary>

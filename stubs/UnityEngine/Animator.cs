@@ -122,7 +122,6 @@ namespace UnityEngine {
 		[NonSerialized] HashSet<string> triggers = new HashSet<string>();
 		[NonSerialized] Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		static readonly AnimationClip noClip = new AnimationClip { name = "" };
-		static Dictionary<(Type, string), MethodInfo> receivers = new Dictionary<(Type, string), MethodInfo>();
 
 		public RuntimeAnimatorController runtimeAnimatorController {
 			get { return controller; }
@@ -259,24 +258,12 @@ namespace UnityEngine {
 		void SendEvent(AnimationEvent e) {
 			bool received = false;
 			foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) {
-				MethodInfo m = Receiver(mb.GetType(), e.functionName);
+				MethodInfo m = Engine.FindMethod(mb.GetType(), e.functionName);
 				if (m == null) continue;
 				received = true;
 				Engine.Send(mb, e.functionName, Argument(m, e));
 			}
 			if (!received) Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' on animation '" + state.name + "' has no receiver! Are you missing a component?");
-		}
-
-		static MethodInfo Receiver(Type type, string function) {
-			MethodInfo m;
-			if (receivers.TryGetValue((type, function), out m)) return m;
-			for (Type x = type; x != null && x != typeof(MonoBehaviour); x = x.BaseType) {
-				m = x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(mi => mi.Name == function && mi.GetParameters().Length <= 1).OrderBy(mi => mi.GetParameters().Length).FirstOrDefault();
-				if (m != null) break;
-			}
-			receivers[(type, function)] = m;
-			return m;
 		}
 
 		static object Argument(MethodInfo m, AnimationEvent e) {

@@ -118,7 +118,8 @@ namespace UnityEngine {
 			else if (b.awoken) Send(b, "OnDisable");
 		}
 
-		static MethodInfo FindMethod(Type t, string name) {
+		/// <summary>The method a message of that name reaches (the most derived, any visibility, at most one parameter).</summary>
+		internal static MethodInfo FindMethod(Type t, string name) {
 			MethodInfo m;
 			if (methodCache.TryGetValue((t, name), out m)) return m;
 			for (Type x = t; x != null && x != typeof(MonoBehaviour); x = x.BaseType) {
