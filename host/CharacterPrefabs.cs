@@ -58,16 +58,18 @@ namespace Host {
 		}
 
 		public static void Register() {
-			using (JsonDocument heroes = Config("Characters")) {
+			using (JsonDocument heroes = Config("Characters"))
+			using (JsonDocument skills = Config("Skills")) {
+				JsonElement small = skills.RootElement.GetProperty("small");
 				foreach (JsonProperty hero in heroes.RootElement.EnumerateObject()) {
 					string id = hero.Name;
 					bool transMelee = hero.Value.TryGetProperty("isTransMelee", out JsonElement tm) && tm.ValueKind == JsonValueKind.True;
-					Resources.RegisterPrefab("Prefabs/Characters/" + id, () => BuildHero(id, transMelee));
+					// a slot whose skill has a transformed form (" T") switches to it after the transformation
+					bool[] transSlots = hero.Value.GetProperty("small").EnumerateArray().Select(s => small.TryGetProperty(s.GetString() + " T", out _)).ToArray();
+					Resources.RegisterPrefab("Prefabs/Characters/" + id, () => BuildHero(id, transMelee, transSlots));
 				}
-			}
-			// the small skills that are charged (CreateMediumCharge: throw, kame, disc, bomb)
-			using (JsonDocument skills = Config("Skills")) {
-				foreach (JsonProperty skill in skills.RootElement.GetProperty("small").EnumerateObject()) {
+				// the small skills that are charged (CreateMediumCharge: throw, kame, disc, bomb)
+				foreach (JsonProperty skill in small.EnumerateObject()) {
 					string type = skill.Value.GetProperty("type").GetString();
 					if (type != "throw" && type != "kame" && type != "disc" && type != "bomb") continue;
 					string id = skill.Name;
@@ -82,7 +84,7 @@ namespace Host {
 
 		// ---- the fighter ----
 
-		static GameObject BuildHero(string id, bool transMelee) {
+		static GameObject BuildHero(string id, bool transMelee, bool[] transSlots) {
 			Type script = typeof(BaseCharacter).Assembly.GetType(id);
 			if (script == null || !typeof(BaseCharacter).IsAssignableFrom(script)) script = typeof(BaseCharacter);
 
@@ -96,6 +98,7 @@ namespace Host {
 			BaseCharacter bc = (BaseCharacter)root.AddComponent(script);
 			bc.hitBox = hitBox;
 			bc.mainColor = Color.white;
+			bc.transSkillSlots = transSlots;
 			bc.hitBoxStand = Shape(t, "hitBoxStand", hitBox.size, hitBox.offset);
 			bc.hitBoxKnockdown = Shape(t, "hitBoxKnockdown", new Vector2(1.8f, 0.6f), new Vector2(0, 0.3f));
 

@@ -138,8 +138,10 @@ namespace Host {
 			AttackBox ab = abGo.GetComponent<AttackBox>();
 			ab.box = abGo.GetComponent<BoxCollider2D>();
 			ab.box.isTrigger = true;
-			// Not a melee strike (no box doubling, no miss, it clashes with projectiles), and the ground doesn't break it.
+			// Not a melee strike (no box doubling, no miss, it clashes with projectiles), and the ground doesn't break it;
+			// it knocks down what it hits.
 			ab.isMelee = false;
+			ab.hitType = AttackBox.HitType.Knockdown;
 			ab.affectFloors = false;
 			ab.prefabHit = Particle(id + " Hit", 1);
 			return g;

@@ -39,6 +39,9 @@ namespace Host {
 		public void Apply() {
 			GameManager.gameType = mode;
 			GameManager.isMultiplayer = mode == GameType.Multiplayer;
+			// a multiplayer match takes the menu's hero and the opponent the server finds
+			if (hero != null) ConfigManager.charId = hero;
+			if (enemy != null) MultiplayerController.Instance.enemyHeroId = enemy;
 			GameManager.char0Id = hero ?? ConfigManager.DATA_GAMESAVE["teamHeroes"][0].ToString();
 			int stage = ConfigManager.DATA_GAMESAVE["story"]["stage"].ToInt();
 			if (mode == GameType.Story) {

@@ -114,11 +114,28 @@ namespace Host {
 			igm.twnAlpha_pauseMenu = gm.pauseMenu.GetComponent<TweenAlpha>();
 			PauseMenu pm = igm.formSettings.gameObject.AddComponent<PauseMenu>();
 			igm.twnAlpha_pauseMenu.enabled = false;
+			igm.cg_pauseMenu.alpha = 0; // hidden until the fight is paused
+			igm.cg_pauseMenu.interactable = igm.cg_pauseMenu.blocksRaycasts = false;
 			Wire.Fill(new GameObject("AudioManager").AddComponent<AudioManager>());
 
 			foreach (Component c in new Component[] { gm, igm, pm, igm.formSettings, camGo.GetComponent<CameraFollow>(), gm.scoreBoard,
 				gm.charHudLeft, gm.charHudRight, gm.charCtrl, gm.aiCtrl, gm.aiCtrl2, gm.tutMan })
 				Wire.Fill(c);
+
+			// The pause menu holds resume and skip; the scoreboard's emblem level sits on its own badge; the
+			// pads are in the analog controls; the blocker covers the fight's menus (drawn last), off until quitting.
+			igm.btnResume.transform.SetParent(gm.pauseMenu.transform, false);
+			igm.btnSkipTut.transform.SetParent(gm.pauseMenu.transform, false);
+			gm.scoreBoard.txtEmblemLevel.transform.SetParent(Wire.Child(gm.scoreBoard.cg_emblem.transform, "emblemLevel").transform, false);
+			gm.charCtrl.actrlLeft.transform.SetParent(gm.charCtrl.analogContainer.transform, false);
+			gm.charCtrl.actrlRight.transform.SetParent(gm.charCtrl.analogContainer.transform, false);
+			RectTransform blocker = (RectTransform)igm.blocker.transform;
+			blocker.gameObject.AddComponent<Image>();
+			blocker.anchorMin = Vector2.zero;
+			blocker.anchorMax = Vector2.one;
+			blocker.SetSiblingIndex(igm.transform.childCount);
+			blocker.gameObject.SetActive(false);
+			gm.aiDebugger.gameObject.SetActive(false);
 
 			// The pads' buttons: 0 at the centre, 1 right, 2 down, 3 left, 4 up (screen pixels).
 			Vector2[] offsets = { Vector2.zero, Vector2.right, Vector2.down, Vector2.left, Vector2.up };
@@ -162,6 +179,7 @@ namespace Host {
 			ToggleGroup slots = gm.cg_skillSlots.gameObject.AddComponent<ToggleGroup>();
 			foreach (Toggle t in gm.skillSlots) { t.transform.SetParent(gm.cg_skillSlots.transform, false); t.group = slots; }
 			Wire.ToggleOn(gm.btnAuto, gm.OnAutoClicked);
+			gm.btnAuto2.AddComponent<Toggle>().isOn = gm.isAuto2;
 			Wire.ToggleOn(gm.btnAuto2, gm.OnAuto2Clicked);
 			Wire.ButtonOn(Wire.Child(root, "btnPause"), gm.OnPauseClicked);
 			// Resume hides the pause menu and holds the fight for the resume countdown, which ends the pause.
@@ -183,8 +201,10 @@ namespace Host {
 			Wire.ToggleOn(pm.tLockfps.gameObject, gm.OnChange_SettingLockfps);
 			Wire.ToggleOn(pm.tGrass.gameObject, gm.OnChange_SettingGrass);
 			Wire.ToggleOn(pm.tLeaf.gameObject, gm.OnChange_SettingLeaf);
-			Wire.ToggleOn(Wire.Child(pm.transform, "tBackground"), gm.OnChange_SettingBackground);
-			Wire.ToggleOn(Wire.Child(pm.transform, "tForeground"), gm.OnChange_SettingForeground);
+			Toggle background = Wire.Child<Toggle>(pm.transform, "tBackground"), foreground = Wire.Child<Toggle>(pm.transform, "tForeground");
+			background.isOn = foreground.isOn = true; // the map's background and foreground start shown
+			background.onValueChanged.AddListener(gm.OnChange_SettingBackground);
+			foreground.onValueChanged.AddListener(gm.OnChange_SettingForeground);
 
 			// the tutorial's control selector
 			GameObject selector = gm.tutMan.twnControlSelector.gameObject;

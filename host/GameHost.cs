@@ -69,8 +69,14 @@ namespace Host {
 
 		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 
+		/// <summary>Frames of simulated time; none once the game has asked to quit (Application.Quit).</summary>
 		public void Frames(int n) {
-			for (int i = 0; i < n; i++) Engine.Step(FrameTime);
+			for (int i = 0; i < n && !Application.quitRequested; i++) Engine.Step(FrameTime);
+		}
+
+		/// <summary>The end of a run: the player quits as Unity's does (see Engine.Quit).</summary>
+		public void Quit() {
+			Engine.Quit();
 		}
 
 		public void Seconds(float s) {
@@ -85,6 +91,7 @@ namespace Host {
 		public void Execute(string line) {
 			string[] w = line.Trim().Split(new[] { ' ' }, 2);
 			if (w[0] == "" || w[0].StartsWith("#")) return;
+			Engine.RunStarts(); // input reaches the scene's scripts after their Start
 			string arg = w.Length > 1 ? w[1].Trim() : "";
 			switch (w[0]) {
 			case "wait":

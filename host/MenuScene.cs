@@ -353,9 +353,10 @@ namespace Host {
 			return n;
 		}
 
-		/// <summary>The pre-fight hero buttons: a click chooses the hero, the top button uses the item it shows.</summary>
+		/// <summary>The pre-fight hero buttons: a click chooses the hero, the top button (in its fading group) uses the item it shows.</summary>
 		static void GalaxyWiring(FormGalaxy f) {
 			foreach (PreFightHeroButton hb in f.popUpPreFight.heroButtons) {
+				hb.btnTop.transform.SetParent(hb.cgTop.transform, false);
 				hb.GetComponent<Button>().onClick.AddListener(hb.OnClick);
 				hb.btnTop.onClick.AddListener(hb.OnClickTop);
 			}

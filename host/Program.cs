@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using UnityEngine;
 
 namespace Host {
 	/// <summary>
@@ -38,9 +39,10 @@ namespace Host {
 			}
 			if (Console.IsInputRedirected) {
 				string line;
-				while ((line = Console.ReadLine()) != null) host.Execute(line);
+				while (!Application.quitRequested && (line = Console.ReadLine()) != null) host.Execute(line);
 			}
 			host.Seconds(seconds);
+			host.Quit();
 			host.PrintSave();
 			return 0;
 		}

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Root script of a map prefab (Prefabs/Environment/Maps/&lt;map id&gt;). It registers itself in
 /// Awake, inside the Instantiate that loads the map, since GameManager.LoadMap places the walls on
-/// the next line. GameManager's settings turn its containers on and off.
+/// the next line. It loads with the settings applied; GameManager's settings then turn its
+/// containers on and off.
 /// </summary>
 public class EnvironmentManager : MonoBehaviour {
 	public static EnvironmentManager instance;
@@ -20,5 +21,8 @@ public class EnvironmentManager : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
+		grassContainer.gameObject.SetActive(ConfigManager.SETTING_Grass);
+		effectLeaf.gameObject.SetActive(ConfigManager.SETTING_Leaf);
+		foreach (GameObject go in staticLightShafts) go.SetActive(!ConfigManager.SETTING_Lightshaft);
 	}
 }

@@ -118,6 +118,9 @@ public class CombatTests : FightTestBase {
 		Assert.InRange(player.mana, mana - player.sonicBlastData.mana, mana - player.sonicBlastData.mana + 1);
 		Assert.False(player.isOnTrans);
 		Assert.True(player.CheckSkillCoolingDown(player.sonicId));
+		// the blast knocks the enemy in reach down
+		RunUntil(() => enemy.isKnockdown, 1);
+		Assert.Equal(1, player.totalShieldKnockdowns);
 		// on cooldown, a second double tap does nothing even with a full bar
 		player.ultiCharge = 1;
 		mana = player.mana;
@@ -129,6 +132,7 @@ public class CombatTests : FightTestBase {
 		Play("wait " + player.sonicBlastData.cooldown);
 		Play("doubletap self");
 		Assert.True(player.isOnTrans);
+		Assert.EndsWith(" T", player.skillDataSmall.id); // the transformed form's skill
 		Assert.Equal(0, player.ultiCharge);
 		Assert.True(player.currentTransDur > player.sonicBlastData.transformDur - 0.5f);
 		Assert.Empty(Engine.exceptions);

@@ -34,10 +34,14 @@ public class ConfigTests : TestBase {
 			Assert.Equal(21, ConfigManager.currentHeroIds.Length);
 			Assert.Equal(50, ConfigManager.maxEnergy);
 			ConfigManager.AddGold(5);
+			ConfigManager.AddVersusCooldown("Goku");
+			first.Quit(); // the quit saves the time played and the versus cooldowns
 
 			var second = new GameHost(file);
 			second.Start(false);
 			Assert.Equal(505, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
+			Assert.Equal(2 * GameHost.FrameTime, ConfigManager.DATA_GAMESAVE["timePlayed"].ToFloat(), 3);
+			Assert.True(ConfigManager.DATA_GAMESAVE["versusCooldown"].ContainsKey("Goku"));
 			Assert.Empty(Engine.exceptions);
 		} finally {
 			File.Delete(file);

@@ -42,7 +42,7 @@ public class FightUiTests : FightTestBase {
 		Play("wait 1");
 		Assert.Equal(clock, gm.remainingGameTime);
 
-		Play("click " + Igm + "btnResume", "wait 0.5");
+		Play("click " + Igm + "pauseMenu/btnResume", "wait 0.5");
 		Assert.False(igm.cg_pauseMenu.interactable);
 		Assert.True(gm.canvasHUD.gameObject.activeSelf);
 		Assert.True(gm.isPaused);

@@ -112,7 +112,7 @@ public class GalaxyTests : FightTestBase {
 
 		// revive (its orb also heals 30%), once per mission
 		Assert.Equal("REVIVE", pre.heroButtons[1].txtTop.text);
-		Play("click " + Pre + "heroButtons1/btnTop");
+		Play("click " + Pre + "heroButtons1/cgTop/btnTop");
 		Assert.Equal(0.301f, Saved()["teamHealth"][1].ToFloat(), 3);
 		Assert.Equal(1, Saved()["consumable"]["revive"]["revive_1"].ToInt());
 		Assert.True(Find<Button>("GUIManager/btnStart").interactable);

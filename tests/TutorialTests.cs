@@ -73,7 +73,7 @@ public class TutorialTests : FightTestBase {
 	[Fact]
 	public void SkippingFromThePauseMenuEndsTheTutorialForGood() {
 		StartTutorialFight();
-		Play("click GameManager/IngameGUIManager/btnStart", "click GameManager/IngameGUIManager/btnSkipTut",
+		Play("click GameManager/IngameGUIManager/btnStart", "click GameManager/IngameGUIManager/pauseMenu/btnSkipTut",
 			"click GameManager/IngameGUIManager/popUpMisc/btnYes");
 		Assert.Null(tut.currentTutId);
 		Assert.False(gm.dialogBox.gameObject.activeSelf);

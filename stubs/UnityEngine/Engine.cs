@@ -44,6 +44,7 @@ namespace UnityEngine {
 			pendingAwake = null; buildingAsset = false; fixedAccum = 0; exceptions.Clear();
 			afterLateUpdate = null; endOfFrame = null;
 			Time.Reset(); Input.Reset();
+			Application.quitRequested = false;
 			SceneManagement.SceneManager.Reset();
 			Resources.Reset();
 		}
@@ -156,8 +157,7 @@ namespace UnityEngine {
 		/// <summary>One frame of dt seconds (unscaled): Start, FixedUpdate, Update, coroutines, LateUpdate, triggers, destroys, loads.</summary>
 		public static void Step(float dt) {
 			Time.BeginFrame(dt);
-			foreach (var b in behaviours.ToArray())
-				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+			RunStarts();
 			fixedAccum += Time.deltaTime;
 			float frameDelta = Time.deltaTime;
 			while (fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0) {
@@ -172,6 +172,22 @@ namespace UnityEngine {
 			afterLateUpdate?.Invoke();
 			EndFrame();
 			Input.EndFrame();
+		}
+
+		/// <summary>Start to the scripts that have not had it, as Unity does before their first Update or input event.</summary>
+		public static void RunStarts() {
+			foreach (var b in behaviours.ToArray())
+				if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+		}
+
+		/// <summary>
+		/// The player's quit: OnApplicationQuit to the live scripts, then every object goes (OnDisable,
+		/// OnDestroy), and PlayerPrefs are written.
+		/// </summary>
+		public static void Quit() {
+			foreach (var b in behaviours.ToArray()) if (b.isActiveAndEnabled) Send(b, "OnApplicationQuit");
+			foreach (var g in objects.Where(o => !o.isAsset && o.transform.parent == null).ToArray()) DestroyNow(g);
+			PlayerPrefs.Save();
 		}
 
 		static void Broadcast(string name) {

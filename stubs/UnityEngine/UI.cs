@@ -1,5 +1,5 @@
-// Stand-in for Unity's uGUI (UnityEngine.UI), UnityEvents and the event-system interfaces: widgets keep
-// their values, buttons and toggles hold listeners as the inspector wiring would, and the host clicks them.
+// Stand-in for Unity's uGUI (UnityEngine.UI) and UnityEvents: widgets keep their values, buttons and toggles
+// hold listeners as the inspector wiring would, and the host clicks them where uGUI's raycast reaches them.
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +34,8 @@ namespace UnityEngine.Events {
 		public void RemoveListener(UnityAction a) { calls.Remove(a); }
 		protected override void ClearAll() { calls.Clear(); }
 		public int listenerCount { get { return calls.Count; } }
-		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+		/// <summary>Each listener in turn; one that throws is logged, as Unity does, and the rest still run.</summary>
+		public void Invoke() { foreach (var c in calls.ToArray()) try { c(); } catch (Exception ex) { Engine.LogException(ex); } }
 	}
 	public class UnityEvent<T0> : UnityEventBase {
 		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
@@ -44,7 +45,7 @@ namespace UnityEngine.Events {
 		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
 		protected override void ClearAll() { calls.Clear(); }
 		public int listenerCount { get { return calls.Count; } }
-		public void Invoke(T0 v) { foreach (var c in calls.ToArray()) c(v); }
+		public void Invoke(T0 v) { foreach (var c in calls.ToArray()) try { c(v); } catch (Exception ex) { Engine.LogException(ex); } }
 	}
 }
 
@@ -69,10 +70,23 @@ namespace UnityEngine.UI {
 	public class Graphic : UIBehaviour {
 		public Color color = Color.white;
 		public Material material;
+		public bool raycastTarget = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
 		public virtual void SetNativeSize() { }
+
+		/// <summary>
+		/// Whether this graphic takes the raycast meant for t: a raycast target stretched over its parent
+		/// (a full-cover panel, such as a blocker), drawn after the branch that holds t.
+		/// </summary>
+		internal bool Covers(Transform t) {
+			RectTransform r = rectTransform;
+			if (!raycastTarget || !isActiveAndEnabled || r.parent == null || r.anchorMin != Vector2.zero || r.anchorMax != Vector2.one || !Selectable.GroupsLetThrough(r)) return false;
+			Transform branch = t;
+			while (branch != null && branch.parent != r.parent) branch = branch.parent;
+			return branch != null && branch != r && r.GetSiblingIndex() > branch.GetSiblingIndex();
+		}
 	}
 	public class MaskableGraphic : Graphic { }
 
@@ -109,6 +123,18 @@ namespace UnityEngine.UI {
 			return true;
 		}
 		public virtual void Select() { }
+
+		internal static bool GroupsLetThrough(Transform t) {
+			foreach (var g in t.GetComponentsInParent<CanvasGroup>()) if (!g.blocksRaycasts) return false;
+			return true;
+		}
+
+		/// <summary>What uGUI's raycast finds at the widget: it, unless a canvas group above stops raycasts or a panel covers it.</summary>
+		protected bool Reached() {
+			if (!GroupsLetThrough(transform)) return false;
+			foreach (Graphic g in FindObjectsOfType<Graphic>()) if (g.Covers(transform)) return false;
+			return true;
+		}
 	}
 
 	public class Button : Selectable {
@@ -116,7 +142,7 @@ namespace UnityEngine.UI {
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 		/// <summary>What a player's click does: nothing when the button can't be used.</summary>
 		public bool Click() {
-			if (!isActiveAndEnabled || !IsInteractable()) return false;
+			if (!isActiveAndEnabled || !IsInteractable() || !Reached()) return false;
 			onClick.Invoke();
 			return true;
 		}
@@ -142,7 +168,7 @@ namespace UnityEngine.UI {
 			}
 		}
 		public bool Click() {
-			if (!isActiveAndEnabled || !IsInteractable()) return false;
+			if (!isActiveAndEnabled || !IsInteractable() || !Reached()) return false;
 			if (isOn && group != null && !group.allowSwitchOff) return true;
 			isOn = !isOn;
 			return true;
