@@ -1020,11 +1020,10 @@ public class ConfigManager : MonoBehaviour
         }
 
         // Migrations and fixes run before InitGalaxyData and RefreshMaxEnergy, which read the
-        // galaxy and boss data these steps repair.
+        // galaxy and boss data these steps repair; FixEnergy clamps to the cap, so it runs after.
         ConvertToV20();
         FixGreenArrow();
         FixTutorialDone();
-        FixEnergy();
         FixEmblem();
         ValidateEquippedEmblems();
         InitGalaxyData();
@@ -1058,6 +1057,7 @@ public class ConfigManager : MonoBehaviour
         maxIncrPerPlanet = CONFIG_Game["energy"]["maxIncrPerPlanet"].ToFloat();
         // Needs the galaxy save data initialised above, because boss kills raise the cap.
         RefreshMaxEnergy();
+        FixEnergy();
         minsPerEnergy = CONFIG_Game["energy"]["minsPerEnergy"].ToFloat();
         energyPerDiamond = CONFIG_Game["energy"]["energyPerDiamond"].ToFloat();
         winCostEnergy = CONFIG_Game["energy"]["winCostEnergy"].ToFloat();

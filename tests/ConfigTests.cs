@@ -97,17 +97,17 @@ public class ConfigTests : TestBase {
 	[Fact]
 	public void EnergyRegeneratesGainsOfflineRefillsDailyAndItsCapGrowsWithBossKills() {
 		PlayerPrefs.SetString("EnergyClaimed", DateTime.Today.ToString());
-		PlayerPrefs.SetFloat("energy", 10);
+		PlayerPrefs.SetFloat("energy", 55);
 		PlayerPrefs.SetString("energyLastSaved", DateTime.Now.AddMinutes(-30).ToBinary().ToString());
 		JsonData save = DefaultSave();
 		save["galaxy"][0]["planets"][0]["bossKills"] = 1;
 		save["galaxy"][1]["planets"][2]["bossKills"] = 2;
 		StartWith(save);
 		Assert.Equal(70, ConfigManager.maxEnergy);
-		Assert.InRange(ConfigManager.currentEnergy, 19.9f, 20.1f);
+		Assert.InRange(ConfigManager.currentEnergy, 64.9f, 65.1f);
 
 		host.Seconds(180);
-		Assert.InRange(ConfigManager.currentEnergy, 20.9f, 21.1f);
+		Assert.InRange(ConfigManager.currentEnergy, 65.9f, 66.1f);
 
 		ConfigManager.currentEnergy = 10;
 		PlayerPrefs.SetString("EnergyClaimed", DateTime.Today.AddDays(-1).ToString());
