@@ -150,14 +150,14 @@ public class ConfigTests : TestBase {
 	[Fact]
 	public void EmblemsKeepTheHigherLevelAndTurnDuplicatesIntoGold() {
 		host.Start(false);
-		Assert.Equal(0, ConfigManager.AddEmblem("Blaze", 2));
-		Assert.Equal(2, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["Blaze"].ToInt());
-		Assert.Equal(50, ConfigManager.AddEmblem("Blaze", 1));
+		Assert.Equal(0, ConfigManager.AddEmblem("0", 2));
+		Assert.Equal(2, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["0"].ToInt());
+		Assert.Equal(50, ConfigManager.AddEmblem("0", 1));
 		Assert.Equal(550, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
 
-		ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["Blaze"] = ConfigManager.maxEmblemQuantity;
-		Assert.Equal(22 * 50, ConfigManager.AddEmblem("Blaze", 22));
-		Assert.Equal(21, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["Blaze"].ToInt());
+		ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["0"] = ConfigManager.maxEmblemQuantity;
+		Assert.Equal(22 * 50, ConfigManager.AddEmblem("0", 22));
+		Assert.Equal(21, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["0"].ToInt());
 	}
 
 	[Fact]

@@ -140,10 +140,10 @@ public class GalaxyTests : FightTestBase {
 	[Fact]
 	public void AWonEmblemWithNoFreeSlotReplacesTheChosenSlotsOnAcceptOrIsDroppedOnCancel() {
 		OpenGalaxy(s => {
-			s["equipped"]["equipSlots"] = JsonMapper.ToObject("[\"Blaze\",\"Venom\",\"Frost\"]");
-			foreach (string e in new[] { "Blaze", "Venom", "Frost" }) s["equipped"]["emblems"][e] = 1;
-			s["equipped"]["emblems"]["Volt"] = 3;
-			s["bosses"]["Goku"]["emblem"] = "Venom";
+			s["equipped"]["equipSlots"] = JsonMapper.ToObject("[\"0\",\"2\",\"3\"]");
+			foreach (string e in new[] { "0", "2", "3" }) s["equipped"]["emblems"][e] = 1;
+			s["equipped"]["emblems"]["5"] = 3;
+			s["bosses"]["Goku"]["emblem"] = "2";
 		});
 		Play("click " + Galaxy + "heroSlot0", "click " + Team + "btnEmblems");
 		Assert.All(galaxy.popUpTeam.itemSelectBGs, bg => Assert.True(bg.activeSelf));
@@ -153,17 +153,17 @@ public class GalaxyTests : FightTestBase {
 		Assert.Contains("LEVEL 03", replace.txtTooltip.text);
 		Play("click " + Galaxy + "popUpReplaceItem/btnYes");
 		JsonData saved = Saved();
-		Assert.Equal("Volt", saved["equipped"]["equipSlots"][1].ToString());
-		Assert.Equal(0, saved["equipped"]["emblems"]["Venom"].ToInt());
+		Assert.Equal("5", saved["equipped"]["equipSlots"][1].ToString());
+		Assert.Equal(0, saved["equipped"]["emblems"]["2"].ToInt());
 		Assert.Equal("", saved["bosses"]["Goku"]["emblem"].ToString());
 		Assert.All(galaxy.popUpTeam.itemSelectBGs, bg => Assert.False(bg.activeSelf));
 
-		save["equipped"]["emblems"]["Sage"] = 2;
+		save["equipped"]["emblems"]["7"] = 2;
 		Play("click " + Team + "btnNo", "wait 0.5", "click " + Galaxy + "heroSlot0", "click " + Team + "btnEmblems",
 			"click " + Team + "tabEmblems/slot0", "click " + Galaxy + "popUpReplaceItem/btnNo");
 		saved = Saved();
-		Assert.Equal(0, saved["equipped"]["emblems"]["Sage"].ToInt());
-		Assert.Equal(new[] { "Blaze", "Volt", "Frost" }, saved["equipped"]["equipSlots"].ToArrayString());
+		Assert.Equal(0, saved["equipped"]["emblems"]["7"].ToInt());
+		Assert.Equal(new[] { "0", "5", "3" }, saved["equipped"]["equipSlots"].ToArrayString());
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -231,7 +231,7 @@ public class GalaxyTests : FightTestBase {
 		Assert.True(planet["isConquered"].ToBool());
 		Assert.Equal(0, planet["currentPath"].Count);
 		Assert.Equal("", saved["currentPlanet"].ToString());
-		Assert.True(saved["equipped"]["emblems"]["Venom"].ToInt() > 0);  // the planet boss's emblem
+		Assert.True(saved["equipped"]["emblems"]["2"].ToInt() > 0);  // the planet boss's emblem
 		Assert.Equal(energy - ConfigManager.winCostEnergyGalactic, ConfigManager.currentEnergy);
 		Assert.Equal(energy - ConfigManager.winCostEnergyGalactic, ConfigManager.GetPlayerPrefsFloat("energy"));
 

@@ -271,12 +271,12 @@ public class MenuTests : TestBase {
 	[Fact]
 	public void AnEmblemIsBoughtForItsPriceOnlyWithEnoughGold() {
 		StartMenu(s => s["gold"] = 1000);
-		Play("click " + Menu + "btnEquip", "click " + Menu + "formEquip/emblems/Blaze", "click " + Menu + "formEquip/btnBuy", "wait 0.5");
+		Play("click " + Menu + "btnEquip", "click " + Menu + "formEquip/emblems/0", "click " + Menu + "formEquip/btnBuy", "wait 0.5");
 		Assert.True(gm.popUpEquip.isOpened);
 		Assert.Equal("800", gm.popUpEquip.txtGold.text);
 		Play("click " + Menu + "popUpEquip/btnYes", "wait 0.5");
 		JsonData saved = Saved();
-		Assert.Equal(1, saved["equipped"]["emblems"]["Blaze"].ToInt());
+		Assert.Equal(1, saved["equipped"]["emblems"]["0"].ToInt());
 		Assert.Equal(200, saved["gold"].ToInt());
 		Assert.False(gm.popUpEquip.isOpened);
 		Assert.Equal("1/21", gm.formEquip.txtQuantity.text);
@@ -284,7 +284,7 @@ public class MenuTests : TestBase {
 		Play("click " + Menu + "formEquip/btnBuy", "wait 0.5", "click " + Menu + "popUpEquip/btnYes", "wait 0.1");
 		Assert.True(gm.popUpEquip.isOpened);
 		Assert.True(gm.popUpEquip.twnColor_gold.enabled);
-		Assert.Equal(1, save["equipped"]["emblems"]["Blaze"].ToInt());
+		Assert.Equal(1, save["equipped"]["emblems"]["0"].ToInt());
 		Assert.Equal(200, save["gold"].ToInt());
 		Assert.Empty(Engine.exceptions);
 	}
