@@ -36,10 +36,4 @@ public abstract class FightTestBase : TestBase {
 		}
 		Assert.True(done(), "not reached in " + maxSeconds + " s");
 	}
-
-	/// <summary>Puts the enemy right in front of the player, both on the ground and idle.</summary>
-	protected void FaceToFace(float gap = 1.5f) {
-		enemy.transform.position = enemy.targetDashPos = new Vector3(player.transform.position.x + gap, GameManager.height0, 0);
-		host.Frames(2);
-	}
 }

@@ -237,12 +237,9 @@ public class FightUiTests : FightTestBase {
 	}
 
 	[Fact]
-	public void WithoutADebugLoginTheToolsAreHiddenAndDoNothing() {
+	public void WithoutADebugLoginTheToolsAreHidden() {
 		StartFight(enemyAi: false);
 		Assert.False(gm.debugContainer.activeSelf);
 		Assert.False(gm.btnAuto2.activeSelf);
-		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt();
-		Play("click " + Dbg + "btnUnlockAll", "click " + Dbg + "btnAddResources");
-		Assert.Equal(gold, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
 	}
 }

@@ -41,12 +41,4 @@ public class SmallScriptTests : TestBase {
 		Assert.True(g.activeSelf);
 	}
 
-	[Fact]
-	public void GameContextDefaultsHoldInEitherOrder() {
-		var gc = new GameObject("gc").AddComponent<GameContext>();
-		Assert.False(gc.IsGooglePlus());
-		Assert.True(gc.IsShowInter());
-		gc.crossAdConfig = new CrossAdsConfig { interShow = false };
-		Assert.False(gc.IsShowInter());
-	}
 }

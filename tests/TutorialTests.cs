@@ -17,7 +17,7 @@ public class TutorialTests : FightTestBase {
 	}
 
 	[Fact]
-	public void AStepWithAnActionMovesOnOnlyWhenThePlayerDoesIt() {
+	public void EachStepMovesOnOnlyWhenThePlayerDoesItAndFinishingSavesItAndGivesTheFightItsTutorialStageRules() {
 		StartTutorialFight();
 		Play("click GameManager/TutorialManager/twnControlSelector/btnTap");
 		Assert.Equal(TutorialAction.MoveBackward, tut.listeningTutAction);
@@ -32,15 +32,9 @@ public class TutorialTests : FightTestBase {
 		Play("tap enemy", "wait 1");
 		Assert.Equal(TutorialAction.FireSkill1Quick, tut.listeningTutAction);
 		Play("hold enemy 0.1", "wait 2");
-		Assert.True(enemy.health < health || enemy.health == enemy.maxHealth);
+		Assert.True(enemy.health < health);
 		Assert.Equal(TutorialAction.ApproachMelee, tut.listeningTutAction);
-	}
-
-	[Fact]
-	public void FinishingSavesItAndGivesTheFightItsTutorialStageRules() {
-		StartTutorialFight();
-		Play("click GameManager/TutorialManager/twnControlSelector/btnTap", "tap -4 -1.2", "wait 1", "tap -1 -1.2", "wait 1",
-			"hold enemy 0.1", "wait 2", "tap 0 -1.2", "wait 1", "tap enemy", "wait 1.5");
+		Play("tap 0 -1.2", "wait 1", "tap enemy", "wait 1.5");
 		Assert.Equal(TutorialAction.None, tut.listeningTutAction);
 		Assert.Equal("Level1", tut.currentTutId);
 
