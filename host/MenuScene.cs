@@ -85,7 +85,7 @@ namespace Host {
 			gm.formVersus = Wire.Child<FormBase>(root, "formVersus");
 			Wire.ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
 
-			PopUpEnergy popUpEnergy = Wire.PopUp<PopUpEnergy>(root, "popUpEnergy");
+			PopUpEnergy popUpEnergy = gm.popUpEnergy = Wire.PopUp<PopUpEnergy>(root, "popUpEnergy");
 			PopUpHelp popUpHelp = Wire.PopUp<PopUpHelp>(root, "popUpHelp");
 			Wire.ButtonOn(Wire.Child(popUpHelp.transform, "btnNext"), popUpHelp.OnClickNext);
 			Wire.ButtonOn(Wire.Child(popUpHelp.transform, "btnBack"), popUpHelp.OnClickBack);

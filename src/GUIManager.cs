@@ -42,6 +42,7 @@ public class GUIManager : BaseGameObject {
 	public PopUpGold popUpGold;
 	public PopUpDiamond popUpDiamond;
 	public PopUpEquip popUpEquip;
+	public PopUpEnergy popUpEnergy;
 	public ButtonGift btnGift;
 
 	// The menu's heroes, its start button (and the label sprite PopUpPreFight swaps in), the
@@ -82,6 +83,11 @@ public class GUIManager : BaseGameObject {
 		RefreshRep();
 		RefreshEnergy();
 		UpdatePowerRating();
+
+		// The form the fight asked for (the scoreboard's Upgrade, NOT ENOUGH ENERGY).
+		if (lastFormName == "PopUpEnergy") popUpEnergy.Open();
+		else if (lastFormName == "FormStats") formStats.Open();
+		lastFormName = null;
 	}
 
 	/// <summary>

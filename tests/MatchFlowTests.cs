@@ -212,7 +212,7 @@ public class MatchFlowTests : FightTestBase {
 	}
 
 	[Fact]
-	public void ContinueWithoutEnoughEnergyOffersTheEnergyPopUpAndLeavesForTheMenu() {
+	public void ContinueWithoutEnoughEnergyOffersTheEnergyPopUpAndTheMenuOpensIt() {
 		StartFight(GameType.Versus);
 		KnockOut();
 		RunUntilScoreBoard();
@@ -223,7 +223,9 @@ public class MatchFlowTests : FightTestBase {
 		Assert.Equal(Scenes.Fight, host.Scene);
 		Play("click GameManager/IngameGUIManager/popUpMisc/btnYes");
 		RunUntil(() => host.Scene == Scenes.Menu, 10);
-		Assert.Equal("PopUpEnergy", GUIManager.lastFormName);
+		host.Frames(1);
+		Assert.True(GUIManager.instance.popUpEnergy.isOpened);
+		Assert.Null(GUIManager.lastFormName);
 		Assert.Empty(Engine.exceptions);
 	}
 }
