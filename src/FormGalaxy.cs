@@ -72,6 +72,16 @@ public class FormGalaxy : FormBase {
 		}
 	}
 
+	/// <summary>
+	/// Back from a galaxy fight: the galaxy on the fight's planet; a won fight's node (the one the
+	/// run stands on, or the boss whose kill ended the run) shows its X mark animated.
+	/// </summary>
+	public void OpenAfterFight(bool isNodeDefeated) {
+		Open();
+		OpenPlanet(GameManager.selectedStarSystemIndex, ConfigManager.CONFIG_GALAXY[GameManager.selectedStarSystem]["planets"].GetIndexByKey(GameManager.selectedPlanet));
+		if (isNodeDefeated) (CurrentNode() ?? Array.Find(enemies, n => n.isBoss)).ShowXMark(true, false);
+	}
+
 	/// <summary>A team slot clicked: its hero's team screen (stats and emblems).</summary>
 	public void OnClickHeroSlot(int slot) {
 		string heroId = ConfigManager.DATA_GAMESAVE["teamHeroes"][slot].ToString();

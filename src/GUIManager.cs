@@ -84,6 +84,10 @@ public class GUIManager : BaseGameObject {
 		RefreshEnergy();
 		UpdatePowerRating();
 
+		// Back from a galaxy fight: the galaxy on its planet.
+		if (isReturningFromIngame && isReturningFromGalaxy) formGalaxy.OpenAfterFight(isJustDefeatedGalaxyNode);
+		isReturningFromIngame = isReturningFromGalaxy = isJustDefeatedGalaxyNode = false;
+
 		// The form the fight asked for (the scoreboard's Upgrade, NOT ENOUGH ENERGY).
 		if (lastFormName == "PopUpEnergy") popUpEnergy.Open();
 		else if (lastFormName == "FormStats") formStats.Open();

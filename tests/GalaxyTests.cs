@@ -251,6 +251,22 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	[Fact]
+	public void AGalaxyWinsContinueLeadsToTheGalaxyOnItsPlanetWithTheBeatenNodesXMarkAnimated() {
+		StartGalaxyFight(s => { });
+		enemy.health = 1;
+		Play("tap 0 -1.2", "wait 0.4", "tap enemy");
+		RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 10);
+		Play("wait 3", "click GameManager/ScoreBoard/btnQuit");
+		RunUntil(() => host.Scene == Scenes.Menu, 10);
+		host.Frames(1);
+		Assert.True(galaxy.isOpened);
+		Assert.Equal("ODIN II", galaxy.planetId);
+		Assert.True(Node("Node0").xMark.GetComponent<TweenScale>().enabled);
+		Assert.False(GUIManager.isJustDefeatedGalaxyNode);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void RulesAnUnlockedHeroSlotIsEmpty() {
 		PlayerPrefs.SetString("GameSave", "{\"debugLogin\":1,\"skippedTutorial\":true}");
 		StartFight(GameType.Training);
