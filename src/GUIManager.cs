@@ -92,6 +92,26 @@ public class GUIManager : BaseGameObject {
 		if (lastFormName == "PopUpEnergy") popUpEnergy.Open();
 		else if (lastFormName == "FormStats") formStats.Open();
 		lastFormName = null;
+
+		ShowNews();
+	}
+
+	/// <summary>
+	/// What the fight or the save's update unlocked or changed, a line each in the message box;
+	/// each is told once.
+	/// </summary>
+	void ShowNews() {
+		string news = string.Empty;
+		if (!string.IsNullOrEmpty(newSystemUnlockId)) news += "\nStar system <color=yellow>" + newSystemUnlockId + "</color> is unlocked.";
+		if (newHeroSlotIndex >= 0) news += "\nHero slot " + (newHeroSlotIndex + 1) + " of your team is open.";
+		if (newItemSlotIndex >= 0) news += "\nEmblem slot " + (newItemSlotIndex + 1) + " is open.";
+		if (!string.IsNullOrEmpty(systemBossDebuffed)) news += "\nEvery planet boss of " + systemBossDebuffed + " is killed: its system boss has lost its strength.";
+		if (!string.IsNullOrEmpty(systemBossWeakened)) news += "\nEvery planet of " + systemBossWeakened + " is conquered: its system boss is weakened.";
+		if (ConfigManager.isQueuedV20Message) news += "\nThe upgrades have changed: yours are reset and their gold refunded.";
+		if (news != string.Empty) popUpMisc.ShowPopUp("NEWS", news.Substring(1), null, true);
+		newSystemUnlockId = systemBossDebuffed = systemBossWeakened = null;
+		newHeroSlotIndex = newItemSlotIndex = -1;
+		ConfigManager.isQueuedV20Message = false;
 	}
 
 	/// <summary>

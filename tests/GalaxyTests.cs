@@ -196,14 +196,24 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	/// <summary>The galaxy fight chosen as the start command chooses it, on the save as edited.</summary>
-	void StartGalaxyFight(Action<JsonData> edit) {
+	void StartGalaxyFight(Action<JsonData> edit, string planet = "ODIN/ODIN II") {
 		UnityEngine.Random.InitState(7);
 		host.Start(false);
 		host.Frames(1);
 		save["skippedTutorial"] = true;
 		edit(save);
-		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Goku" }.ChooseInMenu(host);
+		new Fight { mode = GameType.Galaxy, planet = planet, hero = "Goku" }.ChooseInMenu(host);
 		RunUntil(() => GameManager.isGameStarted, 10);
+	}
+
+	/// <summary>Knocks the enemy out and clicks the scoreboard's CONTINUE; the menu has started.</summary>
+	void WinAndContinue() {
+		enemy.health = 1;
+		Play("tap 0 -1.2", "wait 0.4", "tap enemy");
+		RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 10);
+		Play("wait 3", "click GameManager/ScoreBoard/btnQuit");
+		RunUntil(() => host.Scene == Scenes.Menu, 10);
+		host.Frames(1);
 	}
 
 	[Fact]
@@ -253,16 +263,37 @@ public class GalaxyTests : FightTestBase {
 	[Fact]
 	public void AGalaxyWinsContinueLeadsToTheGalaxyOnItsPlanetWithTheBeatenNodesXMarkAnimated() {
 		StartGalaxyFight(s => { });
-		enemy.health = 1;
-		Play("tap 0 -1.2", "wait 0.4", "tap enemy");
-		RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 10);
-		Play("wait 3", "click GameManager/ScoreBoard/btnQuit");
-		RunUntil(() => host.Scene == Scenes.Menu, 10);
-		host.Frames(1);
+		WinAndContinue();
 		Assert.True(galaxy.isOpened);
 		Assert.Equal("ODIN II", galaxy.planetId);
 		Assert.True(Node("Node0").xMark.GetComponent<TweenScale>().enabled);
 		Assert.False(GUIManager.isJustDefeatedGalaxyNode);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ASystemBossKillThatConquersTheSystemTellsTheMenuOnceOfTheNewStarSystemHeroSlotAndWeakenedBoss() {
+		StartGalaxyFight(s => {
+			JsonData planets = s["galaxy"]["ODIN"]["planets"];
+			for (int p = 1; p < planets.Count; p++) {
+				planets[p]["bossKills"] = 1;
+				planets[p]["isConquered"] = true;
+			}
+			planets[0]["defeatedEnemies"] = JsonMapper.ToObject("[\"Node0\",\"A1\",\"A2\",\"B1\"]");
+			planets[0]["currentPath"].Add("Node0:B1");
+			s["currentPlanet"] = "ODIN I";
+			s["playerLocation"] = "B1";
+			s["currentNodeDefeated"] = true;
+		}, "ODIN/ODIN I");
+		Assert.True(GameManager.isSystemBoss);
+		WinAndContinue();
+		string news = GUIManager.instance.popUpMisc.txtDesc.text;
+		Assert.Contains("FREYA", news);
+		Assert.Contains("Hero slot 3", news);
+		Assert.Contains("ODIN is conquered: its system boss is weakened", news);
+		Assert.Null(GUIManager.newSystemUnlockId);
+		Assert.Equal(-1, GUIManager.newHeroSlotIndex);
+		Assert.Null(GUIManager.systemBossWeakened);
 		Assert.Empty(Engine.exceptions);
 	}
 
