@@ -49,6 +49,8 @@ public class FormGift : FormBase {
 		base.Close ();
         twnAlpha_form.PlayReverse();
         cgForm.interactable = false;
+        GUIManager.instance.ShowChars(true);
+        GUIManager.instance.EnableStartButton();
 	}
 
 

@@ -148,6 +148,8 @@ public class FormLottery : FormBase {
         twnAlpha_form.PlayReverse();
         cgForm.interactable = false;
         twnPos_btnCube.PlayReverse();
+        GUIManager.instance.ShowChars(true);
+        GUIManager.instance.EnableStartButton();
 	}
 
     /// <summary>

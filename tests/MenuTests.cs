@@ -175,6 +175,22 @@ public class MenuTests : TestBase {
 		Assert.Empty(Engine.exceptions);
 	}
 
+	[Fact]
+	public void TheHeroesAndTheStartButtonComeBackWhenTheLotteryOrTheGiftCloses() {
+		StartMenu();
+		Play("click " + Menu + "btnLottery", "wait 0.5");
+		Assert.False(gm.chars.activeSelf);
+		Assert.False(Clickable("btnStart"));
+		Play("click " + Menu + "formLottery/btnClose", "wait 0.5");
+		Assert.True(gm.chars.activeSelf);
+		Play("click " + Menu + "btnGift", "wait 0.5", "click " + Menu + "formGift/box0", "wait 2");
+		Assert.False(gm.chars.activeSelf);
+		Play("click " + Menu + "popUpGift/btnYes", "wait 0.5");
+		Assert.True(gm.chars.activeSelf);
+		Assert.True(Clickable("btnStart"));
+		Assert.Empty(Engine.exceptions);
+	}
+
 	// ---- shops ----
 
 	[Fact]
