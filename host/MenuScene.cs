@@ -82,6 +82,11 @@ namespace Host {
 			gm.formStats = Stats(root);
 			gm.formEquip = Equip(root);
 			gm.formGalaxy = Galaxy(root);
+			gm.formSettings = Wire.Child<FormSettings>(root, "formSettings");
+			gm.tBGM = Wire.ToggleOn(Wire.Child(gm.formSettings.transform, "tBGM"), gm.OnToggleBGM);
+			gm.tSFX = Wire.ToggleOn(Wire.Child(gm.formSettings.transform, "tSFX"), gm.OnToggleSFX);
+			gm.tHD = Wire.ToggleOn(Wire.Child(gm.formSettings.transform, "tHD"), gm.OnToggleHD);
+			Wire.ButtonOn(Wire.Child(gm.formSettings.transform, "btnClose"), gm.formSettings.Close);
 			gm.formVersus = Wire.Child<FormBase>(root, "formVersus");
 			Wire.ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
 
@@ -113,10 +118,11 @@ namespace Host {
 			Wire.ButtonOn(Wire.Child(root, "btnEquip"), gm.formEquip.Open);
 			Wire.ButtonOn(Wire.Child(root, "btnHelp"), () => popUpHelp.Show(0));
 			Wire.ButtonOn(Wire.Child(root, "btnVersus"), popUpVersus.Open);
+			Wire.ButtonOn(Wire.Child(root, "btnSettings"), gm.OpenFormSettings);
 			gm.btnStart.onClick.AddListener(gm.formGalaxy.OnClickStart);
 
 			FormBase[] forms = { gm.formLottery, gm.formGift, gm.formGold, gm.formDiamond, gm.formStats, gm.formEquip, gm.formGalaxy,
-				gm.formVersus, popUpEnergy, popUpHelp, popUpVersus, gm.popUpGold, gm.popUpDiamond, gm.popUpEquip, gm.popUpUpgrade,
+				gm.formSettings, gm.formVersus, popUpEnergy, popUpHelp, popUpVersus, gm.popUpGold, gm.popUpDiamond, gm.popUpEquip, gm.popUpUpgrade,
 				gm.popUpGift, gm.popUpUnlock, gm.popUpMisc, gm.formGalaxy.popUpPreFight, gm.formGalaxy.popUpTeam };
 			Wire.Fill(gm);
 			Wire.Fill(gm.sTooltip);

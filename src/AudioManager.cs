@@ -27,6 +27,11 @@ public class AudioManager : MonoBehaviour {
 		instance = this;
 	}
 
+	/// <summary>The saved music and sound settings, applied to the mixer.</summary>
+	void Start() {
+		ConfigManager.RefreshSettings();
+	}
+
 	/// <summary>
 	/// Plays a clip once and returns the source it plays on, so the caller can loop, adjust or fade
 	/// it. A positional sound plays in 3D at pos; otherwise pos is ignored. With no group given, it

@@ -1176,6 +1176,7 @@ public class ConfigManager : MonoBehaviour
         }
         // Uses 35 when locked, otherwise maxUpgradeLevel, which holds 50.
         Application.targetFrameRate = SETTING_Lockfps ? 35 : maxUpgradeLevel;
+        SetHD(SETTING_HD);
     }
 
     public static void LoadSkillData()

@@ -53,6 +53,12 @@ public class GUIManager : BaseGameObject {
 	public Sprite spriteBtnFight;
 	public GameObject btnGold;
 
+	// The settings form and its toggles: music, sound effects, HD (HD takes effect on the next start).
+	public FormSettings formSettings;
+	public Toggle tBGM;
+	public Toggle tSFX;
+	public Toggle tHD;
+
 	public Color colorMaxStat;
 	public Color colorUpgradeMax;
 	public Color colorUpgradeNormal;
@@ -211,6 +217,28 @@ public class GUIManager : BaseGameObject {
 	/// <summary>Keys (and presses) are ignored while disabled, e.g. while a gift box opens.</summary>
 	public void DisableKeys(bool isDisabled) {
 		InputManager.isKeysEnabled = !isDisabled;
+	}
+
+	/// <summary>The settings form, its toggles showing the saved settings.</summary>
+	public void OpenFormSettings() {
+		tBGM.isOn = ConfigManager.SETTING_BGM;
+		tSFX.isOn = ConfigManager.SETTING_SFX;
+		tHD.isOn = ConfigManager.SETTING_HD;
+		formSettings.Open();
+	}
+
+	public void OnToggleBGM(bool isOn) {
+		ConfigManager.SETTING_BGM = isOn;
+		ConfigManager.SetBGM(isOn);
+	}
+
+	public void OnToggleSFX(bool isOn) {
+		ConfigManager.SETTING_SFX = isOn;
+		ConfigManager.SetSFX(isOn);
+	}
+
+	public void OnToggleHD(bool isOn) {
+		ConfigManager.SETTING_HD = isOn;
 	}
 
 	public void OpenFormVersus() {

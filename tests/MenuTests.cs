@@ -373,6 +373,33 @@ public class MenuTests : TestBase {
 	}
 
 	[Fact]
+	public void MusicTurnedOffInTheSettingsIsOffAgainOnTheNextStart() {
+		string file = System.IO.Path.GetTempFileName();
+		System.IO.File.Delete(file);
+		float volume;
+		try {
+			new GameHost(file);
+			StartMenu();
+			Play("click " + Menu + "btnSettings", "click " + Menu + "formSettings/tBGM");
+			Assert.True(AudioManager.instance.mixerGroupBGM.audioMixer.GetFloat("BGM_Volume", out volume));
+			Assert.Equal(-80f, volume);
+
+			new GameHost(file);
+			StartMenu();
+			Assert.True(AudioManager.instance.mixerGroupBGM.audioMixer.GetFloat("BGM_Volume", out volume));
+			Assert.Equal(-80f, volume);
+			Assert.True(AudioManager.instance.mixerGroupSFX.audioMixer.GetFloat("SFX_Volume", out volume));
+			Assert.Equal(0f, volume);
+			Play("click " + Menu + "btnSettings");
+			Assert.False(gm.tBGM.isOn);
+			Assert.True(gm.tSFX.isOn);
+			Assert.Empty(Engine.exceptions);
+		} finally {
+			System.IO.File.Delete(file);
+		}
+	}
+
+	[Fact]
 	public void TheMessageBoxAnswersNoAndEscapeClosesOnlyTheTopForm() {
 		StartMenu();
 		ConfigManager.currentEnergy = 20;

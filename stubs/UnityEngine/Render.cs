@@ -114,7 +114,7 @@ namespace UnityEngine {
 namespace UnityEngine.Audio {
 	public class AudioMixer : Object {
 		Dictionary<string, float> values = new Dictionary<string, float>();
-		public bool SetFloat(string n, float v) { values[n] = v; return true; }
+		public bool SetFloat(string n, float v) { values[n] = v; Debug.Log("[Audio] mixer " + n + " " + v + " dB"); return true; }
 		public bool GetFloat(string n, out float v) { return values.TryGetValue(n, out v); }
 	}
 	public class AudioMixerGroup : Object { public AudioMixer audioMixer = new AudioMixer(); }
