@@ -8,7 +8,7 @@ namespace Host {
 	/// The menu's choices before a fight, which the menu code would set: mode, map, player hero, enemy
 	/// hero, and "auto" (the Auto button clicked, so the AI plays the player). A Galaxy fight is
 	/// chosen in the menu itself, by clicks: its planet ("SYSTEM/PLANET"), the node (by default the
-	/// first the run can reach) and the team's hero.
+	/// first the run can reach) and the team's hero; a Versus fight by its hero.
 	/// </summary>
 	public class Fight {
 		public GameType mode = GameType.Story;
@@ -21,6 +21,10 @@ namespace Host {
 		/// opens the fight.
 		/// </summary>
 		public void ChooseInMenu(GameHost host) {
+			if (mode == GameType.Versus) {
+				ChooseVersus(host);
+				return;
+			}
 			const string galaxy = "GUIManager/formGalaxy/";
 			host.Execute("click GUIManager/btnStart");
 			string sys = ConfigManager.CONFIG_GALAXY.GetKeyByIndex(0);
@@ -32,6 +36,21 @@ namespace Host {
 				host.Execute("click " + galaxy + "popUpPreFight/heroButtons" + slot);
 			}
 			host.Execute("click GUIManager/btnStart");
+			if (auto) Engine.endOfFrame += ClickAuto;
+		}
+
+		/// <summary>
+		/// Versus: the menu's button, Yes, and the hero's row (by default the first that may fight);
+		/// the enemy and map, when given, replace the ones the menu picked at random.
+		/// </summary>
+		void ChooseVersus(GameHost host) {
+			host.Execute("click GUIManager/btnVersus");
+			host.Execute("click GUIManager/popUpVersus/btnYes");
+			var rows = GUIManager.instance.formVersus.listHeroes.items;
+			int row = rows.FindIndex(r => hero != null ? r.itemData["id"].ToString() == hero : FormVersus.GetCooldown(r.itemData["id"].ToString()) <= 0);
+			host.Execute("click GUIManager/formVersus/listHeroes/hero(Clone)[" + row + "]");
+			if (enemy != null) GameManager.char1Id = enemy;
+			if (map != null) GameManager.mapId = map;
 			if (auto) Engine.endOfFrame += ClickAuto;
 		}
 

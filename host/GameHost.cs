@@ -30,11 +30,11 @@ namespace Host {
 		}
 
 		/// <summary>
-		/// Opens the loader, which goes on to the fight with the menu's choices; a Galaxy fight goes
-		/// on to the menu, where they are clicked.
+		/// Opens the loader, which goes on to the fight with the menu's choices; a Galaxy or Versus
+		/// fight goes on to the menu, where they are clicked.
 		/// </summary>
 		public void StartFight(Fight fight) {
-			if (fight.mode == GameType.Galaxy) {
+			if (fight.mode == GameType.Galaxy || fight.mode == GameType.Versus) {
 				Start(false);
 				Frames(1);
 				fight.ChooseInMenu(this);

@@ -87,7 +87,8 @@ namespace Host {
 			gm.tSFX = Wire.ToggleOn(Wire.Child(gm.formSettings.transform, "tSFX"), gm.OnToggleSFX);
 			gm.tHD = Wire.ToggleOn(Wire.Child(gm.formSettings.transform, "tHD"), gm.OnToggleHD);
 			Wire.ButtonOn(Wire.Child(gm.formSettings.transform, "btnClose"), gm.formSettings.Close);
-			gm.formVersus = Wire.Child<FormBase>(root, "formVersus");
+			gm.formVersus = Wire.Child<FormVersus>(root, "formVersus");
+			gm.formVersus.listHeroes = Wire.List(gm.formVersus.transform, "listHeroes", "hero", typeof(ListItemHero), c => ((ListItemHero)c).OnClick);
 			Wire.ButtonOn(Wire.Child(gm.formVersus.transform, "btnClose"), gm.formVersus.Close);
 
 			PopUpEnergy popUpEnergy = gm.popUpEnergy = Wire.PopUp<PopUpEnergy>(root, "popUpEnergy");

@@ -524,6 +524,13 @@ public class ConfigManager : MonoBehaviour
 
     void Awake()
     {
+        // The loader scene opens again on the way to a fight (BufferManager.toGame); the first
+        // ConfigManager lives on.
+        if (instance != null)
+        {
+            DestroyImmediate(gameObject);
+            return;
+        }
         DontDestroyOnLoad(gameObject);
         instance = this;
         LoadAll();

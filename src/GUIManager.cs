@@ -34,7 +34,7 @@ public class GUIManager : BaseGameObject {
 	public FormStats formStats;
 	public FormEquip formEquip;
 	public FormGalaxy formGalaxy;
-	public FormBase formVersus;
+	public FormVersus formVersus;
 	public PopUpMisc popUpMisc;
 	public PopUpUnlock popUpUnlock;
 	public PopUpGift popUpGift;

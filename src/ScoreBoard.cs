@@ -239,6 +239,10 @@ public class ScoreBoard:MonoBehaviour
 				case "CUBE":
 				break;
 				case "GOLD":
+				if (GameManager.gameType==GameType.Versus && isWin) {
+					d["add"].Add("VERSUS BONUS");
+					d["addVal"].Add(Mathf.RoundToInt(GameManager.instance.versusBonusPercent)+"%");
+				}
 				break;
 			}
 			data.Add(d);

@@ -70,6 +70,7 @@ public class ConfigTests : TestBase {
 		Assert.True(s["isV20"].ToBool());
 
 		JsonData fresh = DefaultSave();
+		new GameHost(null);
 		StartWith(fresh);
 		Assert.Equal(500, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
 		Assert.False(ConfigManager.DATA_GAMESAVE["settings"]["isAnalog"].ToBool());

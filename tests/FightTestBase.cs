@@ -16,8 +16,8 @@ public abstract class FightTestBase : TestBase {
 	/// <summary>Opens the fight and runs until "FIGHT" (the player has control).</summary>
 	protected void StartFight(GameType mode = GameType.Versus, string hero = "Goku", string enemyId = "Hulk",
 		string map = null, bool tutorialDone = true, bool enemyAi = true, Action<JsonData> save = null) {
-		UnityEngine.Random.InitState(7);
 		host.StartFight(new Fight { mode = mode, hero = hero, enemy = enemyId, map = map });
+		UnityEngine.Random.InitState(7);
 		if (tutorialDone) ConfigManager.DATA_GAMESAVE["skippedTutorial"] = true;
 		save?.Invoke(ConfigManager.DATA_GAMESAVE);
 		RunUntil(() => GameManager.isGameStarted, 10);

@@ -360,15 +360,43 @@ public class MenuTests : TestBase {
 	}
 
 	[Fact]
-	public void VersusYesSavesAndOpensTheVersusFormNoDoesNot() {
-		StartMenu();
+	public void VersusYesListsTheUnlockedHeroesAndTheOneChosenFightsAWinRestsItForItsCooldown() {
+		UnityEngine.Random.InitState(7);
+		StartMenu(s => {
+			s["bosses"]["Hulk"]["unlocked"] = true;
+			s["skippedTutorial"] = true;
+		});
 		Play("click " + Menu + "btnVersus", "wait 0.5", "click " + Menu + "popUpVersus/btnNo", "wait 0.5");
 		Assert.False(gm.formVersus.isOpened);
 		save["gold"] = 777;
 		Play("click " + Menu + "btnVersus", "wait 0.5", "click " + Menu + "popUpVersus/btnYes", "wait 0.5");
-		Assert.True(gm.formVersus.isOpened);
-		Assert.False(GameHost.FindPath(Menu + "popUpVersus").activeSelf);
 		Assert.Equal(777, Saved()["gold"].ToInt());
+		Assert.Equal(new[] { "GOKU", "HULK" }, gm.formVersus.listHeroes.items.Select(i => i.txtLabel.text));
+
+		Play("click " + Menu + "formVersus/listHeroes/hero(Clone)[0]");
+		RunUntil(() => GameManager.isGameStarted, 10);
+		GameManager fight = GameManager.instance;
+		Assert.Equal(GameType.Versus, GameManager.gameType);
+		Assert.Equal("Goku", fight.char0.name);
+		fight.char1.health = 1;
+		Play("tap 0 -1.2", "wait 0.4", "tap enemy");
+		RunUntil(() => fight.scoreBoard.gameObject.activeSelf, 10);
+		Play("wait 3");
+		Assert.Equal("ROUND 1 WIN", fight.scoreBoard.txtWin.text);
+		Assert.Contains(fight.scoreBoard.listStats.items, i => i.txtLabel.text == "GOLD" && ((ListItemScoreboard)i).txtAdd.text == "+10% VERSUS BONUS");
+
+		// back in the menu Goku rests: his time left shows and he can't fight until it has passed
+		Play("click GameManager/ScoreBoard/btnQuit");
+		RunUntil(() => host.Scene == Scenes.Menu, 10);
+		Play("wait 0.5", "click " + Menu + "btnVersus", "wait 0.5", "click " + Menu + "popUpVersus/btnYes", "wait 0.5");
+		Assert.Matches(@"^(30|29):\d\d$", gm.formVersus.listHeroes.items[0].txtValue.text);
+		Play("click " + Menu + "formVersus/listHeroes/hero(Clone)[0]", "wait 0.5");
+		Assert.Equal(Scenes.Menu, host.Scene);
+		ConfigManager.versusCooldown["Goku"] = 0.5f;
+		Play("wait 1");
+		Assert.Equal("", gm.formVersus.listHeroes.items[0].txtValue.text);
+		Play("click " + Menu + "formVersus/listHeroes/hero(Clone)[0]");
+		RunUntil(() => host.Scene == Scenes.Fight, 1);
 		Assert.Empty(Engine.exceptions);
 	}
 
