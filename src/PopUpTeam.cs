@@ -7,7 +7,8 @@ using LitJson;
 /// its level, its stat upgrades paid with gold and rep (ListItemUpgrade's galaxy path: a row's first
 /// click opens its upgrade, the second applies it), and the team's emblem slots
 /// (equipped.equipSlots). An emblem won but in no slot goes to a free slot; with none free, the slots
-/// light up (itemSelectBGs) and the one chosen is offered for replacement (PopUpReplaceItem).
+/// light up (itemSelectBGs) and the one chosen is offered for replacement (PopUpReplaceItem); with
+/// none waiting, a slot clicked puts its emblem on the hero.
 /// </summary>
 public class PopUpTeam : PopUpBase {
 	public int heroLevel;
@@ -89,14 +90,27 @@ public class PopUpTeam : PopUpBase {
 
 	/// <summary>
 	/// An emblem slot clicked: while a new emblem waits and this slot is lit, asks whether the new
-	/// emblem replaces this slot's.
+	/// emblem replaces this slot's; with none waiting, the shown hero wears this slot's emblem.
 	/// </summary>
 	public void OnClickSlot(int index) {
+		string slotEmblemId = ConfigManager.DATA_GAMESAVE["equipped"]["equipSlots"][index].ToString();
+		if (newEmblemId == null && !slotEmblemId.In(string.Empty, "LOCKED")) Wear(slotEmblemId);
 		if (newEmblemId == null || !itemSelectBGs[index].activeSelf) return;
 		popUpReplaceItem.emblemId = newEmblemId;
 		popUpReplaceItem.emblemIdOld = ConfigManager.DATA_GAMESAVE["equipped"]["equipSlots"][index].ToString();
 		popUpReplaceItem.indexOld = index;
 		popUpReplaceItem.Open();
+	}
+
+	/// <summary>The shown hero wears the emblem, and no other hero does any more (saved).</summary>
+	void Wear(string emblemId) {
+		JsonData bosses = ConfigManager.DATA_GAMESAVE["bosses"];
+		for (int i = 0; i < bosses.Count; i++) {
+			if (bosses[i]["emblem"].ToString() == emblemId) bosses[i]["emblem"] = string.Empty;
+		}
+		bosses[ConfigManager.baseHeroIds[GUIManager.instance.formGalaxy.selectedHeroIndex]]["emblem"] = emblemId;
+		ConfigManager.SaveGame();
+		GUIManager.instance.formGalaxy.RefreshHeroSlots();
 	}
 
 	/// <summary>Shows tab 0 (the emblem slots) or 1 (the stat upgrades).</summary>

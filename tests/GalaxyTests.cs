@@ -168,6 +168,34 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	[Fact]
+	public void AnEmblemSlotClickedWithNoNewEmblemPutsItsEmblemOnTheShownHeroOnlyShownOnItsTeamSlotAndWornInItsFight() {
+		string worn = null, other = null;
+		OpenGalaxy(s => {
+			worn = ConfigManager.CONFIG_Equips["emblem"].GetKeyByIndex(0);
+			other = ConfigManager.CONFIG_Equips["emblem"].GetKeyByIndex(1);
+			s["skippedTutorial"] = true;
+			s["bosses"]["Hulk"]["unlocked"] = true;
+			s["teamHeroes"] = JsonMapper.ToObject("[\"Goku\",\"Hulk\",\"Locked\"]");
+			s["equipped"]["equipSlots"] = JsonMapper.ToObject("[\"" + worn + "\",\"" + other + "\",\"\"]");
+			s["equipped"]["emblems"][worn] = s["equipped"]["emblems"][other] = 1;
+			s["bosses"]["Hulk"]["emblem"] = worn;
+		});
+		Play("click " + Galaxy + "heroSlot0", "click " + Team + "btnEmblems", "click " + Team + "tabEmblems/slot0");
+		JsonData saved = Saved();
+		Assert.Equal(worn, saved["bosses"]["Goku"]["emblem"].ToString());
+		Assert.Equal("", saved["bosses"]["Hulk"]["emblem"].ToString());
+		Assert.Equal(worn, galaxy.imgHeroEmblems[0].sprite.name);
+		Assert.False(galaxy.imgHeroEmblems[1].gameObject.activeSelf);
+
+		Play("click " + Team + "btnNo", "wait 0.5");
+		UnityEngine.Random.InitState(7);
+		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Goku" }.ChooseInMenu(host);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		Assert.Equal(worn, player.emblemId);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ATeamStatUpgradeSpendsGoldAndRepUpToTheHerosLevelCapElseAHigherLevelIsRequired() {
 		OpenGalaxy(s => {
 			s["gold"] = 10000;
