@@ -278,6 +278,8 @@ namespace Host {
 				Wire.Child(arrow.transform, "img", typeof(Image), typeof(Animator));
 				return arrow;
 			});
+			f.listTeamHeroes = Wire.List(f.transform, "listTeamHeroes", "hero", typeof(ListItemHero), c => ((ListItemHero)c).OnClick);
+			f.listTeamHeroes.gameObject.SetActive(false);
 			Wire.ButtonOn(Wire.Child(f.transform, "btnClose"), f.Close);
 
 			PopUpPreFight pre = f.popUpPreFight = Wire.PopUp<PopUpPreFight>(f.transform, "popUpPreFight");

@@ -24,6 +24,9 @@ public class FormGalaxy : FormBase {
 	public Image[] imgHeroEmblems;
 	// The power rating of the hero the team screen shows.
 	public Text txtPowerRating;
+	// The unlocked heroes not in the team, offered for the empty slot clicked (selectedSlotIndex).
+	public ListBase listTeamHeroes;
+	public int selectedSlotIndex;
 
 	public int selectedSystemIndex;
 	public int selectedPlanetIndex;
@@ -82,13 +85,37 @@ public class FormGalaxy : FormBase {
 		if (isNodeDefeated) (CurrentNode() ?? Array.Find(enemies, n => n.isBoss)).ShowXMark(true, false);
 	}
 
-	/// <summary>A team slot clicked: its hero's team screen (stats and emblems).</summary>
+	/// <summary>
+	/// A team slot clicked: its hero's team screen (stats and emblems); an empty one lists the
+	/// heroes that can join the team there.
+	/// </summary>
 	public void OnClickHeroSlot(int slot) {
-		string heroId = ConfigManager.DATA_GAMESAVE["teamHeroes"][slot].ToString();
+		JsonData team = ConfigManager.DATA_GAMESAVE["teamHeroes"];
+		string heroId = team[slot].ToString();
+		if (heroId == "Empty") {
+			selectedSlotIndex = slot;
+			JsonData rows = JsonMapper.ToObject("[]");
+			foreach (string id in ConfigManager.baseHeroIds) {
+				if (ConfigManager.DATA_GAMESAVE["bosses"][id]["unlocked"].ToBool() && !team.ContainsString(id)) rows.Add(ListItemHero.GetData(id, string.Empty));
+			}
+			listTeamHeroes.RenderList(rows);
+			listTeamHeroes.gameObject.SetActive(true);
+		}
 		if (heroId.In("Locked", "Empty")) return;
 		selectedHeroIndex = Array.IndexOf(ConfigManager.baseHeroIds, heroId);
 		txtPowerRating.text = ConfigManager.GetPowerRating(heroId).ToString();
 		popUpTeam.Open();
+	}
+
+	/// <summary>The hero chosen joins the team in the empty slot, at full health and not yet revived (saved).</summary>
+	public void OnChooseTeamHero(string heroId) {
+		JsonData save = ConfigManager.DATA_GAMESAVE;
+		save["teamHeroes"][selectedSlotIndex] = heroId;
+		save["teamHealth"][selectedSlotIndex] = 1;
+		save["teamRevived"][selectedSlotIndex] = 0;
+		ConfigManager.SaveGame();
+		listTeamHeroes.gameObject.SetActive(false);
+		RefreshHeroSlots();
 	}
 
 	/// <summary>

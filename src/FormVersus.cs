@@ -34,11 +34,7 @@ public class FormVersus : FormBase {
 		foreach (string heroId in ConfigManager.baseHeroIds) {
 			if (!ConfigManager.DATA_GAMESAVE["bosses"][heroId]["unlocked"].ToBool()) continue;
 			int left = Mathf.CeilToInt(GetCooldown(heroId));
-			JsonData row = new JsonData();
-			row["id"] = heroId;
-			row["label"] = ConfigManager.CONFIG_CHARACTERS[heroId]["name"].ToString().ToUpper();
-			row["value"] = left > 0 ? string.Format("{0:00}:{1:00}", left / 60, left % 60) : string.Empty;
-			rows.Add(row);
+			rows.Add(ListItemHero.GetData(heroId, left > 0 ? string.Format("{0:00}:{1:00}", left / 60, left % 60) : string.Empty));
 		}
 		return rows;
 	}

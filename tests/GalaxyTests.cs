@@ -196,6 +196,31 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	[Fact]
+	public void AnEmptyTeamSlotTakesAnUnlockedHeroNotInTheTeamWhoThenFightsFromThePreFight() {
+		OpenGalaxy(s => {
+			s["skippedTutorial"] = true;
+			s["bosses"]["Hulk"]["unlocked"] = s["bosses"]["Ironman"]["unlocked"] = true;
+			s["teamHealth"][1] = 0;
+			s["teamRevived"][1] = 1;
+		});
+		Play("click " + Galaxy + "heroSlot1");
+		Assert.Equal(new[] { "HULK", "IRONMAN" }, galaxy.listTeamHeroes.items.Select(i => i.txtLabel.text));
+		Play("click " + Galaxy + "listTeamHeroes/hero(Clone)[1]");
+		JsonData saved = Saved();
+		Assert.Equal(new[] { "Goku", "Ironman", "Locked" }, saved["teamHeroes"].ToArrayString());
+		Assert.Equal(1f, saved["teamHealth"][1].ToFloat());
+		Assert.Equal(0, saved["teamRevived"][1].ToInt());
+		Assert.Equal("IRONMAN", galaxy.txtHeroSlots[1].text);
+		Assert.False(galaxy.listTeamHeroes.gameObject.activeSelf);
+
+		UnityEngine.Random.InitState(7);
+		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Ironman" }.ChooseInMenu(host);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		Assert.Equal("Ironman", player.name);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ATeamStatUpgradeSpendsGoldAndRepUpToTheHerosLevelCapElseAHigherLevelIsRequired() {
 		OpenGalaxy(s => {
 			s["gold"] = 10000;
