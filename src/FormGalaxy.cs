@@ -193,9 +193,15 @@ public class FormGalaxy : FormBase {
 	/// <summary>
 	/// The player moves onto the chosen node (the link taken joins the run's path and the links
 	/// ever taken; all saved) and fights its enemy with the hero chosen in the pre-fight pop-up:
-	/// GameManager's statics set as the fight reads them, then the fight scene.
+	/// GameManager's statics set as the fight reads them, then the fight scene. Below the fight's
+	/// energy cost there is no fight, but the energy pop-up.
 	/// </summary>
 	public void StartFight() {
+		if (ConfigManager.currentEnergy < ConfigManager.winCostEnergyGalactic) {
+			AudioManager.instance.OnError();
+			GUIManager.instance.popUpEnergy.Open();
+			return;
+		}
 		JsonData save = ConfigManager.DATA_GAMESAVE;
 		GalaxyEnemyNode node = enemies[selectedEnemyIndex];
 		GalaxyEnemyNode current = CurrentNode();

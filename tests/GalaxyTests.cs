@@ -221,6 +221,17 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	[Fact]
+	public void BelowTheEnergyCostTheStartOpensTheEnergyPopUpAndNoFight() {
+		OpenGalaxy(s => { });
+		ConfigManager.currentEnergy = ConfigManager.winCostEnergyGalactic - 1;
+		Play("click " + Galaxy + "maps/ODIN II/Node0", "click GUIManager/btnStart", "wait 0.5");
+		Assert.True(GUIManager.instance.popUpEnergy.isOpened);
+		Assert.Equal(Scenes.Menu, host.Scene);
+		Assert.Equal("", Saved()["currentPlanet"].ToString());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ATeamStatUpgradeSpendsGoldAndRepUpToTheHerosLevelCapElseAHigherLevelIsRequired() {
 		OpenGalaxy(s => {
 			s["gold"] = 10000;
