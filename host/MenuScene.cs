@@ -325,7 +325,8 @@ namespace Host {
 		/// <summary>
 		/// A planet's map, its enemies as the editor leaves them (heroes, levels, upgrades and power
 		/// ratings set): Node0 where a run starts, two lanes A1.. and B1.. and the Boss where they meet,
-		/// Galaxy.json's totalEnemies nodes in all. Each node is a button; the maps start hidden.
+		/// Galaxy.json's totalEnemies nodes in all, and beside the lanes, after Node0, an item node (two
+		/// small potions). Each node is a button; the maps start hidden.
 		/// </summary>
 		static void Planet(FormGalaxy f, int system, int planet, string planetId) {
 			GameObject map = Wire.Child(f.maps, planetId);
@@ -338,25 +339,32 @@ namespace Host {
 			for (int i = 0; i < laneA; i++) nodes.Add(a[i] = Node(f, map.transform, "A" + (i + 1), i + 1, 1, system, planet, nodes.Count));
 			for (int i = 0; i < laneB; i++) nodes.Add(b[i] = Node(f, map.transform, "B" + (i + 1), i + 1, -1, system, planet, nodes.Count));
 			GalaxyEnemyNode boss = Node(f, map.transform, "Boss", laneA + 1, 0, system, planet, nodes.Count, true);
-			start.nextNodes = new[] { a[0], b[0] };
+			GalaxyEnemyNode item = Node(f, map.transform, "Item", 1, 2, system, planet, 0, false, NodeItem.heal_1);
+			item.itemQuantity = 2;
+			item.nextNodes = new GalaxyEnemyNode[0];
+			start.nextNodes = new[] { a[0], b[0], item };
 			for (int i = 0; i < laneA; i++) a[i].nextNodes = new[] { i + 1 < laneA ? a[i + 1] : boss };
 			for (int i = 0; i < laneB; i++) b[i].nextNodes = new[] { i + 1 < laneB ? b[i + 1] : boss };
 			boss.nextNodes = new GalaxyEnemyNode[0];
 			map.SetActive(false);
 		}
 
-		static GalaxyEnemyNode Node(FormGalaxy f, Transform map, string name, int column, int lane, int system, int planet, int index, bool isBoss = false) {
+		static GalaxyEnemyNode Node(FormGalaxy f, Transform map, string name, int column, int lane, int system, int planet, int index, bool isBoss = false, NodeItem item = NodeItem.NONE) {
 			GalaxyEnemyNode n = Wire.Child<GalaxyEnemyNode>(map, name);
 			n.transform.localPosition = new Vector3(column * 200, lane * 150, 0);
 			Wire.Child<Image>(n.transform, "Core");
 			n.imgAvatarBorder = Wire.Child<Image>(n.transform, "imgAvatarBorder");
 			n.imgAvatar = Wire.Child<Image>(n.imgAvatarBorder.transform, "imgAvatar");
 			n.isBoss = n.isAwaken = isBoss;
-			n.heroId = ConfigManager.baseHeroIds[(system * 4 + planet * 3 + index) % ConfigManager.baseHeroIds.Length];
-			n.level = Mathf.Min(5, system * 2 + column / 2 + (isBoss ? 1 : 0));
-			n.upgrade = n.level * 10 + 5;
-			n.imgAvatar.sprite = Resources.Load<Sprite>("Prefabs/GUI/Avatar/Square/" + n.heroId);
-			n.RefreshPowerRating();
+			n.itemId = item;
+			if (item != NodeItem.NONE) n.imgAvatar.sprite = Resources.Load<Sprite>("Prefabs/GUI/Equip/Consumable/" + item);
+			else {
+				n.heroId = ConfigManager.baseHeroIds[(system * 4 + planet * 3 + index) % ConfigManager.baseHeroIds.Length];
+				n.level = Mathf.Min(5, system * 2 + column / 2 + (isBoss ? 1 : 0));
+				n.upgrade = n.level * 10 + 5;
+				n.imgAvatar.sprite = Resources.Load<Sprite>("Prefabs/GUI/Avatar/Square/" + n.heroId);
+				n.RefreshPowerRating();
+			}
 			Wire.Fill(n);
 			Wire.ButtonOn(n.gameObject, () => f.OnClickNode(n));
 			return n;

@@ -122,7 +122,7 @@ public class FormGalaxy : FormBase {
 	/// Shows a planet's map (of an unlocked system): the links between its nodes (saved the first
 	/// time), each link's state from the planet's past and current path, the run's moves so far
 	/// (the branches not taken greyed out, with what only they lead to), the X mark on the nodes
-	/// beaten in this run, and each enemy's level in stars.
+	/// beaten or taken in this run, and each enemy's level in stars.
 	/// </summary>
 	public void OpenPlanet(int systemIndex, int planetIndex) {
 		string sys = ConfigManager.CONFIG_GALAXY.GetKeyByIndex(systemIndex);
@@ -147,7 +147,7 @@ public class FormGalaxy : FormBase {
 		}
 		foreach (GalaxyEnemyNode node in enemies) {
 			node.ShowLevel();
-			node.ShowXMark(planetData["currentDefeatedEnemies"].ContainsString(node.name));
+			node.ShowXMark(planetData["currentDefeatedEnemies"].ContainsString(node.name) || planetData["takenItemNodes"].ContainsString(node.name));
 		}
 		for (int i = 0; i < planetData["currentPath"].Count; i++) {
 			string[] link = planetData["currentPath"][i].ToString().Split(':');
@@ -180,14 +180,28 @@ public class FormGalaxy : FormBase {
 		return Array.IndexOf(current.nextNodes, node) >= 0;
 	}
 
-	/// <summary>A node clicked: a reachable one opens the pre-fight pop-up against its enemy.</summary>
+	/// <summary>
+	/// A node clicked: a reachable one opens the pre-fight pop-up against its enemy; an item node
+	/// gives its item instead, once a run.
+	/// </summary>
 	public void OnClickNode(GalaxyEnemyNode node) {
-		if (!IsReachable(node)) {
+		if (!IsReachable(node) || planetData["takenItemNodes"].ContainsString(node.name)) {
 			AudioManager.instance.OnError();
 			return;
 		}
 		selectedEnemyIndex = Array.IndexOf(enemies, node);
-		popUpPreFight.Open();
+		if (node.itemId != NodeItem.NONE) TakeItem(node);
+		else popUpPreFight.Open();
+	}
+
+	/// <summary>The node's consumable, itemQuantity of it, the node taken for this run (saved).</summary>
+	void TakeItem(GalaxyEnemyNode node) {
+		string itemId = node.itemId.ToString();
+		JsonData items = ConfigManager.DATA_GAMESAVE["consumable"][itemId.Substring(0, itemId.IndexOf('_'))];
+		items[itemId] = items[itemId].ToInt() + node.itemQuantity;
+		planetData["takenItemNodes"].Add(node.name);
+		ConfigManager.SaveGame();
+		node.PlayAnimRewardItem();
 	}
 
 	/// <summary>

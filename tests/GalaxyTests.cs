@@ -8,8 +8,8 @@ using Xunit;
 
 /// <summary>
 /// The galaxy, from the menu the start opens, with the galaxy form open on a planet (ODIN II: Node0,
-/// lanes A1-A2 and B1-B2, the Boss): its map, the pre-fight pop-up, the team screen's emblems and
-/// upgrades, and a galaxy fight opened from the pre-fight pop-up's start.
+/// lanes A1-A2 and B1-B2, the Boss, and the Item node after Node0): its map, the pre-fight pop-up,
+/// the team screen's emblems and upgrades, and a galaxy fight opened from the pre-fight pop-up's start.
 /// </summary>
 public class GalaxyTests : FightTestBase {
 	const string Galaxy = "GUIManager/formGalaxy/";
@@ -51,8 +51,8 @@ public class GalaxyTests : FightTestBase {
 			s["galaxy"]["ODIN"]["planets"]["ODIN II"]["pastLinks"].Add("Node0:B1");
 		});
 		// every link drawn, and saved the first time the map opens
-		Assert.Equal(6, galaxy.enemies.Sum(n => n.links.Count));
-		Assert.Equal(6, SavedPlanet()["links"].Count);
+		Assert.Equal(7, galaxy.enemies.Sum(n => n.links.Count));
+		Assert.Equal(7, SavedPlanet()["links"].Count);
 		Assert.True(SavedPlanet()["links"].ContainsString("Node0:" + Node("A1")));
 		// a link's look: on this run's path, taken in an earlier run, or not yet taken
 		Func<string, string, Image> link = (a, b) => Node(a).links[Node(b)].GetComponentInChildren<Image>();
@@ -77,6 +77,18 @@ public class GalaxyTests : FightTestBase {
 		Play("click " + Galaxy + "maps/ODIN II/A2");
 		Assert.True(pre.isOpened);
 		Assert.Equal("THOR", pre.txtName_P2.text);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AReachableItemNodeGivesItsItemOnceARunInsteadOfAFight() {
+		OpenGalaxy(s => Path(s, "Node0", true));
+		GalaxyEnemyNode item = Node("Item");
+		Play("click " + Galaxy + "maps/ODIN II/Item", "click " + Galaxy + "maps/ODIN II/Item");
+		Assert.False(pre.isOpened);
+		Assert.Equal(item.itemQuantity, Saved()["consumable"]["heal"][item.itemId.ToString()].ToInt());
+		Assert.True(SavedPlanet()["takenItemNodes"].ContainsString("Item"));
+		Assert.True(item.twnPos_reward.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 
