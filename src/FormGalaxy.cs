@@ -100,8 +100,9 @@ public class FormGalaxy : FormBase {
 			}
 			listTeamHeroes.RenderList(rows);
 			listTeamHeroes.gameObject.SetActive(true);
+			return;
 		}
-		if (heroId.In("Locked", "Empty")) return;
+		if (heroId == "Locked") return;
 		selectedHeroIndex = Array.IndexOf(ConfigManager.baseHeroIds, heroId);
 		txtPowerRating.text = ConfigManager.GetPowerRating(heroId).ToString();
 		popUpTeam.Open();
