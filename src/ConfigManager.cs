@@ -524,6 +524,13 @@ public class ConfigManager : MonoBehaviour
 
     void Awake()
     {
+        // The loader scene opens again on the way to a fight (BufferManager.toGame); the first
+        // ConfigManager lives on.
+        if (instance != null)
+        {
+            DestroyImmediate(gameObject);
+            return;
+        }
         DontDestroyOnLoad(gameObject);
         instance = this;
         LoadAll();
@@ -1176,6 +1183,7 @@ public class ConfigManager : MonoBehaviour
         }
         // Uses 35 when locked, otherwise maxUpgradeLevel, which holds 50.
         Application.targetFrameRate = SETTING_Lockfps ? 35 : maxUpgradeLevel;
+        SetHD(SETTING_HD);
     }
 
     public static void LoadSkillData()

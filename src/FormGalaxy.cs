@@ -24,6 +24,9 @@ public class FormGalaxy : FormBase {
 	public Image[] imgHeroEmblems;
 	// The power rating of the hero the team screen shows.
 	public Text txtPowerRating;
+	// The unlocked heroes not in the team, offered for the empty slot clicked (selectedSlotIndex).
+	public ListBase listTeamHeroes;
+	public int selectedSlotIndex;
 
 	public int selectedSystemIndex;
 	public int selectedPlanetIndex;
@@ -72,20 +75,55 @@ public class FormGalaxy : FormBase {
 		}
 	}
 
-	/// <summary>A team slot clicked: its hero's team screen (stats and emblems).</summary>
+	/// <summary>
+	/// Back from a galaxy fight: the galaxy on the fight's planet; a won fight's node (the one the
+	/// run stands on, or the boss whose kill ended the run) shows its X mark animated.
+	/// </summary>
+	public void OpenAfterFight(bool isNodeDefeated) {
+		Open();
+		OpenPlanet(GameManager.selectedStarSystemIndex, ConfigManager.CONFIG_GALAXY[GameManager.selectedStarSystem]["planets"].GetIndexByKey(GameManager.selectedPlanet));
+		if (isNodeDefeated) (CurrentNode() ?? Array.Find(enemies, n => n.isBoss)).ShowXMark(true, false);
+	}
+
+	/// <summary>
+	/// A team slot clicked: its hero's team screen (stats and emblems); an empty one lists the
+	/// heroes that can join the team there.
+	/// </summary>
 	public void OnClickHeroSlot(int slot) {
-		string heroId = ConfigManager.DATA_GAMESAVE["teamHeroes"][slot].ToString();
-		if (heroId.In("Locked", "Empty")) return;
+		JsonData team = ConfigManager.DATA_GAMESAVE["teamHeroes"];
+		string heroId = team[slot].ToString();
+		if (heroId == "Empty") {
+			selectedSlotIndex = slot;
+			JsonData rows = JsonMapper.ToObject("[]");
+			foreach (string id in ConfigManager.baseHeroIds) {
+				if (ConfigManager.DATA_GAMESAVE["bosses"][id]["unlocked"].ToBool() && !team.ContainsString(id)) rows.Add(ListItemHero.GetData(id, string.Empty));
+			}
+			listTeamHeroes.RenderList(rows);
+			listTeamHeroes.gameObject.SetActive(true);
+			return;
+		}
+		if (heroId == "Locked") return;
 		selectedHeroIndex = Array.IndexOf(ConfigManager.baseHeroIds, heroId);
 		txtPowerRating.text = ConfigManager.GetPowerRating(heroId).ToString();
 		popUpTeam.Open();
+	}
+
+	/// <summary>The hero chosen joins the team in the empty slot, at full health and not yet revived (saved).</summary>
+	public void OnChooseTeamHero(string heroId) {
+		JsonData save = ConfigManager.DATA_GAMESAVE;
+		save["teamHeroes"][selectedSlotIndex] = heroId;
+		save["teamHealth"][selectedSlotIndex] = 1;
+		save["teamRevived"][selectedSlotIndex] = 0;
+		ConfigManager.SaveGame();
+		listTeamHeroes.gameObject.SetActive(false);
+		RefreshHeroSlots();
 	}
 
 	/// <summary>
 	/// Shows a planet's map (of an unlocked system): the links between its nodes (saved the first
 	/// time), each link's state from the planet's past and current path, the run's moves so far
 	/// (the branches not taken greyed out, with what only they lead to), the X mark on the nodes
-	/// beaten in this run, and each enemy's level in stars.
+	/// beaten or taken in this run, and each enemy's level in stars.
 	/// </summary>
 	public void OpenPlanet(int systemIndex, int planetIndex) {
 		string sys = ConfigManager.CONFIG_GALAXY.GetKeyByIndex(systemIndex);
@@ -110,7 +148,7 @@ public class FormGalaxy : FormBase {
 		}
 		foreach (GalaxyEnemyNode node in enemies) {
 			node.ShowLevel();
-			node.ShowXMark(planetData["currentDefeatedEnemies"].ContainsString(node.name));
+			node.ShowXMark(planetData["currentDefeatedEnemies"].ContainsString(node.name) || planetData["takenItemNodes"].ContainsString(node.name));
 		}
 		for (int i = 0; i < planetData["currentPath"].Count; i++) {
 			string[] link = planetData["currentPath"][i].ToString().Split(':');
@@ -143,22 +181,42 @@ public class FormGalaxy : FormBase {
 		return Array.IndexOf(current.nextNodes, node) >= 0;
 	}
 
-	/// <summary>A node clicked: a reachable one opens the pre-fight pop-up against its enemy.</summary>
+	/// <summary>
+	/// A node clicked: a reachable one opens the pre-fight pop-up against its enemy; an item node
+	/// gives its item instead, once a run.
+	/// </summary>
 	public void OnClickNode(GalaxyEnemyNode node) {
-		if (!IsReachable(node)) {
+		if (!IsReachable(node) || planetData["takenItemNodes"].ContainsString(node.name)) {
 			AudioManager.instance.OnError();
 			return;
 		}
 		selectedEnemyIndex = Array.IndexOf(enemies, node);
-		popUpPreFight.Open();
+		if (node.itemId != NodeItem.NONE) TakeItem(node);
+		else popUpPreFight.Open();
+	}
+
+	/// <summary>The node's consumable, itemQuantity of it, the node taken for this run (saved).</summary>
+	void TakeItem(GalaxyEnemyNode node) {
+		string itemId = node.itemId.ToString();
+		JsonData items = ConfigManager.DATA_GAMESAVE["consumable"][itemId.Substring(0, itemId.IndexOf('_'))];
+		items[itemId] = items[itemId].ToInt() + node.itemQuantity;
+		planetData["takenItemNodes"].Add(node.name);
+		ConfigManager.SaveGame();
+		node.PlayAnimRewardItem();
 	}
 
 	/// <summary>
 	/// The player moves onto the chosen node (the link taken joins the run's path and the links
 	/// ever taken; all saved) and fights its enemy with the hero chosen in the pre-fight pop-up:
-	/// GameManager's statics set as the fight reads them, then the fight scene.
+	/// GameManager's statics set as the fight reads them, then the fight scene. Below the fight's
+	/// energy cost there is no fight, but the energy pop-up.
 	/// </summary>
 	public void StartFight() {
+		if (ConfigManager.currentEnergy < ConfigManager.winCostEnergyGalactic) {
+			AudioManager.instance.OnError();
+			GUIManager.instance.popUpEnergy.Open();
+			return;
+		}
 		JsonData save = ConfigManager.DATA_GAMESAVE;
 		GalaxyEnemyNode node = enemies[selectedEnemyIndex];
 		GalaxyEnemyNode current = CurrentNode();

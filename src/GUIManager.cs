@@ -34,7 +34,7 @@ public class GUIManager : BaseGameObject {
 	public FormStats formStats;
 	public FormEquip formEquip;
 	public FormGalaxy formGalaxy;
-	public FormBase formVersus;
+	public FormVersus formVersus;
 	public PopUpMisc popUpMisc;
 	public PopUpUnlock popUpUnlock;
 	public PopUpGift popUpGift;
@@ -42,6 +42,7 @@ public class GUIManager : BaseGameObject {
 	public PopUpGold popUpGold;
 	public PopUpDiamond popUpDiamond;
 	public PopUpEquip popUpEquip;
+	public PopUpEnergy popUpEnergy;
 	public ButtonGift btnGift;
 
 	// The menu's heroes, its start button (and the label sprite PopUpPreFight swaps in), the
@@ -51,6 +52,12 @@ public class GUIManager : BaseGameObject {
 	public Image imgBtnStartText;
 	public Sprite spriteBtnFight;
 	public GameObject btnGold;
+
+	// The settings form and its toggles: music, sound effects, HD (HD takes effect on the next start).
+	public FormSettings formSettings;
+	public Toggle tBGM;
+	public Toggle tSFX;
+	public Toggle tHD;
 
 	public Color colorMaxStat;
 	public Color colorUpgradeMax;
@@ -82,6 +89,35 @@ public class GUIManager : BaseGameObject {
 		RefreshRep();
 		RefreshEnergy();
 		UpdatePowerRating();
+
+		// Back from a galaxy fight: the galaxy on its planet.
+		if (isReturningFromIngame && isReturningFromGalaxy) formGalaxy.OpenAfterFight(isJustDefeatedGalaxyNode);
+		isReturningFromIngame = isReturningFromGalaxy = isJustDefeatedGalaxyNode = false;
+
+		// The form the fight asked for (the scoreboard's Upgrade, NOT ENOUGH ENERGY).
+		if (lastFormName == "PopUpEnergy") popUpEnergy.Open();
+		else if (lastFormName == "FormStats") formStats.Open();
+		lastFormName = null;
+
+		ShowNews();
+	}
+
+	/// <summary>
+	/// What the fight or the save's update unlocked or changed, a line each in the message box;
+	/// each is told once.
+	/// </summary>
+	void ShowNews() {
+		string news = string.Empty;
+		if (!string.IsNullOrEmpty(newSystemUnlockId)) news += "\nStar system <color=yellow>" + newSystemUnlockId + "</color> is unlocked.";
+		if (newHeroSlotIndex >= 0) news += "\nHero slot " + (newHeroSlotIndex + 1) + " of your team is open.";
+		if (newItemSlotIndex >= 0) news += "\nEmblem slot " + (newItemSlotIndex + 1) + " is open.";
+		if (!string.IsNullOrEmpty(systemBossDebuffed)) news += "\nEvery planet boss of " + systemBossDebuffed + " is killed: its system boss has lost its strength.";
+		if (!string.IsNullOrEmpty(systemBossWeakened)) news += "\nEvery planet of " + systemBossWeakened + " is conquered: its system boss is weakened.";
+		if (ConfigManager.isQueuedV20Message) news += "\nThe upgrades have changed: yours are reset and their gold refunded.";
+		if (news != string.Empty) popUpMisc.ShowPopUp("NEWS", news.Substring(1), null, true);
+		newSystemUnlockId = systemBossDebuffed = systemBossWeakened = null;
+		newHeroSlotIndex = newItemSlotIndex = -1;
+		ConfigManager.isQueuedV20Message = false;
 	}
 
 	/// <summary>
@@ -181,6 +217,28 @@ public class GUIManager : BaseGameObject {
 	/// <summary>Keys (and presses) are ignored while disabled, e.g. while a gift box opens.</summary>
 	public void DisableKeys(bool isDisabled) {
 		InputManager.isKeysEnabled = !isDisabled;
+	}
+
+	/// <summary>The settings form, its toggles showing the saved settings.</summary>
+	public void OpenFormSettings() {
+		tBGM.isOn = ConfigManager.SETTING_BGM;
+		tSFX.isOn = ConfigManager.SETTING_SFX;
+		tHD.isOn = ConfigManager.SETTING_HD;
+		formSettings.Open();
+	}
+
+	public void OnToggleBGM(bool isOn) {
+		ConfigManager.SETTING_BGM = isOn;
+		ConfigManager.SetBGM(isOn);
+	}
+
+	public void OnToggleSFX(bool isOn) {
+		ConfigManager.SETTING_SFX = isOn;
+		ConfigManager.SetSFX(isOn);
+	}
+
+	public void OnToggleHD(bool isOn) {
+		ConfigManager.SETTING_HD = isOn;
 	}
 
 	public void OpenFormVersus() {

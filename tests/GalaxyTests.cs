@@ -8,8 +8,8 @@ using Xunit;
 
 /// <summary>
 /// The galaxy, from the menu the start opens, with the galaxy form open on a planet (ODIN II: Node0,
-/// lanes A1-A2 and B1-B2, the Boss): its map, the pre-fight pop-up, the team screen's emblems and
-/// upgrades, and a galaxy fight opened from the pre-fight pop-up's start.
+/// lanes A1-A2 and B1-B2, the Boss, and the Item node after Node0): its map, the pre-fight pop-up,
+/// the team screen's emblems and upgrades, and a galaxy fight opened from the pre-fight pop-up's start.
 /// </summary>
 public class GalaxyTests : FightTestBase {
 	const string Galaxy = "GUIManager/formGalaxy/";
@@ -51,8 +51,8 @@ public class GalaxyTests : FightTestBase {
 			s["galaxy"]["ODIN"]["planets"]["ODIN II"]["pastLinks"].Add("Node0:B1");
 		});
 		// every link drawn, and saved the first time the map opens
-		Assert.Equal(6, galaxy.enemies.Sum(n => n.links.Count));
-		Assert.Equal(6, SavedPlanet()["links"].Count);
+		Assert.Equal(7, galaxy.enemies.Sum(n => n.links.Count));
+		Assert.Equal(7, SavedPlanet()["links"].Count);
 		Assert.True(SavedPlanet()["links"].ContainsString("Node0:" + Node("A1")));
 		// a link's look: on this run's path, taken in an earlier run, or not yet taken
 		Func<string, string, Image> link = (a, b) => Node(a).links[Node(b)].GetComponentInChildren<Image>();
@@ -77,6 +77,18 @@ public class GalaxyTests : FightTestBase {
 		Play("click " + Galaxy + "maps/ODIN II/A2");
 		Assert.True(pre.isOpened);
 		Assert.Equal("THOR", pre.txtName_P2.text);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AReachableItemNodeGivesItsItemOnceARunInsteadOfAFight() {
+		OpenGalaxy(s => Path(s, "Node0", true));
+		GalaxyEnemyNode item = Node("Item");
+		Play("click " + Galaxy + "maps/ODIN II/Item", "click " + Galaxy + "maps/ODIN II/Item");
+		Assert.False(pre.isOpened);
+		Assert.Equal(item.itemQuantity, Saved()["consumable"]["heal"][item.itemId.ToString()].ToInt());
+		Assert.True(SavedPlanet()["takenItemNodes"].ContainsString("Item"));
+		Assert.True(item.twnPos_reward.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -168,6 +180,70 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	[Fact]
+	public void AnEmblemSlotClickedWithNoNewEmblemPutsItsEmblemOnTheShownHeroOnlyShownOnItsTeamSlotAndWornInItsFight() {
+		string worn = null, other = null;
+		OpenGalaxy(s => {
+			worn = ConfigManager.CONFIG_Equips["emblem"].GetKeyByIndex(0);
+			other = ConfigManager.CONFIG_Equips["emblem"].GetKeyByIndex(1);
+			s["skippedTutorial"] = true;
+			s["bosses"]["Hulk"]["unlocked"] = true;
+			s["teamHeroes"] = JsonMapper.ToObject("[\"Goku\",\"Hulk\",\"Locked\"]");
+			s["equipped"]["equipSlots"] = JsonMapper.ToObject("[\"" + worn + "\",\"" + other + "\",\"\"]");
+			s["equipped"]["emblems"][worn] = s["equipped"]["emblems"][other] = 1;
+			s["bosses"]["Hulk"]["emblem"] = worn;
+		});
+		Play("click " + Galaxy + "heroSlot0", "click " + Team + "btnEmblems", "click " + Team + "tabEmblems/slot0");
+		JsonData saved = Saved();
+		Assert.Equal(worn, saved["bosses"]["Goku"]["emblem"].ToString());
+		Assert.Equal("", saved["bosses"]["Hulk"]["emblem"].ToString());
+		Assert.Equal(worn, galaxy.imgHeroEmblems[0].sprite.name);
+		Assert.False(galaxy.imgHeroEmblems[1].gameObject.activeSelf);
+
+		Play("click " + Team + "btnNo", "wait 0.5");
+		UnityEngine.Random.InitState(7);
+		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Goku" }.ChooseInMenu(host);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		Assert.Equal(worn, player.emblemId);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AnEmptyTeamSlotTakesAnUnlockedHeroNotInTheTeamWhoThenFightsFromThePreFight() {
+		OpenGalaxy(s => {
+			s["skippedTutorial"] = true;
+			s["bosses"]["Hulk"]["unlocked"] = s["bosses"]["Ironman"]["unlocked"] = true;
+			s["teamHealth"][1] = 0;
+			s["teamRevived"][1] = 1;
+		});
+		Play("click " + Galaxy + "heroSlot1");
+		Assert.Equal(new[] { "HULK", "IRONMAN" }, galaxy.listTeamHeroes.items.Select(i => i.txtLabel.text));
+		Play("click " + Galaxy + "listTeamHeroes/hero(Clone)[1]");
+		JsonData saved = Saved();
+		Assert.Equal(new[] { "Goku", "Ironman", "Locked" }, saved["teamHeroes"].ToArrayString());
+		Assert.Equal(1f, saved["teamHealth"][1].ToFloat());
+		Assert.Equal(0, saved["teamRevived"][1].ToInt());
+		Assert.Equal("IRONMAN", galaxy.txtHeroSlots[1].text);
+		Assert.False(galaxy.listTeamHeroes.gameObject.activeSelf);
+
+		UnityEngine.Random.InitState(7);
+		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Ironman" }.ChooseInMenu(host);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		Assert.Equal("Ironman", player.name);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void BelowTheEnergyCostTheStartOpensTheEnergyPopUpAndNoFight() {
+		OpenGalaxy(s => { });
+		ConfigManager.currentEnergy = ConfigManager.winCostEnergyGalactic - 1;
+		Play("click " + Galaxy + "maps/ODIN II/Node0", "click GUIManager/btnStart", "wait 0.5");
+		Assert.True(GUIManager.instance.popUpEnergy.isOpened);
+		Assert.Equal(Scenes.Menu, host.Scene);
+		Assert.Equal("", Saved()["currentPlanet"].ToString());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ATeamStatUpgradeSpendsGoldAndRepUpToTheHerosLevelCapElseAHigherLevelIsRequired() {
 		OpenGalaxy(s => {
 			s["gold"] = 10000;
@@ -196,14 +272,24 @@ public class GalaxyTests : FightTestBase {
 	}
 
 	/// <summary>The galaxy fight chosen as the start command chooses it, on the save as edited.</summary>
-	void StartGalaxyFight(Action<JsonData> edit) {
+	void StartGalaxyFight(Action<JsonData> edit, string planet = "ODIN/ODIN II") {
 		UnityEngine.Random.InitState(7);
 		host.Start(false);
 		host.Frames(1);
 		save["skippedTutorial"] = true;
 		edit(save);
-		new Fight { mode = GameType.Galaxy, planet = "ODIN/ODIN II", hero = "Goku" }.ChooseInMenu(host);
+		new Fight { mode = GameType.Galaxy, planet = planet, hero = "Goku" }.ChooseInMenu(host);
 		RunUntil(() => GameManager.isGameStarted, 10);
+	}
+
+	/// <summary>Knocks the enemy out and clicks the scoreboard's CONTINUE; the menu has started.</summary>
+	void WinAndContinue() {
+		enemy.health = 1;
+		Play("tap 0 -1.2", "wait 0.4", "tap enemy");
+		RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 10);
+		Play("wait 3", "click GameManager/ScoreBoard/btnQuit");
+		RunUntil(() => host.Scene == Scenes.Menu, 10);
+		host.Frames(1);
 	}
 
 	[Fact]
@@ -247,6 +333,43 @@ public class GalaxyTests : FightTestBase {
 		Assert.Equal(0.2f, saved["teamHealth"][0].ToFloat(), 2);
 		Assert.Equal(0.9f, saved["currentEnemyHealth"].ToFloat(), 2);
 		Assert.False(saved["currentNodeDefeated"].ToBool());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AGalaxyWinsContinueLeadsToTheGalaxyOnItsPlanetWithTheBeatenNodesXMarkAnimated() {
+		StartGalaxyFight(s => { });
+		WinAndContinue();
+		Assert.True(galaxy.isOpened);
+		Assert.Equal("ODIN II", galaxy.planetId);
+		Assert.True(Node("Node0").xMark.GetComponent<TweenScale>().enabled);
+		Assert.False(GUIManager.isJustDefeatedGalaxyNode);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ASystemBossKillThatConquersTheSystemTellsTheMenuOnceOfTheNewStarSystemHeroSlotAndWeakenedBoss() {
+		StartGalaxyFight(s => {
+			JsonData planets = s["galaxy"]["ODIN"]["planets"];
+			for (int p = 1; p < planets.Count; p++) {
+				planets[p]["bossKills"] = 1;
+				planets[p]["isConquered"] = true;
+			}
+			planets[0]["defeatedEnemies"] = JsonMapper.ToObject("[\"Node0\",\"A1\",\"A2\",\"B1\"]");
+			planets[0]["currentPath"].Add("Node0:B1");
+			s["currentPlanet"] = "ODIN I";
+			s["playerLocation"] = "B1";
+			s["currentNodeDefeated"] = true;
+		}, "ODIN/ODIN I");
+		Assert.True(GameManager.isSystemBoss);
+		WinAndContinue();
+		string news = GUIManager.instance.popUpMisc.txtDesc.text;
+		Assert.Contains("FREYA", news);
+		Assert.Contains("Hero slot 3", news);
+		Assert.Contains("ODIN is conquered: its system boss is weakened", news);
+		Assert.Null(GUIManager.newSystemUnlockId);
+		Assert.Equal(-1, GUIManager.newHeroSlotIndex);
+		Assert.Null(GUIManager.systemBossWeakened);
 		Assert.Empty(Engine.exceptions);
 	}
 
