@@ -43,9 +43,7 @@ namespace UnityEngine {
 		public static AnimatorCondition If(string p) { return new AnimatorCondition { mode = AnimatorConditionMode.If, parameter = p }; }
 		public static AnimatorCondition IfNot(string p) { return new AnimatorCondition { mode = AnimatorConditionMode.IfNot, parameter = p }; }
 		public static AnimatorCondition Greater(string p, float v) { return new AnimatorCondition { mode = AnimatorConditionMode.Greater, parameter = p, threshold = v }; }
-		public static AnimatorCondition Less(string p, float v) { return new AnimatorCondition { mode = AnimatorConditionMode.Less, parameter = p, threshold = v }; }
 		public static AnimatorCondition Equal(string p, float v) { return new AnimatorCondition { mode = AnimatorConditionMode.Equal, parameter = p, threshold = v }; }
-		public static AnimatorCondition NotEqual(string p, float v) { return new AnimatorCondition { mode = AnimatorConditionMode.NotEqual, parameter = p, threshold = v }; }
 	}
 
 	/// <summary>
@@ -71,8 +69,6 @@ namespace UnityEngine {
 
 		public AnimatorState AddEvent(float time, string function) { return AddEvent(new AnimationEvent { time = time, functionName = function }); }
 		public AnimatorState AddEvent(float time, string function, int value) { return AddEvent(new AnimationEvent { time = time, functionName = function, intParameter = value }); }
-		public AnimatorState AddEvent(float time, string function, float value) { return AddEvent(new AnimationEvent { time = time, functionName = function, floatParameter = value }); }
-		public AnimatorState AddEvent(float time, string function, string value) { return AddEvent(new AnimationEvent { time = time, functionName = function, stringParameter = value }); }
 		public AnimatorState AddEvent(AnimationEvent e) { clip.AddEvent(e); return this; }
 		/// <summary>Goes to destination as soon as the conditions hold.</summary>
 		public AnimatorState AddTransition(string destination, params AnimatorCondition[] conditions) {
@@ -147,8 +143,6 @@ namespace UnityEngine {
 		public void SetBool(string n, bool v) { bools[n] = v; }
 		public bool GetBool(string n) { bool v; return bools.TryGetValue(n, out v) && v; }
 		public void SetInteger(string n, int v) { ints[n] = v; }
-		public void SetFloat(string n, float v) { floats[n] = v; }
-		public float GetFloat(string n) { float v; return floats.TryGetValue(n, out v) ? v : 0; }
 
 		public void SetLayerWeight(int layer, float w) { layerWeights[layer] = w; }
 

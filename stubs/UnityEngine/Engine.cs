@@ -150,10 +150,6 @@ namespace UnityEngine {
 			Debug.LogException(ex);
 		}
 
-		internal static void SendToObject(GameObject g, string name, object arg) {
-			foreach (var b in g.components.OfType<MonoBehaviour>().ToArray()) if (!b.destroyed) Send(b, name, arg);
-		}
-
 		/// <summary>One frame of dt seconds (unscaled): Start, FixedUpdate, Update, coroutines, LateUpdate, triggers, destroys, loads.</summary>
 		public static void Step(float dt) {
 			Time.BeginFrame(dt);
@@ -285,10 +281,8 @@ namespace UnityEngine {
 			switch (co.waitingOn) {
 				case null: return true;
 				case WaitForSeconds w: return Time.time >= co.resumeAt;
-				case WaitForSecondsRealtime w: return Time.realtimeSinceStartup >= co.resumeAt;
 				case AsyncOperation op: return op.isDone;
 				case Coroutine c: return c.done;
-				case CustomYieldInstruction y: return !y.keepWaiting;
 				default: return true;
 			}
 		}
@@ -304,17 +298,11 @@ namespace UnityEngine {
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
 				co.waitingOn = y;
 				if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
-				if (y is WaitForSecondsRealtime wr) co.resumeAt = Time.realtimeSinceStartup + wr.seconds;
 				if (Ready(co) && (y is Coroutine || y is AsyncOperation)) { co.waitingOn = null; continue; }
 				return;
 			}
 			co.done = true;
 			coroutines.Remove(co);
-		}
-
-		internal static IEnumerator DelayedCall(MonoBehaviour mb, string method, float t) {
-			yield return new WaitForSeconds(t);
-			Send(mb, method);
 		}
 
 		// ---- Instantiate ----

@@ -100,7 +100,6 @@ namespace UnityEngine {
 		public Collider2D collider;
 		public Vector2 point;
 		public float distance;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 
@@ -190,7 +189,7 @@ namespace UnityEngine {
 		/// <summary>
 		/// After LateUpdate: pairs of enabled colliders that start to overlap, one of them a trigger, get
 		/// OnTriggerEnter2D (each side is told of the other, on its own object and on its Rigidbody2D's);
-		/// pairs that stop get OnTriggerExit2D. Colliders of one body don't meet.
+		/// pairs that stop overlapping may meet again. Colliders of one body don't meet.
 		/// </summary>
 		static void StepContacts() {
 			if (Time.frameCount < lastContactFrame) contacts.Clear(); // the engine was reset: a new start
@@ -209,31 +208,24 @@ namespace UnityEngine {
 				}
 			}
 			var nowSet = new HashSet<(Collider2D, Collider2D)>(now);
-			foreach (var p in contacts.Where(p => !nowSet.Contains(p)).ToArray()) {
-				contacts.Remove(p);
-				if (!p.Item1.destroyed && !p.Item2.destroyed) SendPair(p.Item1, p.Item2, "OnTriggerExit2D");
-			}
+			contacts.RemoveWhere(p => !nowSet.Contains(p));
 			foreach (var p in now) {
 				if (contacts.Contains(p)) continue;
 				// a script told of an earlier contact this frame may have turned one of them off
 				if (!Live(p.Item1) || !Live(p.Item2)) continue;
 				contacts.Add(p);
-				SendPair(p.Item1, p.Item2, "OnTriggerEnter2D");
+				Enter(p.Item1, p.Item2);
+				Enter(p.Item2, p.Item1);
 			}
 		}
 
-		static void SendPair(Collider2D a, Collider2D b, string message) {
-			SendTo(a, b, message);
-			SendTo(b, a, message);
-		}
-
-		static void SendTo(Collider2D self, Collider2D other, string message) {
+		static void Enter(Collider2D self, Collider2D other) {
 			if (self.destroyed) return;
 			GameObject g = self.gameObject;
-			foreach (var mb in g.GetComponents<MonoBehaviour>()) Engine.Send(mb, message, other);
+			foreach (var mb in g.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnTriggerEnter2D", other);
 			Rigidbody2D rb = self.attachedRigidbody;
 			if (rb != null && rb.gameObject != g)
-				foreach (var mb in rb.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, message, other);
+				foreach (var mb in rb.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnTriggerEnter2D", other);
 		}
 	}
 }

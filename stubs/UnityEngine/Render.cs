@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public Material material = new Material();
 		public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : material; } }
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
-		public int sortingOrder;
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class SkinnedMeshRenderer : Renderer { }
@@ -32,7 +31,7 @@ namespace UnityEngine {
 		public float duration = 1;
 		public bool loop;
 		public Color startColor = Color.white;
-		public float startSize = 1, startLifetime = 1, startSpeed = 1, playbackSpeed = 1, emissionRate = 10;
+		public float startSize = 1, startLifetime = 1;
 		public int maxParticles = 1000;
 		public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
 		public void Play() { Play(true); }
@@ -45,7 +44,6 @@ namespace UnityEngine {
 			playing = false;
 			if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Stop(false);
 		}
-		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
 	}
@@ -53,33 +51,26 @@ namespace UnityEngine {
 	public class AudioClip : Object {
 		public float length = 1;
 	}
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic, Linear }
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, spatialBlend, minDistance = 1, maxDistance = 500, panStereo;
-		public bool loop, mute, playOnAwake = true, ignoreListenerPause, bypassEffects;
+		public float volume = 1, pitch = 1, spatialBlend, minDistance = 1, maxDistance = 500;
+		public bool loop, playOnAwake = true;
 		public AudioRolloffMode rolloffMode;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
-		public int priority = 128;
 		bool playing;
 		float startedAt, _time;
 		public float time { get { return playing ? Time.time - startedAt : _time; } set { _time = value; startedAt = Time.time - value; } }
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.time - startedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch))); } }
 		public void Play() { playing = true; startedAt = Time.time - _time; _time = 0; }
-		public void Play(ulong delay) { Play(); }
 		public void PlayDelayed(float d) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float v) { }
 		public void Stop() { playing = false; _time = 0; }
-		public void Pause() { _time = time; playing = false; }
 		void Awake() { if (playOnAwake && clip != null) Play(); }
 	}
 
 	/// <summary>An orthographic camera: world/screen conversion from its position, size and the Screen size.</summary>
 	public class Camera : Behaviour {
-		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-		public bool orthographic = true;
-		public Rect rect = new Rect(0, 0, 1, 1);
+		public float orthographicSize = 5;
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
@@ -99,15 +90,8 @@ namespace UnityEngine {
 			return new Vector3((s.x - pixelWidth / 2f) * UnitsPerPixel + c.x, (s.y - pixelHeight / 2f) * UnitsPerPixel + c.y, c.z + s.z);
 		}
 	}
-	public struct Ray {
-		public Vector3 origin, direction;
-		public Ray(Vector3 o, Vector3 d) { origin = o; direction = d; }
-	}
-
-	public enum LightType { Spot, Directional, Point, Area }
 	public class Light : Behaviour {
 		public Color color = Color.white;
-		public LightType type = LightType.Point;
 	}
 }
 

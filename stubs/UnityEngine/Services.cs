@@ -29,11 +29,8 @@ namespace UnityEngine {
 		/// <summary>Where the log goes: standard output unless a test points it elsewhere.</summary>
 		public static Action<string> output = s => Console.WriteLine(s);
 		public static void Log(object message) { output(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { output("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { output("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception ex) { output("Exception: " + ex); }
 	}
 
@@ -76,33 +73,20 @@ namespace UnityEngine {
 
 	public class TextAsset : Object {
 		public string text { get; private set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 		public TextAsset(string text) { this.text = text; }
 		public override string ToString() { return text; }
 	}
 
-	public class Texture : Object { public int width = 1, height = 1; }
+	public class Texture : Object { }
 	public class Texture2D : Texture {
-		public Texture2D(int w, int h) { width = w; height = h; }
 		public Texture2D() { }
 	}
 	public class Sprite : Object {
-		public Texture2D texture = new Texture2D();
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return new Sprite { texture = t, rect = r }; }
 	}
 	public class Material : Object {
 		public Color color = Color.white;
-		public Shader shader;
-		Dictionary<string, object> props = new Dictionary<string, object>();
 		public Material() { }
-		public Material(Material m) { color = m.color; shader = m.shader; props = new Dictionary<string, object>(m.props); name = m.name; }
-		public void SetFloat(string n, float v) { props[n] = v; }
-		public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) ? (float)v : 0; }
-	}
-	public class Shader : Object {
-		public static Shader Find(string n) { return new Shader { name = n }; }
 	}
 
 	public static class Resources {
@@ -144,19 +128,15 @@ namespace UnityEngine {
 			}
 			return a;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { var x = Load<T>(path); return x == null ? new T[0] : new[] { x }; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
+	public enum RuntimePlatform { WindowsEditor, LinuxPlayer }
 
 	public static class Application {
 		public static int targetFrameRate = -1;
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static bool isPlaying { get { return true; } }
-		public static string version = "1.0";
 		public static bool quitRequested;
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 
 	public struct Resolution { public int width, height, refreshRate; }
@@ -167,16 +147,12 @@ namespace UnityEngine {
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, Mouse0 = 323, Mouse1, Mouse2 }
+	public enum KeyCode { Escape = 27, F1 = 282, F2, Mouse0 = 323 }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Stationary, Ended, Canceled }
 	public struct Touch {
 		public int fingerId;
-		public Vector2 position, deltaPosition;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 
@@ -200,21 +176,10 @@ namespace UnityEngine {
 
 	public class YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction { public float seconds; public WaitForSeconds(float s) { seconds = s; } }
-	public class WaitForSecondsRealtime : YieldInstruction { public float seconds; public WaitForSecondsRealtime(float s) { seconds = s; } }
-	public abstract class CustomYieldInstruction : YieldInstruction { public abstract bool keepWaiting { get; } }
-	public class WaitUntil : CustomYieldInstruction {
-		Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; }
-		public override bool keepWaiting { get { return !f(); } }
-	}
-	public class WaitWhile : CustomYieldInstruction {
-		Func<bool> f; public WaitWhile(Func<bool> f) { this.f = f; }
-		public override bool keepWaiting { get { return f(); } }
-	}
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation = true;
-		public int priority;
 	}
 
 	public struct Keyframe {
@@ -227,7 +192,6 @@ namespace UnityEngine {
 	public class AnimationCurve {
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public int length { get { return keys.Length; } }
 		public float Evaluate(float t) {
 			if (keys == null || keys.Length == 0) return 0;
 			if (t <= keys[0].time) return keys[0].value;
@@ -246,7 +210,6 @@ namespace UnityEngine {
 	}
 
 	public struct LayerMask {
-		public int value;
 		static List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 		public static int NameToLayer(string n) {
 			int i = names.IndexOf(n);
@@ -255,8 +218,6 @@ namespace UnityEngine {
 			return names.Count - 1;
 		}
 		public static string LayerToName(int i) { return i >= 0 && i < names.Count ? names[i] : ""; }
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
@@ -265,11 +226,7 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int l) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
 	public class PropertyAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
-	[AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string m) { } }
 }
 
 namespace UnityEngine.SceneManagement {
@@ -286,14 +243,12 @@ namespace UnityEngine.SceneManagement {
 		static List<AsyncOperation> asyncOps = new List<AsyncOperation>();
 		static Dictionary<AsyncOperation, int> asyncTargets = new Dictionary<AsyncOperation, int>();
 		static Scene active = new Scene { buildIndex = -1, name = "" };
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
 		public static void RegisterScene(int index, Action builder) { builders[index] = builder; }
 		public static Scene GetActiveScene() { return active; }
-		internal static void Reset() { pending = -1; asyncOps.Clear(); asyncTargets.Clear(); active = new Scene { buildIndex = -1, name = "" }; sceneLoaded = null; }
+		internal static void Reset() { pending = -1; asyncOps.Clear(); asyncTargets.Clear(); active = new Scene { buildIndex = -1, name = "" }; }
 
 		public static void LoadScene(int index) { pending = index; }
-		public static void LoadScene(string name) { LoadScene(int.Parse(name.Replace("Scene", ""))); }
 		public static AsyncOperation LoadSceneAsync(int index) {
 			var op = new AsyncOperation();
 			asyncOps.Add(op);
@@ -309,7 +264,6 @@ namespace UnityEngine.SceneManagement {
 			Debug.Log("[Scene] loaded scene " + index);
 			Action b;
 			if (builders.TryGetValue(index, out b)) Engine.BuildScene(b);
-			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
 		}
 
 		internal static void ProcessPending() {
@@ -328,5 +282,4 @@ namespace UnityEngine.SceneManagement {
 			}
 		}
 	}
-	public enum LoadSceneMode { Single, Additive }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public class UnityEventBase {
-		protected virtual void ClearAll() { }
 
 		/// <summary>
 		/// The event as Instantiate copies it: a listener that is a method of an object being copied
@@ -31,9 +30,6 @@ namespace UnityEngine.Events {
 		internal override IEnumerable<Delegate> Calls() { return calls; }
 		internal override void AddCall(Delegate d) { calls.Add((UnityAction)d); }
 		public void AddListener(UnityAction a) { calls.Add(a); }
-		public void RemoveListener(UnityAction a) { calls.Remove(a); }
-		protected override void ClearAll() { calls.Clear(); }
-		public int listenerCount { get { return calls.Count; } }
 		/// <summary>Each listener in turn; one that throws is logged, as Unity does, and the rest still run.</summary>
 		public void Invoke() { foreach (var c in calls.ToArray()) try { c(); } catch (Exception ex) { Engine.LogException(ex); } }
 	}
@@ -42,23 +38,18 @@ namespace UnityEngine.Events {
 		internal override IEnumerable<Delegate> Calls() { return calls; }
 		internal override void AddCall(Delegate d) { calls.Add((UnityAction<T0>)d); }
 		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
-		protected override void ClearAll() { calls.Clear(); }
-		public int listenerCount { get { return calls.Count; } }
 		public void Invoke(T0 v) { foreach (var c in calls.ToArray()) try { c(v); } catch (Exception ex) { Engine.LogException(ex); } }
 	}
 }
 
 namespace UnityEngine {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, UpperCenter }
 
 	public class CanvasGroup : Behaviour {
 		public float alpha = 1;
-		public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+		public bool interactable = true, blocksRaycasts = true;
 	}
 	public class Canvas : Behaviour {
-		public int sortingOrder;
-		public float scaleFactor = 1;
 	}
 }
 
@@ -69,10 +60,8 @@ namespace UnityEngine.UI {
 
 	public class Graphic : UIBehaviour {
 		public Color color = Color.white;
-		public Material material;
 		public bool raycastTarget = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
 		public virtual void SetNativeSize() { }
 
@@ -91,9 +80,7 @@ namespace UnityEngine.UI {
 	public class MaskableGraphic : Graphic { }
 
 	public class Image : MaskableGraphic {
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public Sprite sprite, overrideSprite;
-		public Type type;
+		public Sprite sprite;
 		public float fillAmount = 1;
 		public override void SetNativeSize() {
 			if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
@@ -122,7 +109,6 @@ namespace UnityEngine.UI {
 			foreach (var g in GetComponentsInParent<CanvasGroup>()) if (!g.interactable) return false;
 			return true;
 		}
-		public virtual void Select() { }
 
 		internal static bool GroupsLetThrough(Transform t) {
 			foreach (var g in t.GetComponentsInParent<CanvasGroup>()) if (!g.blocksRaycasts) return false;
@@ -153,7 +139,6 @@ namespace UnityEngine.UI {
 		public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		public ToggleGroup group;
-		public Graphic graphic;
 		bool _isOn;
 		/// <summary>Setting it fires onValueChanged when the value changes, as Unity's does.</summary>
 		public bool isOn {
@@ -176,26 +161,16 @@ namespace UnityEngine.UI {
 	}
 
 	public class Dropdown : Selectable {
-		public class OptionData {
-			public string text;
-			public Sprite image;
-			public OptionData() { }
-			public OptionData(string t) { text = t; }
-		}
 		public class DropdownEvent : UnityEvent<int> { }
-		public List<OptionData> options = new List<OptionData>();
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		int _value;
 		public int value {
 			get { return _value; }
 			set { if (_value == value) return; _value = value; onValueChanged.Invoke(value); }
 		}
-		public void AddOptions(List<string> o) { foreach (var s in o) options.Add(new OptionData(s)); }
-		public void AddOptions(List<OptionData> o) { options.AddRange(o); }
 	}
 
 	public class CanvasScaler : UIBehaviour {
-		public float scaleFactor = 1;
 	}
 }
 
