@@ -23,17 +23,4 @@ public abstract class FightTestBase : TestBase {
 		RunUntil(() => GameManager.isGameStarted, 10);
 		if (!enemyAi) gm.aiCtrl.gameObject.SetActive(false);
 	}
-
-	protected void Play(params string[] lines) {
-		foreach (string l in lines) host.Execute(l);
-	}
-
-	/// <summary>Runs frames until the condition holds; fails after the simulated seconds given.</summary>
-	protected void RunUntil(Func<bool> done, float maxSeconds) {
-		for (float t = 0; t < maxSeconds; t += GameHost.FrameTime) {
-			if (done()) return;
-			host.Frames(1);
-		}
-		Assert.True(done(), "not reached in " + maxSeconds + " s");
-	}
 }

@@ -366,18 +366,11 @@ public class GalaxyTests : FightTestBase {
 		string news = GUIManager.instance.popUpMisc.txtDesc.text;
 		Assert.Contains("FREYA", news);
 		Assert.Contains("Hero slot 3", news);
+		Assert.Equal("Empty", save["teamHeroes"][2].ToString());
 		Assert.Contains("ODIN is conquered: its system boss is weakened", news);
 		Assert.Null(GUIManager.newSystemUnlockId);
 		Assert.Equal(-1, GUIManager.newHeroSlotIndex);
 		Assert.Null(GUIManager.systemBossWeakened);
 		Assert.Empty(Engine.exceptions);
-	}
-
-	[Fact]
-	public void RulesAnUnlockedHeroSlotIsEmpty() {
-		PlayerPrefs.SetString("GameSave", "{\"debugLogin\":1,\"skippedTutorial\":true}");
-		StartFight(GameType.Training);
-		Play("click GameManager/debugContainer/btnUnlockHeroSlots");
-		Assert.Equal(new[] { "Goku", "Empty", "Empty" }, save["teamHeroes"].ToArrayString());
 	}
 }

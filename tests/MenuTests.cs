@@ -28,15 +28,6 @@ public class MenuTests : TestBase {
 		host.Frames(1);
 	}
 
-	void Play(params string[] lines) {
-		foreach (string l in lines) host.Execute(l);
-	}
-
-	void RunUntil(Func<bool> done, float maxSeconds) {
-		for (float t = 0; t < maxSeconds && !done(); t += GameHost.FrameTime) host.Frames(1);
-		Assert.True(done(), "not reached in " + maxSeconds + " s");
-	}
-
 	static Text Label(string path) { return GameHost.FindPath(Menu + path).GetComponent<Text>(); }
 
 	static bool Clickable(string path) { return GameHost.FindPath(Menu + path).GetComponent<Button>().Click(); }
@@ -116,32 +107,28 @@ public class MenuTests : TestBase {
 		Assert.Empty(Engine.exceptions);
 	}
 
-	[Theory]
-	[InlineData(6, "rp")]
-	[InlineData(3, "gold")]
-	[InlineData(1, "consumable")]
-	public void LotteryGivesTheWonCurrencyOrConsumableSaved(int seed, string kind) {
-		StartMenu(s => { s["lottery"]["tickets"] = 20; s["lottery"]["rollsMade"] = 2; });
-		UnityEngine.Random.InitState(seed);
+	[Fact]
+	public void LotteryGivesTheWonCurrencyOrConsumableSaved() {
+		StartMenu(s => { s["lottery"]["tickets"] = 100; s["lottery"]["rollsMade"] = 2; });
 		Play("click " + Menu + "btnLottery", "wait 0.5");
-		ListItemLottery won = Roll(0);
-		JsonData saved = Saved();
-		switch (kind) {
-		case "rp":
-			Assert.Equal("rp", won.itemId);
-			Assert.Equal(50, saved["rep"].ToInt());
-			break;
-		case "gold":
-			Assert.StartsWith("gold", won.itemId);
-			Assert.Equal(500 + (won.itemId == "gold500" ? 500 : 1500), saved["gold"].ToInt());
-			break;
-		default:
-			string cat = won.itemId.Substring(0, won.itemId.IndexOf('_'));
-			Assert.Equal(1, saved["consumable"][cat][won.itemId].ToInt());
-			break;
+		for (int roll = 0; roll < 5; roll++) {
+			JsonData before = Saved();
+			ListItemLottery won = Roll(0);
+			JsonData saved = Saved();
+			if (won.itemId == "hero") { // the heroes' rolls: the test above
+				Play("click " + Menu + "popUpUnlock/btnYes", "wait 0.5");
+				continue;
+			}
+			if (won.itemId == "rp") Assert.Equal(before["rep"].ToInt() + 50, saved["rep"].ToInt());
+			else if (won.itemId.StartsWith("gold")) Assert.Equal(before["gold"].ToInt() + (won.itemId == "gold500" ? 500 : 1500), saved["gold"].ToInt());
+			else {
+				string cat = won.itemId.Substring(0, won.itemId.IndexOf('_'));
+				Assert.Equal(before["consumable"][cat][won.itemId].ToInt() + 1, saved["consumable"][cat][won.itemId].ToInt());
+			}
+			Assert.True(gm.popUpMisc.isOpened);
+			Assert.Contains(won.txtLabel.text, gm.popUpMisc.txtDesc.text);
+			Play("click " + Menu + "popUpMisc/btnYes", "wait 0.5");
 		}
-		Assert.True(gm.popUpMisc.isOpened);
-		Assert.Contains(won.txtLabel.text, gm.popUpMisc.txtDesc.text);
 		Assert.Empty(Engine.exceptions);
 	}
 

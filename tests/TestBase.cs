@@ -25,4 +25,17 @@ public abstract class TestBase {
 		Assert.NotNull(g);
 		return g.GetComponent<T>();
 	}
+
+	protected void Play(params string[] lines) {
+		foreach (string l in lines) host.Execute(l);
+	}
+
+	/// <summary>Runs frames until the condition holds; fails after the simulated seconds given.</summary>
+	protected void RunUntil(Func<bool> done, float maxSeconds) {
+		for (float t = 0; t < maxSeconds; t += GameHost.FrameTime) {
+			if (done()) return;
+			host.Frames(1);
+		}
+		Assert.True(done(), "not reached in " + maxSeconds + " s");
+	}
 }
