@@ -175,8 +175,8 @@ public class AIController : MonoBehaviour {
                 aiLevel = Mathf.Clamp(aiLevel + 1, 0, 5);
             } else if (GameManager.versusGameIndex > 1) {
                 // Later versus rounds add difficulty at the configured rate. For example, game
-                // index 3 at rate 0.5 adds 1. The result is not clamped here.
-                aiLevel += Mathf.FloorToInt((GameManager.versusGameIndex - 1) * ConfigManager.CONFIG_Game["versusAiIncrRate"].ToFloat());
+                // index 3 at rate 0.5 adds 1. The result is clamped to the 0–5 table.
+                aiLevel = Mathf.Clamp(aiLevel + Mathf.FloorToInt((GameManager.versusGameIndex - 1) * ConfigManager.CONFIG_Game["versusAiIncrRate"].ToFloat()), 0, 5);
             }
         }
         Debug.Log(">>>>>> AI LEVEL: " + aiLevel);
@@ -863,7 +863,7 @@ public class AIController : MonoBehaviour {
             } else {
                 bool isOnKnockdownRange = false;
                 if (isEnemyChargingSkill && targetBC.isKnockdown) {
-                    if (targetBC.bcEnemy.transform.position.x < GameManager.maxCharDistance * .7f) {
+                    if (Mathf.Abs(targetBC.bcEnemy.transform.position.x - targetBC.transform.position.x) < GameManager.maxCharDistance * .7f) {
                         targetBC.SelectedSkillSlot = 0;
                         targetMedMultOverride = 2f;
                         isOnKnockdownRange = true;

@@ -614,7 +614,7 @@ public class AttackBox : MonoBehaviour
 			}
 			goHit.transform.position = hitPos;
 
-			if (impactMultScale > 0) {
+			if (impactMultScale > 0 && maxPowerMult > 1) {
 					// With maxImpactScale 2, powerMult 2 and maxPowerMult 3, the scale is 1 * 1 /
 					// 2 + 1 = 1.5.
 					goHit.transform.localScale = Vector3.one * ((maxImpactScale - 1) * (powerMult - 1) / (maxPowerMult - 1) + 1);
@@ -645,7 +645,7 @@ public class AttackBox : MonoBehaviour
 						switch (c_hitType) {
 						case HitType.Normal:
 						    // Keen, keen melee and blood-lust throws break through a block.
-						    if (!bc.isBlocking || (owner != null && (owner.isKeen || isMelee && owner.isKeenMelee || (owner.isBloodLust && skillData.type == "throw")))) {
+						    if (!bc.isBlocking || (owner != null && (owner.isKeen || isMelee && owner.isKeenMelee || (owner.isBloodLust && skillData != null && skillData.type == "throw")))) {
 						            bc.PlayAnimGetHit(animIndex);
 						    } else {
 						            bc.PlayAnimBlock();

@@ -50,9 +50,10 @@ public class BufferManager : MonoBehaviour {
 		if (async != null) {
 			float d = async.progress;
 			// Progress stalls near 0.9 while activation is held, so 0.89 and above counts as
-			// finished.
+			// finished and the scene is let in.
 			if(async.progress >= 0.89f){
 				d = 1;
+				async.allowSceneActivation = true;
 			}
 		}
 	}

@@ -439,9 +439,9 @@ public class FormLottery : FormBase {
 
         leveledUp = -1;
         float totalExp = 0f;
-        // The highest hero level comes from the exp of all heroes summed together.
+        // The highest hero level comes from the exp of the hero with the most.
         for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"].Count; i++) {
-            totalExp += ConfigManager.DATA_GAMESAVE["bosses"][i]["exp"].ToFloat();
+            totalExp = Mathf.Max(totalExp, ConfigManager.DATA_GAMESAVE["bosses"][i]["exp"].ToFloat());
         } 
         highestHeroLevel = (int)ConfigManager.GetLevelByExp(totalExp);
 

@@ -256,10 +256,8 @@ public class GalaxyEnemyNode : MonoBehaviour
 			for (int e = 0; e < nextNodes.Length; e++)
 			{
 				LinkToNode(nextNodes[e]);
-				// The key is built from the node object's ToString, not its name as in LinkToNode,
-				// so the two keys can differ.
-				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsString(name + ":" + nextNodes[e]))
-					GUIManager.instance.formGalaxy.planetData["links"].Add(name + ":" + nextNodes[e]);
+				if (needInitLinks && !GUIManager.instance.formGalaxy.planetData["links"].ContainsString(name + ":" + nextNodes[e].name))
+					GUIManager.instance.formGalaxy.planetData["links"].Add(name + ":" + nextNodes[e].name);
 			}
 		}
 	}

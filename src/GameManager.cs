@@ -1883,6 +1883,7 @@ public class GameManager : BaseGameObject
         ShowPauseMenu(false);
 
         isReadyToWarmUp = true;
+        startedWarmUp = false;
 
         // The first multiplayer round sends a ready signal and waits. Update starts the warm-up
         // once the enemy is ready.

@@ -42,7 +42,7 @@ public class ListBase : MonoBehaviour
 		else
 		{
 			//destroy items first
-			if (items != null) { for (int i = 0; i < items.Count; i++) Destroy(items[i].gameObject); }
+			if (items != null) { for (int i = 0; i < items.Count; i++) Destroy(items[i].gameObject); items.Clear(); }
 
 			//if data is empty
 			if (listData == null) return;

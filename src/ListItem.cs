@@ -7,6 +7,7 @@ public class ListItem : MonoBehaviour
 	public Text txtLabel, txtValue;
 	public JsonData itemData;
 	public Color highlightColor;
+	private Color? normalColor;
 
 	protected virtual void Start()
 	{
@@ -28,8 +29,9 @@ public class ListItem : MonoBehaviour
 		if (txtValue != null) 
 		{
 			txtValue.text = (itemData == null) ? string.Empty : itemData["value"].ToString();
-			// Highlight only ever sets the colour and never resets it, so reused items keep it.
-			if (itemData.ContainsKey("highlight") && itemData["highlight"].ToBool()) txtValue.color = highlightColor;
+			// The first render keeps the text's own colour, so a reused item loses the highlight.
+			if (normalColor == null) normalColor = txtValue.color;
+			txtValue.color = (itemData != null && itemData.ContainsKey("highlight") && itemData["highlight"].ToBool()) ? highlightColor : normalColor.Value;
 		}
 	}
 }

@@ -9,7 +9,7 @@ public class ListItem_Check : ListItem {
 	{
 		base.RenderItem (_itemData);
 
-		if (toggle != null && _itemData.ContainsKey("isChecked")) {
+		if (toggle != null && _itemData != null && _itemData.ContainsKey("isChecked")) {
 			toggle.isOn = _itemData["isChecked"].ToBool();
 		}
 	}

@@ -74,6 +74,7 @@ public class PowerMult:MonoBehaviour {
 		
 		if (currentSkillType!=skillType) {
 			currentSkillType=skillType;
+			currentLevel=-1;
 			imgIcon.sprite=Resources.Load<Sprite>("Prefabs/GUI/SkillTypes/"+skillType) as Sprite;//must not cache the sprite, since we need to modify its texture at runtime in game
 			imgIcon.SetNativeSize();
 		}

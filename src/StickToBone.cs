@@ -1,15 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps this object at a fixed offset from target and copies its rotation; target must be set
-/// before Awake.
+/// Keeps this object at a fixed offset in target's own space and copies its rotation; target must
+/// be set before Awake.
 /// </summary>
 public class StickToBone : MonoBehaviour {
     public Transform target;
     Vector3 offset;
 
     void Awake () {
-        offset = transform.position - target.position;
+        offset = Quaternion.Inverse(target.rotation) * (transform.position - target.position);
     }
 	// Use this for initialization
 	void Start () {
@@ -26,7 +26,7 @@ public class StickToBone : MonoBehaviour {
     /// frame.
     /// </summary>
     void LateUpdate () {
-        transform.position = target.position + offset;
+        transform.position = target.position + target.rotation * offset;
         transform.rotation = target.rotation;
     }
 }

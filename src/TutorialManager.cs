@@ -415,7 +415,7 @@ public class TutorialManager : MonoBehaviour
             }
         }
 
-        if (dialogData.ContainsKey("hand") || dialogData.ContainsKey("handAlt"))
+        if (dialogData.ContainsKey("hand") || (isAnalog && dialogData.ContainsKey("handAlt")))
         {
             hand.gameObject.SetActive(true);
             string target = isAnalog && dialogData.ContainsKey("handAlt") ? dialogData["handAlt"].ToString() : dialogData["hand"].ToString();

@@ -180,6 +180,19 @@ public class CombatTests : FightTestBase {
 	}
 
 	[Fact]
+	public void ABloodLustPunchOnAGuardingFighterIsBlocked() {
+		StartFight(GameType.Training, "GreenArrow", "Thor", enemyAi: false);
+		player.ultiCharge = 1;
+		Play("doubletap self");
+		Assert.True(player.isBloodLust);
+		WalkUp();
+		RunUntil(() => enemy.isIdle, 2);
+		Play("tap enemy", "wait 0.5");
+		Assert.Equal(1, enemy.totalHandBlocks);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void AClassDebuffStacksByLevelTicksAndWearsOff() {
 		Fight();
 		WalkUp();

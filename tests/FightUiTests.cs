@@ -196,6 +196,20 @@ public class FightUiTests : FightTestBase {
 		Assert.True(gm.remainingGameTime < clock - 0.5f);
 	}
 
+	[Fact]
+	public void AMultiplayerMatchRebuiltForAChangedFighterWarmsUpAgain() {
+		SavedGame(s => s["debugLogin"] = 1);
+		StartFight(GameType.Multiplayer);
+		BaseCharacter first = enemy;
+		Play("click " + Igm + "btnStart");
+		gm.ddEnemy.value = 6;
+		Play("key Escape");
+		RunUntil(() => enemy != first, 1);
+		RunUntil(() => GameManager.isGameStarted, 10);
+		Assert.Equal(2, Sent("SendReady"));
+		Assert.False(gm.mpTxtWaiting.gameObject.activeSelf);
+	}
+
 	// ---- debug tools
 
 	[Fact]

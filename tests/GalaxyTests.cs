@@ -53,7 +53,7 @@ public class GalaxyTests : FightTestBase {
 		// every link drawn, and saved the first time the map opens
 		Assert.Equal(7, galaxy.enemies.Sum(n => n.links.Count));
 		Assert.Equal(7, SavedPlanet()["links"].Count);
-		Assert.True(SavedPlanet()["links"].ContainsString("Node0:" + Node("A1")));
+		Assert.True(SavedPlanet()["links"].ContainsString("Node0:A1"));
 		// a link's look: on this run's path, taken in an earlier run, or not yet taken
 		Func<string, string, Image> link = (a, b) => Node(a).links[Node(b)].GetComponentInChildren<Image>();
 		Assert.Equal("LinkPast", link("Node0", "A1").sprite.name);

@@ -185,6 +185,19 @@ public class MatchFlowTests : FightTestBase {
 	}
 
 	[Fact]
+	public void ALaterVersusRoundRaisesTheAiLevelUpToTheTopOfTheTable() {
+		StartFight(GameType.Versus, save: s => s["bosses"]["Goku"]["exp"] = ConfigManager.CONFIG_Game["expLevels"][5].ToFloat());
+		Assert.Equal(5, gm.aiCtrl.aiLevel);
+		GameManager.versusGameIndex = 6; // five versus wins in a row before this one
+		KnockOut();
+		RunUntilScoreBoard();
+		Play("click GameManager/ScoreBoard/btnContinue");
+		NextRound();
+		Assert.Equal(5, gm.aiCtrl.aiLevel);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void MainMenuOnTheScoreBoardClosesTheGateAndLoadsTheMenu() {
 		StartFight(GameType.Versus);
 		KnockOut();
