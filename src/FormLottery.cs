@@ -438,12 +438,12 @@ public class FormLottery : FormBase {
         if (isRolling) return;
 
         leveledUp = -1;
-        float totalExp = 0f;
+        float highestExp = 0f;
         // The highest hero level comes from the exp of the hero with the most.
         for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"].Count; i++) {
-            totalExp = Mathf.Max(totalExp, ConfigManager.DATA_GAMESAVE["bosses"][i]["exp"].ToFloat());
+            highestExp = Mathf.Max(highestExp, ConfigManager.DATA_GAMESAVE["bosses"][i]["exp"].ToFloat());
         } 
-        highestHeroLevel = (int)ConfigManager.GetLevelByExp(totalExp);
+        highestHeroLevel = (int)ConfigManager.GetLevelByExp(highestExp);
 
         for (int i = 0; i < cubeTypeButtons.Length; i++) {
             cubeTypeButtons[i].Show(false, (i != currentCubeType));
