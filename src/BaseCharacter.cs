@@ -3633,7 +3633,7 @@ public class BaseCharacter : MonoBehaviour
         AudioSource aso = PlaySound(acs);
         aso.outputAudioMixerGroup = AudioManager.instance.mixerGroupSFX_Voice;
         aso.pitch = voicePitch;
-        aso.volume = isFemale?0.35f:_knockdownFlySpeed;
+        aso.volume = isFemale?0.35f:1f;
         aso.rolloffMode = AudioRolloffMode.Linear;
         aso.maxDistance = 50;
         aso.minDistance = 50;

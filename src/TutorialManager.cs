@@ -196,9 +196,7 @@ public class TutorialManager : MonoBehaviour
         GameManager.instance.char1.mana = GameManager.instance.char1.maxMana;
         GameManager.instance.remainingGameTime = GameManager.gameTime;
 
-        // This does not simply restore the saved value: the player's HP regen is set to ten times
-        // it. For example, a saved 2 per second comes back as 20.
-        GameManager.instance.char0.genHPPerSec = oriSettingsF[0] * 10;
+        GameManager.instance.char0.genHPPerSec = oriSettingsF[0];
         GameManager.instance.char1.genHPPerSec = oriSettingsF[1];
         GameManager.instance.char0.genManaPerSec = oriSettingsF[2];
         GameManager.instance.char1.genManaPerSec = oriSettingsF[3];
